@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class EnumLabelAttribute : HeaderAttribute
+{
+
+    public EnumLabelAttribute (string header) : base(header)
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PanelBase
+{
+    public Transform transform;
+
+    public virtual void Show(bool b)
+    {
+        transform.gameObject.SetActive(b);
+    }
+}
