@@ -1,0 +1,228 @@
+// Stand-in for FairyGUI (events, display objects, stage, config, frame ticker): the plumbing under the GObject tree.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace FairyGUI
+{
+    public delegate void EventCallback0();
+    public delegate void EventCallback1(EventContext context);
+    public delegate void PlayCompleteCallback();
+
+    public enum VertAlignType { Top, Middle, Bottom }
+
+    public class EventContext
+    {
+        public EventDispatcher sender { get; internal set; }
+        public object initiator { get; internal set; }
+        public string type { get; internal set; }
+        public object data;
+        internal bool stopped;
+        public void StopPropagation() { stopped = true; }
+    }
+
+    // Add(EventCallback1) lives in this base class so that a parameterless `delegate { }`, which fits both
+    // delegate types, binds to Add(EventCallback0) of the more derived class instead of being ambiguous.
+    public class EventListenerBase
+    {
+        internal readonly List<Delegate> callbacks = new List<Delegate>();
+        public void Add(EventCallback1 callback) { if (!callbacks.Contains(callback)) callbacks.Add(callback); }
+        public void Remove(EventCallback1 callback) { callbacks.Remove(callback); }
+    }
+
+    public class EventListener : EventListenerBase
+    {
+        public EventDispatcher owner { get; }
+        public string type { get; }
+
+        public EventListener(EventDispatcher owner, string type) { this.owner = owner; this.type = type; }
+
+        public void Add(EventCallback0 callback) { if (!callbacks.Contains(callback)) callbacks.Add(callback); }
+        public void Remove(EventCallback0 callback) { callbacks.Remove(callback); }
+        public void Clear() { callbacks.Clear(); }
+        public bool isEmpty { get { return callbacks.Count == 0; } }
+
+        public bool Call() { return Call(null); }
+        public bool Call(object data) { return Invoke(new EventContext { data = data, initiator = owner }); }
+
+        // Runs every callback; one that throws is logged and the others still run.
+        internal bool Invoke(EventContext context)
+        {
+            context.sender = owner;
+            context.type = type;
+            foreach (Delegate d in callbacks.ToArray())
+            {
+                try
+                {
+                    if (d is EventCallback0 c0) c0();
+                    else ((EventCallback1)d)(context);
+                }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            return callbacks.Count > 0;
+        }
+    }
+
+    public class EventDispatcher
+    {
+        Dictionary<string, EventListener> listeners;
+
+        internal EventListener On(string type)
+        {
+            if (listeners == null) listeners = new Dictionary<string, EventListener>();
+            if (!listeners.TryGetValue(type, out EventListener l)) listeners[type] = l = new EventListener(this, type);
+            return l;
+        }
+
+        internal EventListener Peek(string type)
+        {
+            return listeners != null && listeners.TryGetValue(type, out EventListener l) ? l : null;
+        }
+    }
+
+    // What a GObject shows through: a GameObject that MonoBehaviours can be added to. Visible = active.
+    public class DisplayObject : EventDispatcher
+    {
+        public GameObject gameObject { get; protected set; }
+        public string name { get { return gameObject.name; } set { gameObject.name = value; } }
+        public bool perspective { get; set; }
+        public bool isDisposed { get; private set; }
+        internal GObject gOwner;
+
+        public DisplayObject() : this("DisplayObject") { }
+
+        internal DisplayObject(string goName)
+        {
+            gameObject = new GameObject(goName);
+            UnityEngine.Object.DontDestroyOnLoad(gameObject);
+            gameObject.AddComponent<DisplayObjectInfo>().displayObject = this;
+        }
+
+        public bool visible
+        {
+            get { return !isDisposed && gameObject.activeSelf; }
+            set { if (!isDisposed) gameObject.SetActive(value); }
+        }
+
+        public virtual void Dispose()
+        {
+            if (isDisposed) return;
+            isDisposed = true;
+            UnityEngine.Object.Destroy(gameObject);
+        }
+    }
+
+    // On every backing GameObject: lets ExecuteEvents(pointerClickHandler) click the GObject, as TVBtnG does for the remote's OK.
+    public class DisplayObjectInfo : MonoBehaviour, IPointerClickHandler
+    {
+        public DisplayObject displayObject;
+        public void OnPointerClick(PointerEventData eventData) { displayObject?.gOwner?.DispatchClick(); }
+    }
+
+    // Shows a GameObject of the scene (a Spine actor, an effect) inside a GGraph: the target becomes a child of the wrapper's GameObject.
+    public class GoWrapper : DisplayObject
+    {
+        public bool supportStencil;
+        public GameObject wrapTarget { get; private set; }
+
+        public GoWrapper() : base("GoWrapper") { }
+        public GoWrapper(GameObject go) : base("GoWrapper") { SetWrapTarget(go, false); }
+
+        public void SetWrapTarget(GameObject target, bool cloneMaterial)
+        {
+            wrapTarget = target;
+            if (target != null) target.transform.parent = gameObject.transform;
+        }
+    }
+
+    public class NAudioClip
+    {
+        public AudioClip nativeClip;
+        public NAudioClip(AudioClip audioClip) { nativeClip = audioClip; }
+    }
+
+    public class UIConfig : MonoBehaviour
+    {
+        public static string defaultFont = "";
+        public static NAudioClip buttonSound;
+        public static int inputCaretSize = 1;
+        public static VertAlignType richTextRowVerticalAlign = VertAlignType.Bottom;
+    }
+
+    public class GearBase
+    {
+        public static bool disableAllTweenEffect;
+    }
+
+    // Keeps the input focus (RequestFocus, the console's type command).
+    public class Stage
+    {
+        static Stage _inst;
+        public static Stage inst { get { return _inst ?? (_inst = new Stage()); } }
+        public DisplayObject focus { get; private set; }
+
+        internal void SetFocus(GObject target)
+        {
+            GObject old = focus?.gOwner;
+            if (old == target) return;
+            focus = target?.displayObject;
+            old?.Peek("onFocusOut")?.Call();
+            target?.Peek("onFocusIn")?.Call();
+        }
+    }
+
+    // The camera the UI is drawn with; made on first use, kept across scene loads.
+    public class StageCamera : MonoBehaviour
+    {
+        static Camera _main;
+        public static Camera main
+        {
+            get
+            {
+                if (_main == null)
+                {
+                    GameObject go = new GameObject("Stage Camera");
+                    UnityEngine.Object.DontDestroyOnLoad(go);
+                    go.AddComponent<StageCamera>();
+                    _main = go.AddComponent<Camera>();
+                }
+                return _main;
+            }
+        }
+    }
+
+    // Runs the timers of transitions, tweens, movie clips, books and typers on the player loop; a step returns false when done.
+    internal static class Ticker
+    {
+        static readonly List<Func<bool>> steps = new List<Func<bool>>();
+
+        public static void Add(Func<bool> step)
+        {
+            Player.OnFrame -= Run;
+            Player.OnFrame += Run;
+            steps.Add(step);
+        }
+
+        static void Run()
+        {
+            foreach (Func<bool> step in steps.ToArray())
+            {
+                bool more;
+                try { more = step(); }
+                catch (Exception e) { Debug.LogException(e); more = false; }
+                if (!more) steps.Remove(step);
+            }
+        }
+
+        public static float Delta(bool ignoreTimeScale) { return ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime; }
+    }
+}
+
+namespace FairyGUI.CustomeComponent
+{
+    // Imported by CountryFightDetailPanel.cs; nothing in it is used.
+    internal static class Unused
+    {
+    }
+}
