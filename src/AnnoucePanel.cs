@@ -209,7 +209,7 @@ public class AnnoucePanel : GPanelBase
     /// Sets the callback and the reading requirement before Show, because RefreshScrollState and
     /// the close handler read them.
     /// </summary>
-    public void Refresh(List<Annouce> list, bool nf, Action overact)
+    public void Refresh(List<Annouce> list, bool nf, Action overact = null)
     {
         _overAct = overact;
         needtofinish = nf;

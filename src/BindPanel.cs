@@ -67,7 +67,7 @@ public class BindPanel : GPanelBase
         GSDK.Instance.StartLoginAsnyc((LoginResultInfo result) =>
         {
             ELoginResultStatus status = result.Status;
-            if (status != ELoginResultStatus.Success)
+            if (status != ELoginResultStatus.LoginResultSucc)
             {
                 NoticePanel.GetInstance().Refresh("登录失败" + result.Status, false);
                 return;
@@ -99,7 +99,7 @@ public class BindPanel : GPanelBase
         GSDK.Instance.StartWXLoginWithGUI((WXLoginResultInfo result) =>
         {
             EWXLoginResultStatus status= result.Status;
-            if (status != EWXLoginResultStatus.Success)
+            if (status != EWXLoginResultStatus.Succ)
             {
                 NoticePanel.GetInstance().Refresh("登录失败" + result.Status, false);
                 return;

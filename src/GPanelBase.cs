@@ -8,12 +8,12 @@ public class GPanelBase
     public GComponent gcom;
     public Transform transform;
     
-    ControlUITVG control;
+    public ControlUITVG control;
     
     public Transition opentrans;
     public Transition closetrans;
 
-    MonoComponent mono;
+    public MonoComponent mono;
 
     public Action closeAct;
     public Action openAct;
@@ -36,7 +36,7 @@ public class GPanelBase
 
     }
 
-    public void SetControllerState(string cName, int index)
+    public void SetControllerState(string cName, int index, bool b = false)
     {
         GetController(cName).selectedIndex = index;
     }
@@ -178,5 +178,21 @@ public class GPanelBase
     {
         bool b = true;
         return (transform != null && (gcom.visible == b));
+    }
+
+    //子类像MonoBehaviour一样直接调用的Unity方法
+    public static T Instantiate<T>(T original) where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.Instantiate(original);
+    }
+
+    public static void Destroy(UnityEngine.Object obj)
+    {
+        UnityEngine.Object.Destroy(obj);
+    }
+
+    public T GetComponent<T>()
+    {
+        return transform.GetComponent<T>();
     }
 }

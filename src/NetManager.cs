@@ -222,7 +222,7 @@ public class NetManager {
     /// 客户端网络已断开
     /// </summary>
     /// <returns></returns>
-    public static bool IsDisconnected(bool act) {
+    public static bool IsDisconnected(bool act = true) {
         bool disconnect = connection.socket == null || !connection.socket.Connected;
         if (act && disconnect) {
             if (Time.timeScale == 1f)

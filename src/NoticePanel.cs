@@ -51,7 +51,13 @@ public class NoticePanel : GPanelBase
         this.reward.Refresh(reward, 2);
     }
 
-    public void Refresh(string content,bool showno,System.Action yesact,bool defaultno = false,bool isMoney = false, System.Action noact = null)
+    //反编译的调用以(Action<NoticePanel>)null作第6个参数
+    public void Refresh(string content, bool showno, System.Action yesact, bool defaultno, bool isMoney, System.Delegate noact)
+    {
+        Refresh(content, showno, yesact, defaultno, isMoney, noact == null ? null : (System.Action)(() => noact.DynamicInvoke(this)));
+    }
+
+    public void Refresh(string content,bool showno = false,System.Action yesact = null,bool defaultno = false,bool isMoney = false, System.Action confirmaction = null)
     {
         if(PlatformConfig.isPayDefaultNo() && isMoney){
             defaultno = true;
@@ -59,7 +65,7 @@ public class NoticePanel : GPanelBase
         Show(true);
         gcom.GetChild("notice").asCom.GetController("c2").selectedIndex = 0;
         YesAction = yesact;
-        NoAction = noact;
+        NoAction = confirmaction;
         contentobj.text = content;
         if (isMoney)
         {

@@ -3297,7 +3297,7 @@ public class SaveData
     /// </summary>
     /// <returns>随机结果</returns>
     /// <param name="qua">Qua.</param>
-    public Reward PubHeroByQuality(Quality qua, SoldierType type)
+    public Reward PubHeroByQuality(Quality qua, SoldierType type = SoldierType.All)
     {
         UnityEngine.Debug.Log("招募Quality：" + qua.ToString());
         List<HeroInfo> heroinfolist = null;
@@ -5192,7 +5192,7 @@ public class SaveData
     /// <summary>
     /// 增加读档次数
     /// </summary>
-    public void AddLoadCount(int num)
+    public void AddLoadCount(int num = 1)
     {
         LitJson.JsonData temp = LitJson.JsonMapper.ToObject(account.action);
         int value = 0;

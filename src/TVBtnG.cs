@@ -85,7 +85,7 @@ public class TVBtnG : MonoBehaviour
     }
 
     //设置立马选中
-    public void ChooseNow(bool open, bool ani = true)
+    public void ChooseNow(bool open = true, bool ani = true)
     {
         Choose(open, ani);
     }

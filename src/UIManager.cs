@@ -80,7 +80,7 @@ public class UIManager : MonoBehaviour
     /// for the old one to end. When t0 finishes the notice is only hidden, never removed, so the
     /// next call can show it again.
     /// </summary>
-    public void Notice(string s, int height)
+    public void Notice(string s, int height = 0)
     {
         if (noticeCom == null)
         {

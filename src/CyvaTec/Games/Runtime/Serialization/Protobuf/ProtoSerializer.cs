@@ -24,6 +24,11 @@ namespace CyvaTec.Games.Runtime.Serialization.Protobuf
             }
         }
 
+        public static byte[] Serialize<T>(T obj) where T : ISerializable
+        {
+            return Serialize((ISerializable)obj);
+        }
+
         public static ISerializable Deserialize(Type type, byte[] bytes, int offset, int count)
         {
             if (bytes == null) throw new ArgumentNullException("bytes");

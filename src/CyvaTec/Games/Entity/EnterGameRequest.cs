@@ -1,0 +1,34 @@
+/*
+ * Enter the game with a character.
+ */
+using CyvaTec.Games.Runtime.Serialization.Protobuf;
+
+namespace CyvaTec.Games.Entity
+{
+  public class EnterGameRequest : ISerializable
+  {
+    public long Id { get; set; }
+
+    public void WriteTo(ProtoWriter writer)
+    {
+      writer.WriteInt64(1, this.Id);
+    }
+
+    public void ReadFrom(ProtoReader reader)
+    {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+      {
+        switch (field)
+        {
+          case 1:
+            this.Id = reader.ReadInt64();
+            break;
+          default:
+            reader.SkipField();
+            break;
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,34 @@
+/*
+ * An error the server reports.
+ */
+using CyvaTec.Games.Runtime.Serialization.Protobuf;
+
+namespace CyvaTec.Games.Entity
+{
+  public class GameErrorRequest : ISerializable
+  {
+    public string Message { get; set; }
+
+    public void WriteTo(ProtoWriter writer)
+    {
+      writer.WriteString(1, this.Message);
+    }
+
+    public void ReadFrom(ProtoReader reader)
+    {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+      {
+        switch (field)
+        {
+          case 1:
+            this.Message = reader.ReadString();
+            break;
+          default:
+            reader.SkipField();
+            break;
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,6 @@
+/*
+ * The namespace StartPanel imports; nothing is taken from it.
+ */
+namespace CyvaTec.Games.Proxy
+{
+}

@@ -1,0 +1,5 @@
+//战斗中的武将 挂在武将预制体上
+public class Hero : Role
+{
+    public HeroInfo info;
+}

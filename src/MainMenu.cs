@@ -1,0 +1,355 @@
+/*
+ * The main menu (package main, component MainMenu): a button for each screen opened from here,
+ * the account bar, red points, the flash-sale hero and the marquee fed from
+ * NetManager.RollMessageQue. Show(true) makes it the root of UIControlG, goes back to the screen
+ * GameManager.backtype names (after a battle) and resumes the unfinished guides.
+ */
+using System;
+using System.Collections.Generic;
+using FairyGUI;
+using UnityEngine;
+
+public class MainMenu : GPanelBase
+{
+    private static MainMenu _instance;
+    public ControlUITVG control;
+    private MonoComponent mono;
+    private float refreshTime;
+    public bool mailRedPoint;
+    public bool saveRedPoint;
+
+    /// <summary>
+    /// 建筑按钮，按UnlockBuildingType排列（子对象名为类型名+"Btn"）
+    /// </summary>
+    public List<GObject> unlockBuildingList = new List<GObject>();
+
+    public static MainMenu GetInstance()
+    {
+        if (_instance == null)
+        {
+            _instance = new MainMenu();
+        }
+        return _instance;
+    }
+
+    public override void Init(GComponent c)
+    {
+        base.Init(c);
+        control = c.displayObject.gameObject.AddComponent<ControlUITVG>();
+        List<TVBtnG> btns = new List<TVBtnG>();
+        AddButton("LevelBtn", OpenLevel, btns);
+        AddButton("DailyBtn", () => ChooseDailyPanel.GetInstance().Open(), btns);
+        AddButton("ArenaBtn", () => ArenaPanel.GetInstance().Open(), btns);
+        AddButton("CountryBtn", () => CountryPanel.GetInstance().Open(true, true), btns);
+        AddButton("PubBtn", () => PubPanel.GetInstance().Show(true), btns);
+        AddButton("TreasureBtn", () => TreasurePanel.GetInstance().Show(true), btns);
+        AddButton("MysteryBtn", () => MysteryPanel.GetInstance().Show(true), btns);
+        AddButton("TeamBtn", () => TeamPanel.GetInstance().Show(true), btns);
+        AddButton("HeroBtn", () => HeroPanel.GetInstance().Open(), btns);
+        AddButton("SpecialBtn", () => SpecialHeroPanel.GetInstance().Open(), btns);
+        AddButton("TrainBtn", () => TrainPanel.GetInstance().Open(), btns);
+        AddButton("BagBtn", () => BagPanel.GetInstance().Open(), btns);
+        AddButton("DicBtn", () => DicPanel.GetInstance().Show(true), btns);
+        AddButton("TaskBtn", () => DailyTaskPanel.GetInstance().Open(), btns);
+        AddButton("ShopBtn", () => ShopPanel.GetInstance().Show(true), btns);
+        AddButton("GiftBtn", () => GiftPanel.GetInstance().Show(true), btns);
+        AddButton("MailBtn", () => MailPanel.GetInstance().Open(), btns);
+        AddButton("SaveBtn", SaveBtn, btns);
+        AddButton("SendHeroBtn", () => SendHeroPanel.GetInstance().Show(true), btns);
+        control.refreshButtonsTable(btns, btns.Count, 5, 0, 1, 0);
+
+        unlockBuildingList.Clear();
+        foreach (UnlockBuildingType type in Enum.GetValues(typeof(UnlockBuildingType)))
+        {
+            unlockBuildingList.Add(c.GetChild(type + "Btn"));
+        }
+
+        // 从子界面返回主界面
+        control.onPanelBack = () =>
+        {
+            gcom.visible = true;
+            GameManager.GetInstance().backtype = BackMainType.ROOT;
+            Refresh();
+        };
+
+        AccountUI account = new AccountUI();
+        account.Init(c.GetChild("account").asCom);
+        UIManager.GetInstance().accountlist.Add(account);
+
+        mono = c.displayObject.gameObject.AddComponent<MonoComponent>();
+        mono.OnUpdate = Update;
+    }
+
+    private void AddButton(string name, Action act, List<TVBtnG> btns)
+    {
+        GObject btn = gcom.GetChild(name);
+        btn.onClick.Add(() => act());
+        btns.Add(UIManager.GetInstance().AddTvBtnG(btn));
+    }
+
+    public GObject GetButton(string name)
+    {
+        if (gcom == null || transform == null)
+        {
+            return null;
+        }
+        return gcom.GetChild(name);
+    }
+
+    /// <summary>
+    /// 征战：云层过渡后打开最新关卡所在章节
+    /// </summary>
+    public void OpenLevel()
+    {
+        CloudPanel.GetInstance().Refresh(() => ChooseLevelPanel.GetInstance().RefreshWithLevelID(GameManager.savedata.NewLevelID));
+    }
+
+    private void SaveBtn()
+    {
+        if (GameManager.savedata.account.saveUnlock == 1)
+        {
+            GameManager.savedata.UpdateSaveUnlock(2);
+            saveRedPoint = false;
+            RefreshRedPoint();
+        }
+        SettingPanel.GetInstance().Show(true);
+    }
+
+    private void Update()
+    {
+        if (NetManager.RollMessageQue.Count > 0 && RollMessagePanel.GetInstance().status != RollMessageStatus.ROLLING)
+        {
+            RollMessagePanel.GetInstance().RollMessage(NetManager.RollMessageQue.Dequeue());
+        }
+        refreshTime -= Time.deltaTime;
+        if (refreshTime <= 0 && gcom.visible)
+        {
+            refreshTime = 1;
+            RefreshFlashSale();
+        }
+    }
+
+    private void Refresh()
+    {
+        bool online = GameManager.GetInstance().gamenettype == GameNetType.INTERNET;
+        SetButtonVisible("MailBtn", online);
+        SetButtonVisible("SaveBtn", !online && GameManager.savedata.account.saveUnlock > 0 && !PlatformConfig.isNoServerSaveData());
+        RefreshFlashSale();
+        RefreshRedPoint();
+        RefreshAccount();
+    }
+
+    private void SetButtonVisible(string name, bool b)
+    {
+        GObject btn = gcom.GetChild(name);
+        btn.visible = b;
+        UIManager.GetInstance().AddTvBtnG(btn).canchoose = b;
+    }
+
+    /// <summary>
+    /// 限时武将按钮：赠送武将未购买且未过30分钟时显示剩余时间
+    /// </summary>
+    private void RefreshFlashSale()
+    {
+        bool show = false;
+        if (GameManager.savedata.GetAction("heroID") != "0" && GameManager.savedata.GetAction("canshow") == "0")
+        {
+            TimeSpan ts = DateTime.Parse(GameManager.savedata.GetAction("sendherodate")).AddMinutes(30) - TimeUtil.GetNowTime();
+            if (ts.TotalSeconds > 0)
+            {
+                show = true;
+                gcom.GetChild("SendHeroBtn").text = ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
+            }
+        }
+        SetButtonVisible("SendHeroBtn", show);
+    }
+
+    public void BuyFlashSale()
+    {
+        if (transform != null)
+        {
+            RefreshFlashSale();
+        }
+        SaveGame();
+    }
+
+    private void SetRedPoint(string name, bool b)
+    {
+        gcom.GetChild(name).asCom.GetController("redpoint").selectedIndex = b ? 1 : 0;
+    }
+
+    public void RefreshRedPoint()
+    {
+        if (transform == null)
+        {
+            return;
+        }
+        SetRedPoint("MailBtn", mailRedPoint);
+        SetRedPoint("SaveBtn", saveRedPoint);
+        SetRedPoint("TeamBtn", GameManager.GetInstance().GetTeamRedPoint());
+        SetRedPoint("BagBtn", BagPanel.GetInstance().heroPieceRedPoint || BagPanel.GetInstance().equipPieceRedPoint);
+        bool country = false;
+        if (GameManager.savedata.countrysave != null)
+        {
+            country = CountryPanel.GetInstance().RefreshMineRedPointOut() || CountryPanel.GetInstance().RefreshMissionredpoint();
+        }
+        SetRedPoint("CountryBtn", country);
+        bool task = false;
+        for (int i = 0; i < GameManager.savedata.dailytasksaves.Count; i++)
+        {
+            DailyTaskSave save = GameManager.savedata.dailytasksaves[i];
+            if (save.state == 0 && save.GetProgress() >= save.GetInfo().GetCondition())
+            {
+                task = true;
+            }
+        }
+        SetRedPoint("TaskBtn", task);
+        RefreshHeroRedPoint();
+    }
+
+    /// <summary>
+    /// 有空闲神兵而上阵武将没有装备神兵时显示红点
+    /// </summary>
+    public void RefreshHeroRedPoint()
+    {
+        if (transform == null)
+        {
+            return;
+        }
+        bool free = false;
+        List<EquipSave> equips = GameManager.savedata.GetEquipSaveList();
+        for (int i = 0; i < equips.Count; i++)
+        {
+            if (equips[i].host == 0)
+            {
+                free = true;
+            }
+        }
+        bool red = false;
+        List<int> team = GameManager.savedata.account.teamlist;
+        for (int i = 0; free && i < team.Count; i++)
+        {
+            if (team[i] > 0 && GameManager.savedata.GetEquipSaveByHero(team[i]) == null)
+            {
+                red = true;
+            }
+        }
+        SetRedPoint("HeroBtn", red);
+    }
+
+    public void RefreshAccount()
+    {
+        UIManager.GetInstance().RefreshAccount();
+    }
+
+    public void UnlockSaveBtn()
+    {
+        saveRedPoint = true;
+        if (transform != null)
+        {
+            Refresh();
+        }
+    }
+
+    /// <summary>
+    /// 自动上传云存档（已绑定存档时）
+    /// </summary>
+    public void SaveGame()
+    {
+        Account account = GameManager.savedata.account;
+        if (GameManager.GetInstance().gamenettype != GameNetType.INTERNET && account.saveaccount != "0" && account.saveid > 0 && !PlatformConfig.isNoServerSaveData())
+        {
+            ServerSaveData.GetInstance().UpdateSaveData(result => Debug.Log("自动存档:" + result));
+        }
+    }
+
+    /// <summary>
+    /// 战斗后回到进入战斗前的界面
+    /// </summary>
+    private void OpenByBackType()
+    {
+        BackMainType type = GameManager.GetInstance().backtype;
+        GameManager.GetInstance().backtype = BackMainType.ROOT;
+        switch (type)
+        {
+            case BackMainType.LEVELWIN:
+                OpenLevel();
+                break;
+            case BackMainType.DailyWin:
+                ChooseDailyPanel.GetInstance().OpenByBackType();
+                break;
+            case BackMainType.AILOSE:
+                ArenaPanel.GetInstance().OpenByBackType();
+                break;
+            case BackMainType.AiCountryWin:
+                CountryPanel.GetInstance().Open(false, false);
+                CountryFightPanel.GetInstance().Open(true);
+                break;
+            case BackMainType.Equip:
+                HeroPanel.GetInstance().OpenByBackType();
+                break;
+            case BackMainType.SpecialHero:
+                SpecialHeroPanel.GetInstance().OpenByBackType();
+                break;
+        }
+    }
+
+    /// <summary>
+    /// 继续未完成的主线引导
+    /// </summary>
+    private void CheckGuide()
+    {
+        if (!Guide01.GetInstance().guideOver)
+        {
+            Guide01.GetInstance().Show(true);
+        }
+        else if (!Guide02.GetInstance().guideOver)
+        {
+            Guide02.GetInstance().Show(true);
+        }
+        else if (!Guide03.GetInstance().guideOver)
+        {
+            Guide03.GetInstance().Show(true);
+        }
+        else if (!GuideTreasure.GetInstance().guideOver)
+        {
+            GuideTreasure.GetInstance().Show(true);
+        }
+    }
+
+    public override void Show(bool b)
+    {
+        if (gcom == null || transform == null)
+        {
+            if (UIPackage.GetByName("main") == null)
+            {
+                UIPackage.AddPackage("ui/main");
+            }
+            GComponent c = UIPackage.CreateObject("main", "MainMenu").asCom;
+            GRoot.inst.AddChild(c);
+            Init(c);
+            gcom.fairyBatching = true;
+            gcom.MakeFullScreen();
+        }
+        base.Show(b);
+        if (b)
+        {
+            UIControlG.GetInstance().changeUIImmediatly(this);
+            AudioManager.GetInstance().ChangeBGM("main");
+            Refresh();
+            if (GameManager.GetInstance().backtype != BackMainType.ROOT)
+            {
+                OpenByBackType();
+            }
+            else
+            {
+                CheckGuide();
+            }
+        }
+        else
+        {
+            UIControlG.GetInstance().closeUI(transform.gameObject);
+            Dispose();
+        }
+    }
+}
