@@ -11,8 +11,8 @@ namespace UnityEngine
 {
     public static class Player
     {
-        // False lets tests step frames without sleeping.
-        public static bool RealTime = true;
+        // False lets tests step frames without sleeping; setting GAME_REALTIME=0 does the same for a whole run.
+        public static bool RealTime = Environment.GetEnvironmentVariable("GAME_REALTIME") != "0";
         public static event Action OnFrame;
 
         const float FrameTime = 1f / 30;
