@@ -194,10 +194,26 @@ public class BagPanel : GPanelBase
         }
     }
 
+    /// <summary>
+    /// 每个宝箱开出一份奖励：铜钱宝箱为count范围内的铜钱，神兵碎片和材料宝箱从equip中随机一种，数量在count范围内
+    /// </summary>
     private List<Reward> RollChest(ChestInfo info, int count)
     {
-        // 宝箱开出的内容（ChestInfo.count / equip 的含义）不在现有代码中
-        throw new NotImplementedException();
+        List<Reward> rewards = new List<Reward>();
+        for (int i = 0; i < count; i++)
+        {
+            int num = UnityEngine.Random.Range(info.count[0], info.count[1] + 1);
+            if (info.chestType == ChestType.Coin)
+            {
+                rewards.Add(new Reward(RewardType.Coin, 0, num));
+            }
+            else
+            {
+                int id = info.equip[UnityEngine.Random.Range(0, info.equip.Count)];
+                rewards.Add(new Reward(info.chestType == ChestType.EquipPiece ? RewardType.EquipPiece : RewardType.Material, id, num));
+            }
+        }
+        return rewards;
     }
 
     public override void Show(bool b)

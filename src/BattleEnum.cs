@@ -91,12 +91,15 @@ public enum FightType
 public enum TeamType
 {
     SELF,
+    ENEMY,
 }
 
 //战斗阶段
 public enum BattleProgress
 {
+    READY,
     FIGHTING,
+    END,
 }
 
 //方向

@@ -1,7 +1,8 @@
 /*
  * In-battle HUD: the auto-battle and speed buttons. Both unlock together (controller c2 = 1) once
- * UnlockSpAndAutoPanel has set account.guide[3]; auto and the battle speed are toggled here and
- * read by the battle.
+ * UnlockSpAndAutoPanel has set account.guide[3]; auto (on at the start of every battle: the
+ * player's heroes cast their rage skill by themselves, BattleManager.Auto) and the speed
+ * (Time.timeScale 1/2) are toggled here.
  */
 using System;
 using System.Collections.Generic;
@@ -41,7 +42,7 @@ public class BattlePanel : GPanelBase
         btns.Add(UIManager.GetInstance().AddTvBtnG(autobtn));
         control.refreshButtonsTable(btns, btns.Count, btns.Count, 0, 0, 0);
         SetControllerState("c2", GameManager.savedata.account.guide[3] > 0 ? 1 : 0);
-        auto = false;
+        auto = true;
         Refresh();
     }
 

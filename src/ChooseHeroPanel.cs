@@ -1,7 +1,8 @@
 /*
  * Hero picker. RefreshByTeam lists the heroes for a team slot (TeamPanel.ClickHero receives the
- * choice); RefreshByMissionSend lists them for a country mission (the callback receives the hero
- * id). Focusing a hero (ChooseHeroBtn) scrolls to it and shows its details.
+ * choice); RefreshByMissionSend lists them for a country mission and RefreshByTrain for a training
+ * slot (the callback receives the hero id). Focusing a hero (ChooseHeroBtn) scrolls to it and
+ * shows its details.
  */
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ public class ChooseHeroPanel : GPanelBase
     private GList heroList;
     private HeroDetail detail = new HeroDetail();
     private Action<int> missionAct;
+    private Action<int> trainAct;
     private CountryMissionSave missionsave;
     public List<ChooseHeroBtn> btnlist = new List<ChooseHeroBtn>();
 
@@ -44,6 +46,7 @@ public class ChooseHeroPanel : GPanelBase
     public void RefreshByTeam(int posid, int heroid)
     {
         missionAct = null;
+        trainAct = null;
         missionsave = null;
         List<HeroSave> list = new List<HeroSave>();
         for (int i = 0; i < GameManager.savedata.herolist.Count; i++)
@@ -68,6 +71,7 @@ public class ChooseHeroPanel : GPanelBase
     {
         missionAct = act;
         missionsave = save;
+        trainAct = null;
         List<HeroSave> list = new List<HeroSave>(GameManager.savedata.herolist);
         list.Sort(new HeroComparerMissionSend(save.GetInfo().heroCamp));
         Refresh(list, ChooseHeroType.MISSION);
@@ -75,6 +79,19 @@ public class ChooseHeroPanel : GPanelBase
         {
             GuideCountry.GetInstance().Show(true);
         }
+    }
+
+    /// <summary>
+    /// 训练营选择武将：未满级且不在训练中的武将
+    /// </summary>
+    public void RefreshByTrain(Action<int> act)
+    {
+        missionAct = null;
+        missionsave = null;
+        trainAct = act;
+        List<HeroSave> list = GameManager.savedata.herolist.FindAll(p => p.lv < GameManager.GetInstance().HeroMaxLevel && !GameManager.savedata.IsOnTrain(p.id));
+        list.Sort(new HeroComparerTrain());
+        Refresh(list, ChooseHeroType.TRAIN);
     }
 
     private void Refresh(List<HeroSave> list, ChooseHeroType type)
@@ -121,7 +138,13 @@ public class ChooseHeroPanel : GPanelBase
             NoticePanel.GetInstance().Refresh("该武将正在执行任务", false);
             return;
         }
-        if (missionAct != null)
+        if (trainAct != null)
+        {
+            Action<int> act = trainAct;
+            Close();
+            act(save.id);
+        }
+        else if (missionAct != null)
         {
             if (missionsave.heroIdList.Contains(save.id))
             {

@@ -13,6 +13,8 @@ public class CountryHistoryPanel : GPanelBase
     private static CountryHistoryPanel _instance;
     private ControlUITVG control;
     private GList recordList;
+    //AI两次掠夺主公府的最短间隔（小时）
+    private int aiFightHours = 2;
 
     public static CountryHistoryPanel GetInstance()
     {
@@ -47,12 +49,36 @@ public class CountryHistoryPanel : GPanelBase
     }
 
     /// <summary>
-    /// 结算离线期间AI对主公府的掠夺（SaveData.CountryBeRobbedByAI），结果交给CountryNoticePanel.waitShow
+    /// 结算离线期间AI对主公府的掠夺（SaveData.CountryBeRobbedByAI），结果交给CountryNoticePanel.waitShow：
+    /// 距上次被掠夺（没有时从主公府建立算起）满aiFightHours小时后，争夺地图上一座未攻破的城池来掠夺一次，
+    /// 威胁度同玩家掠夺城池的规则（CountryFightDetailPanel），城池等级每比主公府低一级多0.1
     /// </summary>
     public void RefreshAiFight()
     {
-        // 掠夺的时机、对手和威胁度规则不在现有代码中
-        throw new NotImplementedException();
+        CountrySave save = GameManager.savedata.countrysave;
+        if (save == null)
+        {
+            return;
+        }
+        DateTime last = save.lastAiFightTime == DateTime.MinValue ? save.dataInitTime : save.lastAiFightTime;
+        List<CountryFightSave> cities = GameManager.savedata.countryfightsaves.FindAll(p => p.bad == 0);
+        if ((TimeUtil.GetNowTime() - last).TotalHours < aiFightHours || cities.Count == 0)
+        {
+            return;
+        }
+        save.lastAiFightTime = TimeUtil.GetNowTime();
+        GameManager.savedata.UpdateCountrySave(save);
+        CountryFightSave city = cities[UnityEngine.Random.Range(0, cities.Count)];
+        float robRate = 0.1f;
+        if (save.lv + 1 >= city.lv)
+        {
+            robRate = 0.1f + 0.1f * (save.lv + 1 - city.lv);
+        }
+        CountryFightRecordSave record = GameManager.savedata.CountryBeRobbedByAI(city.GetAiInfo(), robRate);
+        if (record != null)
+        {
+            CountryNoticePanel.GetInstance().waitShow.Add(record);
+        }
     }
 
     private void Refresh()
@@ -81,10 +107,15 @@ public class CountryHistoryPanel : GPanelBase
         control.refreshButtonsTable(btns, btns.Count, 1, 0, 1, 0);
     }
 
+    /// <summary>
+    /// 反击：夺回被掠夺的铜钱和体力并得到经验（SaveData.CountryRobbedBeatBack），战报记为已复仇
+    /// </summary>
     private void Revenge(CountryFightRecordSave record)
     {
-        // 复仇战斗（之后SaveData.CountryRobbedBeatBack发放奖励）不在现有代码中
-        throw new NotImplementedException();
+        List<Reward> rewards = GameManager.savedata.CountryRobbedBeatBack(record.id);
+        Refresh();
+        ShowAllRewardManager.GetInstance().BeginShow(rewards);
+        UIManager.GetInstance().RefreshAccount();
     }
 
     public override void Show(bool b)

@@ -70,10 +70,18 @@ public class DailyTaskPanel : GPanelBase
         }
     }
 
+    /// <summary>
+    /// 当天的任务：表里的每个任务各一个
+    /// </summary>
     private void NewTasks()
     {
-        // 每天发放哪些任务（DailyTaskInfo的选取规则）不在现有代码中
-        throw new NotImplementedException();
+        foreach (DailyTaskInfo info in GameManager.localdata.dailytasks)
+        {
+            DailyTaskSave save = new DailyTaskSave();
+            save.id = info.id;
+            save.begintime = TimeUtil.GetNowTime();
+            GameManager.savedata.SaveDailyTask(save);
+        }
     }
 
     private void Refresh()
@@ -109,7 +117,7 @@ public class DailyTaskPanel : GPanelBase
             boxlist[i].asCom.GetController("c1").selectedIndex = BoxState(i + 1);
             btns.Add(UIManager.GetInstance().AddTvBtnG(boxlist[i]));
         }
-        control.refreshButtonsTable(btns, btns.Count, 1, 0, 1, 0);
+        control.refreshButtonsTable(btns, btns.Count, 1);
     }
 
     // 可领取 0，进行中 1，已领取 2

@@ -198,6 +198,7 @@ public enum ShowRewardType
 public enum UnlockBtnType
 {
     Auto,
+    Speed,
 }
 
 //UnlockModelPanel的c1

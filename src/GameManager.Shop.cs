@@ -109,9 +109,10 @@ public partial class GameManager
         return best;
     }
 
-    //竞技场布阵按钮的红点
+    //布阵按钮的红点:有空位且有武将可上阵(引导过后),或有已解锁没出战的战车
     public bool GetTeamRedPoint()
     {
-        throw new NotImplementedException();
+        bool hero = savedata.account.guide[0] > 4 && savedata.account.teamlist.Contains(0) && CheckCanUpHero();
+        return hero || (savedata.account.guide[1] != 0 && savedata.specialherolist.Exists(p => !p.on));
     }
 }

@@ -14,8 +14,8 @@ public partial class GameManager : MonoBehaviour
     public static LocalData localdata;
     public static string deviceID;
     //布阵按钮(界面顺序)对应的站位
-    public static int[] selfpos = { 1, 2, 3, 4, 5, 6 };
-    public static int[] enemypos = { 1, 2, 3, 4, 5, 6 };
+    public static int[] selfpos = { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
+    public static int[] enemypos = { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
 
     public GameNetType gamenettype = GameNetType.NONE;
     public GameType gameType;
@@ -60,16 +60,46 @@ public partial class GameManager : MonoBehaviour
         StartPanel.GetInstance().Show(true);
     }
 
-    //进入游戏前检查是否跳过引导
+    //进入游戏前检查是否跳过引导:GameConfig勾了skipguide或昵称是PlatformConfig.skipguideName时所有引导记为完成
     public void CheckSkip()
     {
-        throw new NotImplementedException();
+        string name = PlatformConfig.GetInstance().skipguideName;
+        if (config.skipguide || (!string.IsNullOrEmpty(name) && savedata.account.nickname == name))
+        {
+            //各引导完成时的guide值:0主线 1战车 3倍速和自动 6竞技场 7过关斩将 8主公府 9争夺
+            int[] over = { 5, 2, 0, 1, 0, 0, 1, 1, 3, 1 };
+            for (int i = 0; i < over.Length && i < savedata.account.guide.Count; i++)
+            {
+                if (savedata.account.guide[i] < over[i])
+                {
+                    savedata.SetGuide(i, over[i]);
+                }
+            }
+        }
     }
 
     //按存档的引导进度开始下一段引导,开始了返回true
+    //主线Guide01/02/03/GuideTreasure依次进行,战车引导在战车解锁后开始(先弹解锁提示)
     public bool CheckGuide()
     {
-        throw new NotImplementedException();
+        GuideBase[] guides = { Guide01.GetInstance(), Guide02.GetInstance(), Guide03.GetInstance(), GuideTreasure.GetInstance() };
+        foreach (GuideBase guide in guides)
+        {
+            if (!guide.guideOver && guide.Begin())
+            {
+                return true;
+            }
+        }
+        if (!GuideSpecial.GetInstance().guideOver && IsUnlock(UnlockModelType.SpecialHero))
+        {
+            if (savedata.account.guide[1] == 0)
+            {
+                UnlockModelPanel.GetInstance().Unlock(UnlockModelType.SpecialHero, () => GuideSpecial.GetInstance().Begin());
+                return true;
+            }
+            return GuideSpecial.GetInstance().Begin();
+        }
+        return false;
     }
 
     public void QuitGame()
@@ -97,10 +127,27 @@ public partial class GameManager : MonoBehaviour
         return num.ToString();
     }
 
-    //模块解锁条件的提示
+    //解锁条件:通关这些关卡(关卡id)后开启
+    private static readonly int[] unlockModelLevel = { 9 };
+    private static readonly int[] unlockBuildingLevel = { 3 };
+    private static readonly string[] unlockModelName = { "攻城器械" };
+    private static readonly string[] unlockBuildingName = { "过关斩将" };
+
+    public bool IsUnlock(UnlockModelType model)
+    {
+        return savedata.GetLevelSave(unlockModelLevel[(int)model]).star > 0;
+    }
+
+    public bool IsUnlock(UnlockBuildingType building)
+    {
+        return savedata.GetLevelSave(unlockBuildingLevel[(int)building]).star > 0;
+    }
+
+    //解锁条件的提示,b为true时说建筑building,否则说模块model
     public string GetUnlockTips(UnlockModelType model, UnlockBuildingType building, bool b)
     {
-        throw new NotImplementedException();
+        int level = b ? unlockBuildingLevel[(int)building] : unlockModelLevel[(int)model];
+        return "通关" + localdata.GetLevelInfo(level).name + "后开启" + (b ? unlockBuildingName[(int)building] : unlockModelName[(int)model]);
     }
 
     //从pool中随机取count个,取完一轮再重复

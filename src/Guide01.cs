@@ -1,7 +1,9 @@
 /*
- * First-run guide (account.guide[0] 0 -> 2): the opening story and its battle, the nickname, then
- * the first campaign stage. guide[0] is 1 once the story part is done; the guide is over at 2,
- * when the first stage has a star. Shown by GameManager.CheckGuide, CloudPanel and LevelDetailPanel.
+ * First-run guide (account.guide[0] 0 -> 2). While guide[0] is 0, Begin runs the opening without the
+ * overlay: the nickname (offline, NamePanel calls GameManager.CheckGuide when it closes), then the
+ * story (StoryPanel ends in the story battle); the next CheckGuide (the main menu after that battle)
+ * sets guide[0] to 1. Then the overlay leads to the first campaign stage; the guide is over at 2,
+ * when that stage has a star. Shown by GameManager.CheckGuide, CloudPanel and LevelDetailPanel.
  */
 using System;
 using FairyGUI;
@@ -33,29 +35,43 @@ public class Guide01 : GuideBase
 
     public override bool guideOver { get { return GameManager.savedata.account.guide[0] >= 2; } }
 
-    protected override void Step()
+    //本次运行已播放过开场剧情（剧情之后是剧情战斗）
+    private bool storyPlayed;
+
+    public override bool Begin()
     {
         SaveData save = GameManager.savedata;
-        if (save.account.guide[0] == 0)
+        if (save.account.guide[0] != 0)
         {
-            if (step == 0)
+            return base.Begin();
+        }
+        if (GameManager.GetInstance().gamenettype != GameNetType.INTERNET && string.IsNullOrEmpty(save.account.nickname))
+        {
+            NamePanel.GetInstance().Show(true);
+        }
+        else if (!storyPlayed)
+        {
+            storyPlayed = true;
+            StoryPanel.GetInstance().Show(true);
+        }
+        else
+        {
+            save.SetGuide(0, 1);
+            if (MainMenu.GetInstance().transform == null)
             {
-                Go("主公，天下大乱，群雄并起……", null, () =>
-                {
-                    step = 1;
-                    StoryPanel.GetInstance().Show(true);
-                });
-            }
-            else if (GameManager.GetInstance().gamenettype != GameNetType.INTERNET && string.IsNullOrEmpty(save.account.nickname))
-            {
-                Go("主公，请留下尊姓大名。", null, () => NamePanel.GetInstance().Show(true));
+                LoadingPanel.GetInstance().LoadingFake(() => MainMenu.GetInstance().Show(true));
             }
             else
             {
-                Say("欢迎主公！随我一同征战天下吧！", () => save.SetGuide(0, 1));
+                base.Begin();
             }
-            return;
         }
+        return true;
+    }
+
+    protected override void Step()
+    {
+        SaveData save = GameManager.savedata;
         LevelInfo first = GameManager.localdata.levellist[0];
         LevelSave firstsave = save.GetLevelSave(first.id);
         if (firstsave.star > 0)

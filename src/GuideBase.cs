@@ -4,7 +4,7 @@
  * (package guide, component GuidePanel: text "talk", pointer "hand", button "NextBtn") that shows
  * the talk of its current step and runs the step's action on OK. Step() picks the step from the
  * save (account.guide / account.guidestep[slot]) and from the screens that are open, so the
- * guide goes on from wherever Show(true) is called.
+ * guide goes on from wherever Show(true) is called. GameManager.CheckGuide starts them through Begin.
  */
 using System;
 using System.Collections.Generic;
@@ -29,6 +29,19 @@ public abstract class GuideBase : GPanelBase
     /// 前一个引导已完成，本引导可以开始
     /// </summary>
     protected virtual bool canStart { get { return true; } }
+
+    /// <summary>
+    /// 可以开始时显示引导（GameManager.CheckGuide），返回是否开始了
+    /// </summary>
+    public virtual bool Begin()
+    {
+        if (guideOver || !canStart)
+        {
+            return false;
+        }
+        Show(true);
+        return true;
+    }
 
     /// <summary>
     /// 根据存档和打开的界面选择当前步骤，调用Say或Go

@@ -87,7 +87,9 @@ public class GuideCountry : GuideBase
             }
             if (save == null)
             {
-                Go("选择一个任务，派遣武将执行。", null, () => MissionPanel.GetInstance().OpenMission(GameManager.savedata.countrymissionsaves[0]));
+                // 引导不限阵营的任务（没有时第一个），已有的武将都能派遣
+                save = GameManager.savedata.countrymissionsaves.Find(p => p.GetInfo().heroCamp == Country.All) ?? GameManager.savedata.countrymissionsaves[0];
+                Go("选择一个任务，派遣武将执行。", null, () => MissionPanel.GetInstance().OpenMission(save));
             }
             else if (MissionPanel.GetInstance().IsOver(save))
             {

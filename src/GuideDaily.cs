@@ -36,7 +36,7 @@ public class GuideDaily : GuideBase
     {
         if (step == 0)
         {
-            Say("过关斩将每天都可以挑战，难度越高奖励越丰厚。", () => step = 1);
+            Say("过关斩将每天都可以挑战，通过前一难度才能开启下一难度。", () => step = 1);
         }
         else
         {

@@ -49,7 +49,7 @@ public class GuideSpecial : GuideBase
             else
             {
                 SpecialHeroUI ui = SpecialHeroPanel.GetInstance().specialHeroList[1];
-                Go("投石车可以免费解锁，点击解锁。", ui.gcom, () => ui.OnClick());
+                Go("这辆攻城器械可以免费解锁，点击解锁。", ui.gcom, () => ui.OnClick());
             }
         }
         else if (!save.on)
@@ -68,7 +68,7 @@ public class GuideSpecial : GuideBase
             }
             else
             {
-                Go("让投石车上阵。", null, () =>
+                Go("让攻城器械上阵。", null, () =>
                 {
                     GameManager.savedata.SetSpecialHeroOn(2, true);
                     TeamPanel.GetInstance().RefreshAll();

@@ -47,7 +47,7 @@ public class GuideTreasure : GuideBase
             }
             else
             {
-                Go("首次元宝打造免费，点击打造！", null, () => TreasurePanel.GetInstance().diamondBuy(true));
+                Go("首次元宝打造免费，点击打造！", TreasurePanel.GetInstance().diamondBtn, () => TreasurePanel.GetInstance().diamondBuy(true));
             }
         }
         else if (EquipPanel.GetInstance().transform != null)
@@ -56,8 +56,13 @@ public class GuideTreasure : GuideBase
             {
                 Go("消耗材料可以升级神兵。", EquipPanel.GetInstance().button, () =>
                 {
-                    step = 1;
+                    int lv = equip.lv;
                     EquipPanel.GetInstance().OnClick();
+                    //材料不足时没有升级,下次还从这一步开始
+                    if (equip.lv > lv)
+                    {
+                        step = 1;
+                    }
                 });
             }
             else

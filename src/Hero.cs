@@ -1,4 +1,4 @@
-//战斗中的武将 挂在武将预制体上
+//战斗中的武将(含战车) 挂在武将预制体上
 public class Hero : Role
 {
     public HeroInfo info;

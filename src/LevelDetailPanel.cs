@@ -1,7 +1,8 @@
 /*
  * Stage detail before a campaign or daily battle: name, description, stars, possible rewards,
  * stamina cost and today's attempts. Fight checks attempts, stamina and team and opens
- * BattlePreviewPanel; sweep (three stars) grants one run's rewards through MopUpPanel.
+ * BattlePreviewPanel; sweep (three stars, a free sweep or stamina) grants one run's rewards
+ * through MopUpPanel.
  */
 using System;
 using System.Collections.Generic;
@@ -14,7 +15,6 @@ public class LevelDetailPanel : GPanelBase
     private ControlUITVG control;
     private LevelInfo levelinfo;
     private LevelSave levelsave;
-    private OpenType opentype;
     private List<RewardItem> rewarditemlist = new List<RewardItem>();
     public GObject fightBtn;
 
@@ -45,7 +45,7 @@ public class LevelDetailPanel : GPanelBase
         btns.Add(UIManager.GetInstance().AddTvBtnG(teambtn));
         btns.Add(UIManager.GetInstance().AddTvBtnG(mopupbtn));
         btns.Add(UIManager.GetInstance().AddTvBtnG(fightBtn));
-        control.refreshButtonsTable(btns, btns.Count, btns.Count, 0, 1, 0);
+        control.refreshButtonsTable(btns, btns.Count, btns.Count, 0, 2, 0);
 
         GList rewardList = c.GetChild("rewardList").asList;
         rewardList.foldInvisibleItems = true;
@@ -66,7 +66,6 @@ public class LevelDetailPanel : GPanelBase
     {
         levelinfo = _levelinfo;
         levelsave = _levelsave;
-        opentype = _opentype;
         Show(true);
         gcom.GetChild("title").text = levelinfo.name;
         gcom.GetChild("des").text = levelinfo.des;
@@ -127,15 +126,20 @@ public class LevelDetailPanel : GPanelBase
         }
     }
 
-    private bool CanChallenge()
+    private bool HasTimes()
     {
-        // 首次通关前不计次数
-        if ((levelinfo.isDaily || levelsave.star > 0) && UsedTimes() >= GameManager.GetInstance().MaxLevelChallengeTimes)
+        if (UsedTimes() >= GameManager.GetInstance().MaxLevelChallengeTimes)
         {
             NoticePanel.GetInstance().Refresh("今日次数已用完", false);
             return false;
         }
-        if (GameManager.savedata.account.guide[0] > 3 && GameManager.savedata.account.power < PowerCost())
+        return true;
+    }
+
+    // 引导前期(guide[0]<=3)的战斗体力不足也能打，BattlePreviewPanel此时不扣体力
+    private bool HasPower(bool fight)
+    {
+        if ((!fight || GameManager.savedata.account.guide[0] > 3) && GameManager.savedata.account.power < PowerCost())
         {
             NoticePanel.GetInstance().Refresh("体力不足", false);
             return false;
@@ -145,7 +149,7 @@ public class LevelDetailPanel : GPanelBase
 
     public void Fight()
     {
-        if (!CanChallenge())
+        if (!HasTimes() || !HasPower(true))
         {
             return;
         }
@@ -161,6 +165,9 @@ public class LevelDetailPanel : GPanelBase
         }
     }
 
+    /// <summary>
+    /// 扫荡一次：三星通关才能扫荡，占一次挑战次数；有免费扫荡次数时先用免费的，否则扣体力
+    /// </summary>
     private void MopUp()
     {
         if (levelsave.star < 3)
@@ -168,20 +175,24 @@ public class LevelDetailPanel : GPanelBase
             NoticePanel.GetInstance().Refresh("三星通关后才能扫荡", false);
             return;
         }
-        if (!CanChallenge())
+        bool free = GameManager.savedata.account.freemopupcount > 0;
+        if (!HasTimes() || (!free && !HasPower(false)))
         {
             return;
         }
-        GameManager.savedata.UsePower(PowerCost());
         List<List<Reward>> rewardss = GameManager.savedata.mopUpLevel(levelinfo.id, 1);
-        if (rewardss.Count == 0)
+        if (free)
         {
-            return;
+            GameManager.savedata.SetFreeMopUpCount(GameManager.savedata.account.freemopupcount - 1, false, false);
+        }
+        else
+        {
+            GameManager.savedata.UsePower(PowerCost());
         }
         GameManager.savedata.dailytaskprogress.battlemopuptimes++;
         GameManager.savedata.SaveDailyTaskProgress();
         List<RewardProcess> prolist = GameManager.GetInstance().ToGetReward(rewardss[0]);
-        MopUpPanel.GetInstance().Refresh(rewardss[0], prolist, 1);
+        MopUpPanel.GetInstance().Refresh(rewardss[0], prolist, 1, free);
         RefreshChallengeTimes();
         UIManager.GetInstance().RefreshAccount();
     }

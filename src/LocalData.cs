@@ -36,7 +36,7 @@ public class LocalData
     private List<ShopItemInfo> mysteryitems;
     private List<CountryMissionInfo> countrymissions;
     private List<CountrySpecialFightInfo> countryspecialfights;
-    private List<DailyTaskInfo> dailytasks;
+    public List<DailyTaskInfo> dailytasks;
     private Dictionary<string, DicInfo> dics;
     private List<string> tips;
 
@@ -329,6 +329,14 @@ public class LocalData
     public CountryMissionInfo GetCountryMissionInfo(int id)
     {
         return countrymissions.Find(p => p.id == id);
+    }
+
+    /// <summary>
+    /// 难度不高于difficulty的主公府任务
+    /// </summary>
+    public List<CountryMissionInfo> GetCountryMissionInfoByDifficulty(int difficulty)
+    {
+        return countrymissions.FindAll(p => p.difficulty <= difficulty);
     }
 
     public CountrySpecialFightInfo GetCountrySpecialFightInfo(int id)

@@ -1,8 +1,9 @@
 /*
  * The main menu (package main, component MainMenu): a button for each screen opened from here,
- * the account bar, red points, the flash-sale hero and the marquee fed from
- * NetManager.RollMessageQue. Show(true) makes it the root of UIControlG, goes back to the screen
- * GameManager.backtype names (after a battle) and resumes the unfinished guides.
+ * the account bar, red points, the flash-sale hero (controller c2) and the marquee fed from
+ * NetManager.RollMessageQue. Show(true) makes it the root of UIControlG, runs the daily login,
+ * goes back to the screen GameManager.backtype names (after a battle) or resumes the guides.
+ * Every second it recovers stamina and checks for a new day.
  */
 using System;
 using System.Collections.Generic;
@@ -11,9 +12,9 @@ using UnityEngine;
 
 public class MainMenu : GPanelBase
 {
+    //每6分钟恢复1点体力
+    private const int POWERMINUTES = 6;
     private static MainMenu _instance;
-    public ControlUITVG control;
-    private MonoComponent mono;
     private float refreshTime;
     public bool mailRedPoint;
     public bool saveRedPoint;
@@ -38,7 +39,7 @@ public class MainMenu : GPanelBase
         control = c.displayObject.gameObject.AddComponent<ControlUITVG>();
         List<TVBtnG> btns = new List<TVBtnG>();
         AddButton("LevelBtn", OpenLevel, btns);
-        AddButton("DailyBtn", () => ChooseDailyPanel.GetInstance().Open(), btns);
+        AddButton("DailyBtn", () => OpenBuilding(UnlockBuildingType.Daily, () => ChooseDailyPanel.GetInstance().Open()), btns);
         AddButton("ArenaBtn", () => ArenaPanel.GetInstance().Open(), btns);
         AddButton("CountryBtn", () => CountryPanel.GetInstance().Open(true, true), btns);
         AddButton("PubBtn", () => PubPanel.GetInstance().Show(true), btns);
@@ -56,7 +57,8 @@ public class MainMenu : GPanelBase
         AddButton("MailBtn", () => MailPanel.GetInstance().Open(), btns);
         AddButton("SaveBtn", SaveBtn, btns);
         AddButton("SendHeroBtn", () => SendHeroPanel.GetInstance().Show(true), btns);
-        control.refreshButtonsTable(btns, btns.Count, 5, 0, 1, 0);
+        AddButton("TestBtn", () => TestPanel.GetInstance().Show(true), btns);
+        control.refreshButtonsTable(btns, btns.Count, 5);
 
         unlockBuildingList.Clear();
         foreach (UnlockBuildingType type in Enum.GetValues(typeof(UnlockBuildingType)))
@@ -64,20 +66,29 @@ public class MainMenu : GPanelBase
             unlockBuildingList.Add(c.GetChild(type + "Btn"));
         }
 
-        // 从子界面返回主界面
+        // 从子界面返回主界面（引导界面关闭时除外），继续未完成的引导
         control.onPanelBack = () =>
         {
+            // 开战时关卡详情最后关闭(BattlePreviewPanel)，随即进入战斗，不算回到主界面
+            if (LevelDetailPanel.GetInstance().transform != null)
+            {
+                return;
+            }
             gcom.visible = true;
             GameManager.GetInstance().backtype = BackMainType.ROOT;
             Refresh();
+            if (control.WhereToMeControlUITVG != UIControlG.NowShowGuideControlUITV)
+            {
+                GameManager.GetInstance().CheckGuide();
+            }
         };
 
         AccountUI account = new AccountUI();
         account.Init(c.GetChild("account").asCom);
         UIManager.GetInstance().accountlist.Add(account);
 
-        mono = c.displayObject.gameObject.AddComponent<MonoComponent>();
-        mono.OnUpdate = Update;
+        MonoComponent m = c.displayObject.gameObject.AddComponent<MonoComponent>();
+        m.OnUpdate = Update;
     }
 
     private void AddButton(string name, Action act, List<TVBtnG> btns)
@@ -104,6 +115,37 @@ public class MainMenu : GPanelBase
         CloudPanel.GetInstance().Refresh(() => ChooseLevelPanel.GetInstance().RefreshWithLevelID(GameManager.savedata.NewLevelID));
     }
 
+    /// <summary>
+    /// 建筑未解锁时提示解锁条件
+    /// </summary>
+    private void OpenBuilding(UnlockBuildingType type, Action open)
+    {
+        if (GameManager.GetInstance().IsUnlock(type))
+        {
+            open();
+        }
+        else
+        {
+            NoticePanel.GetInstance().Refresh(GameManager.GetInstance().GetUnlockTips(UnlockModelType.SpecialHero, type, true), false);
+        }
+    }
+
+    /// <summary>
+    /// 新解锁的建筑弹一次解锁提示
+    /// </summary>
+    private void CheckUnlockBuilding()
+    {
+        foreach (UnlockBuildingType type in Enum.GetValues(typeof(UnlockBuildingType)))
+        {
+            if (GameManager.GetInstance().IsUnlock(type) && PlayerPrefs.GetInt("Unlock" + type, 0) == 0)
+            {
+                PlayerPrefs.SetInt("Unlock" + type, 1);
+                UnlockBuildingPanel.GetInstance().Unlock(type, null);
+                return;
+            }
+        }
+    }
+
     private void SaveBtn()
     {
         if (GameManager.savedata.account.saveUnlock == 1)
@@ -121,22 +163,54 @@ public class MainMenu : GPanelBase
         {
             RollMessagePanel.GetInstance().RollMessage(NetManager.RollMessageQue.Dequeue());
         }
-        refreshTime -= Time.deltaTime;
-        if (refreshTime <= 0 && gcom.visible)
+        refreshTime -= Time.unscaledDeltaTime;
+        if (refreshTime <= 0)
         {
             refreshTime = 1;
-            RefreshFlashSale();
+            GameManager.savedata.Login();
+            RecoverPower();
+            if (gcom.visible)
+            {
+                RefreshFlashSale();
+            }
         }
+    }
+
+    /// <summary>
+    /// 体力不满时从开始恢复（或上次恢复）起每POWERMINUTES分钟恢复1点
+    /// </summary>
+    private void RecoverPower()
+    {
+        Account account = GameManager.savedata.account;
+        if (account.power >= GameManager.GetInstance().MaxPower)
+        {
+            return;
+        }
+        DateTime from = account.powerRecoverTime > account.powerRecoverBeginTime ? account.powerRecoverTime : account.powerRecoverBeginTime;
+        if (from == DateTime.MinValue)
+        {
+            GameManager.savedata.RefreshPowerRecoverBegin();
+            return;
+        }
+        int count = (int)((TimeUtil.GetNowTime() - from).TotalMinutes / POWERMINUTES);
+        GameManager.savedata.RecoverPower(count, from.AddMinutes(count * POWERMINUTES));
     }
 
     private void Refresh()
     {
         bool online = GameManager.GetInstance().gamenettype == GameNetType.INTERNET;
+        // 通过第一关（主线引导一结束）后开启云存档
+        if (GameManager.savedata.account.saveUnlock == 0 && Guide01.GetInstance().guideOver)
+        {
+            GameManager.savedata.UpdateSaveUnlock(1);
+        }
         SetButtonVisible("MailBtn", online);
         SetButtonVisible("SaveBtn", !online && GameManager.savedata.account.saveUnlock > 0 && !PlatformConfig.isNoServerSaveData());
+        SetButtonVisible("TestBtn", GameManager.GetInstance().gameType != GameType.NormalPlay);
         RefreshFlashSale();
         RefreshRedPoint();
         RefreshAccount();
+        CheckUnlockBuilding();
     }
 
     private void SetButtonVisible(string name, bool b)
@@ -147,7 +221,7 @@ public class MainMenu : GPanelBase
     }
 
     /// <summary>
-    /// 限时武将按钮：赠送武将未购买且未过30分钟时显示剩余时间
+    /// 限时武将（c2）：赠送武将未购买且未过30分钟时显示剩余时间
     /// </summary>
     private void RefreshFlashSale()
     {
@@ -161,6 +235,7 @@ public class MainMenu : GPanelBase
                 gcom.GetChild("SendHeroBtn").text = ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
             }
         }
+        SetControllerState("c2", show ? 1 : 0);
         SetButtonVisible("SendHeroBtn", show);
     }
 
@@ -188,12 +263,7 @@ public class MainMenu : GPanelBase
         SetRedPoint("SaveBtn", saveRedPoint);
         SetRedPoint("TeamBtn", GameManager.GetInstance().GetTeamRedPoint());
         SetRedPoint("BagBtn", BagPanel.GetInstance().heroPieceRedPoint || BagPanel.GetInstance().equipPieceRedPoint);
-        bool country = false;
-        if (GameManager.savedata.countrysave != null)
-        {
-            country = CountryPanel.GetInstance().RefreshMineRedPointOut() || CountryPanel.GetInstance().RefreshMissionredpoint();
-        }
-        SetRedPoint("CountryBtn", country);
+        SetRedPoint("CountryBtn", CountryPanel.GetInstance().RefreshMineRedPointOut() || CountryPanel.GetInstance().RefreshMissionredpoint());
         bool task = false;
         for (int i = 0; i < GameManager.savedata.dailytasksaves.Count; i++)
         {
@@ -294,29 +364,6 @@ public class MainMenu : GPanelBase
         }
     }
 
-    /// <summary>
-    /// 继续未完成的主线引导
-    /// </summary>
-    private void CheckGuide()
-    {
-        if (!Guide01.GetInstance().guideOver)
-        {
-            Guide01.GetInstance().Show(true);
-        }
-        else if (!Guide02.GetInstance().guideOver)
-        {
-            Guide02.GetInstance().Show(true);
-        }
-        else if (!Guide03.GetInstance().guideOver)
-        {
-            Guide03.GetInstance().Show(true);
-        }
-        else if (!GuideTreasure.GetInstance().guideOver)
-        {
-            GuideTreasure.GetInstance().Show(true);
-        }
-    }
-
     public override void Show(bool b)
     {
         if (gcom == null || transform == null)
@@ -336,6 +383,7 @@ public class MainMenu : GPanelBase
         {
             UIControlG.GetInstance().changeUIImmediatly(this);
             AudioManager.GetInstance().ChangeBGM("main");
+            GameManager.savedata.Login();
             Refresh();
             if (GameManager.GetInstance().backtype != BackMainType.ROOT)
             {
@@ -343,7 +391,7 @@ public class MainMenu : GPanelBase
             }
             else
             {
-                CheckGuide();
+                GameManager.GetInstance().CheckGuide();
             }
         }
         else

@@ -17,6 +17,8 @@ public class MissionPanel : GPanelBase
     private List<CountryMissionSave> showlist = new List<CountryMissionSave>();
     private float refreshTime;
     private bool newDay;
+    //每天可派遣的任务数
+    private int missionCount = 3;
 
     /// <summary>
     /// 正在派遣的任务
@@ -75,10 +77,35 @@ public class MissionPanel : GPanelBase
         }
     }
 
+    /// <summary>
+    /// 每日任务：进行中的保留，其余位置从难度不高于主公府等级的任务中随机选取（不重复）
+    /// </summary>
     private void NewMissions()
     {
-        // 每日可派遣的任务（CountryMissionInfo的选取规则）不在现有代码中
-        throw new NotImplementedException();
+        newDay = false;
+        List<CountryMissionInfo> infos = GameManager.localdata.GetCountryMissionInfoByDifficulty(GameManager.savedata.countrysave.lv);
+        for (int i = 0; i < GameManager.savedata.countrymissionsaves.Count; i++)
+        {
+            if (GameManager.savedata.countrymissionsaves[i].state > 0)
+            {
+                infos.Remove(GameManager.savedata.countrymissionsaves[i].GetInfo());
+            }
+        }
+        for (int i = 1; i <= missionCount && infos.Count > 0; i++)
+        {
+            CountryMissionSave old = GameManager.savedata.GetCountryMissionSaveByIndex(i);
+            if (old != null && old.state > 0)
+            {
+                continue;
+            }
+            int r = UnityEngine.Random.Range(0, infos.Count);
+            CountryMissionSave save = new CountryMissionSave();
+            save.id = infos[r].id;
+            save.index = i;
+            save.beginTime = DateTime.MinValue;
+            GameManager.savedata.saveCountryMission(save);
+            infos.RemoveAt(r);
+        }
     }
 
     private void Refresh()

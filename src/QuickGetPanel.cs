@@ -71,7 +71,7 @@ public class QuickGetPanel : GPanelBase
             });
             btns.Add(UIManager.GetInstance().AddTvBtnG(item));
         }
-        control.refreshButtonsTable(btns, btns.Count, 1, 0, 1, 0);
+        control.refreshButtonsTable(btns, btns.Count, 1);
         SetControllerState("c1", btns.Count == 0 ? 1 : 0);
     }
 

@@ -1,7 +1,8 @@
 /*
  * One training slot: the hero in training, his level now and at the end, and the time left
  * (GetHeroUpdateTime minutes from traintime). A finished training raises the hero to targetlv
- * (HeroUpPanel shows it) and frees the slot. CeshiQuickComplete is the test panel's free finish.
+ * (HeroUpPanel shows it) and frees the slot. An empty slot picks a hero (ChooseHeroPanel) to train
+ * TRAINLEVEL levels. CeshiQuickComplete is the test panel's free finish.
  */
 using System;
 using System.Collections.Generic;
@@ -10,6 +11,7 @@ using UnityEngine;
 
 public class TrainDetailPanel : GPanelBase
 {
+    private const int TRAINLEVEL = 20;
     private static TrainDetailPanel _instance;
     private ControlUITVG control;
     private MonoComponent mono;
@@ -69,10 +71,21 @@ public class TrainDetailPanel : GPanelBase
         Refresh();
     }
 
+    /// <summary>
+    /// 空闲训练位：选一个武将，训练TRAINLEVEL级（不超过满级）
+    /// </summary>
     private void ChooseTrain()
     {
-        // 选择训练武将和目标等级（价格、可选等级）的规则不在现有代码中
-        throw new NotImplementedException();
+        ChooseHeroPanel.GetInstance().RefreshByTrain(heroid =>
+        {
+            int targetlv = Math.Min(GameManager.savedata.GetHeroSave(heroid).lv + TRAINLEVEL, GameManager.GetInstance().HeroMaxLevel);
+            GameManager.savedata.SetTrainHero(trainsave.id, heroid, targetlv);
+            Open(trainsave);
+            if (TrainPanel.GetInstance().transform != null)
+            {
+                TrainPanel.GetInstance().Refresh();
+            }
+        });
     }
 
     private void Refresh()

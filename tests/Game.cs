@@ -14,6 +14,8 @@ public sealed class Game : IDisposable
     public bool RealTime;
     // What the last run wrote to standard error (Debug.Log).
     public string Log = "";
+    // More environment for the game process (http_proxy for the stand-in servers).
+    public readonly System.Collections.Generic.Dictionary<string, string> Env = new System.Collections.Generic.Dictionary<string, string>();
 
     // One run of the program: start, the console script, quit. Returns what the console printed.
     public string Run(string script, params string[] args)
@@ -29,6 +31,7 @@ public sealed class Game : IDisposable
         foreach (string a in args) psi.ArgumentList.Add(a);
         psi.Environment["GAME_DATA"] = Data;
         psi.Environment["GAME_REALTIME"] = RealTime ? "1" : "0";
+        foreach (var e in Env) psi.Environment[e.Key] = e.Value;
         using (Process p = Process.Start(psi))
         {
             var output = p.StandardOutput.ReadToEndAsync();

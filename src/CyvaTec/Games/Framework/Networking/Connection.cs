@@ -168,7 +168,10 @@ namespace CyvaTec.Games.Framework.Networking
             {
                 socket.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, delegate (IAsyncResult asyncResult)
                 {
-                    int result = socket.EndReceive(asyncResult);
+                    Socket s = socket;
+                    if (s == null || !s.Connected) return;
+                    int result = s.EndReceive(asyncResult);
+                    if (result <= 0) { s.Close(); NotifyDisconnectedEvent(); return; }
                     int offest = 0;
 
                     while (result > 0)

@@ -1,0 +1,173 @@
+// Campaign and daily levels (issue 12): the chapter map, the stage detail and its sweep, the battle preview and the
+// daily levels from the main menu, with the result in the save; then the rules they rest on (attempts, stamina,
+// locks, star boxes, daily difficulties).
+using System;
+using System.IO;
+using Xunit;
+
+public class LevelTests
+{
+    // A save past the guides, logged in today (no daily reset), with the starting team (601, 602) and full stamina.
+    static Game NewGame(params string[] sqls)
+    {
+        Game game = new Game();
+        game.Run("wait 1");
+        Exec(game, "UPDATE Account SET Guide='5,2,0,1,1,1,1,1,3,1', NickName='tester', LoginDate='" + DateTime.Now + "'");
+        Exec(game, sqls);
+        return game;
+    }
+
+    static void Exec(Game game, params string[] sqls)
+    {
+        SQLiteDB db = new SQLiteDB();
+        db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
+        foreach (string sql in sqls)
+        {
+            SQLiteQuery q = new SQLiteQuery(db, sql);
+            q.Step();
+            q.Release();
+        }
+        db.Close();
+    }
+
+    const string Map = "wait 1\nclick StartBtn\nwait 10\nclick LevelBtn\nwait 3\n";
+    const string Daily = "wait 1\nclick StartBtn\nwait 10\nclick ContinueBtn\nwait 1\nclick DailyBtn\nwait 1\n";
+    const string Stage1 = "click ChooseLevelPanel/cha2/level1\nwait 0.5\n";
+
+    // Splits a run at its "click mark" lines (answered "error: mark not found").
+    static string[] Steps(string output)
+    {
+        return output.Split("error: mark not found");
+    }
+
+    // J24: a locked stage says so; stage 1 is won with the starting team, its stars and drops land (the first clear
+    // takes no attempt), and the map comes back with stage 2 open and chosen.
+    [Fact]
+    public void FirstStageIsWonAndOpensTheNext()
+    {
+        using (Game game = NewGame())
+        {
+            string[] s = Steps(game.Run(Map + "click ChooseLevelPanel/cha2/level2\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
+                + Stage1 + "click fightBtn\nwait 0.5\nclick fightbtn\nwait 40\n"
+                + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick BackBtn\nwait 6\ntree"));
+            Assert.Contains("\"1-2未解锁\"", s[0]);
+            Assert.DoesNotContain("LevelDetailPanel", s[0]);
+            Assert.Equal("3", game.Save("SELECT Star FROM Level WHERE ID=1"));
+            Assert.Equal("0", game.Save("SELECT ChallengeTimes FROM Level WHERE ID=1"));
+            Assert.Equal("100", game.Save("SELECT Coin FROM Account"));
+            Assert.Equal("94", game.Save("SELECT Power FROM Account"));
+            Assert.Contains("GComponent level2 star=0/4 lock=0/2 [focus]\n      GGraph graph\n      GImage new", s[1]);
+        }
+    }
+
+    // J26: the preview shows both teams and their powers; the fight takes a small stage's stamina and, on a stage
+    // already won, one of today's attempts.
+    [Fact]
+    public void PreviewShowsBothTeamsAndTheFightTakesStaminaAndAnAttempt()
+    {
+        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3)"))
+        {
+            string screen = game.Run(Map + Stage1 + "click fightBtn\nwait 0.5\ntree\nclick fightbtn\nwait 1");
+            Assert.Matches("SelfName \".*tester.*\"\n  GTextField EnemyName \".*1-1.*\"\n  GTextField powerself \"[1-9]\\d*\"\n  GTextField powerenemy \"[1-9]\\d*\"", screen);
+            Assert.Matches("GList self\n(.*\n)*.*\"周仓\"(.*\n)*.*\"廖化\"(.*\n)*  GList enemy\n    GComponent #0 \"周仓\"", screen);
+            Assert.Equal("94", game.Save("SELECT Power FROM Account"));
+            Assert.Equal("1", game.Save("SELECT ChallengeTimes FROM Level WHERE ID=1"));
+        }
+    }
+
+    // Sweep: a three-star stage gives one run's drops at once, uses a free sweep instead of stamina and takes an
+    // attempt; closing says how many free sweeps are left.
+    [Fact]
+    public void SweepOfAThreeStarStageGrantsItsRewards()
+    {
+        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3)"))
+        {
+            string screen = game.Run(Map + Stage1 + "click mopUpBtn\nwait 1\ntree\nclick OneItemPanel/CloseBtn\nwait 1\nclick MopUpPanel/CloseBtn\nwait 1\ntree");
+            Assert.Contains("GComponent MopUpPanel", screen);
+            Assert.Contains("剩余免费扫荡次数：9", screen);
+            Assert.Equal("100", game.Save("SELECT Coin FROM Account"));
+            Assert.Equal("9", game.Save("SELECT FreeMopUpCount FROM Account"));
+            Assert.Equal("100", game.Save("SELECT Power FROM Account"));
+            Assert.Equal("1", game.Save("SELECT ChallengeTimes FROM Level WHERE ID=1"));
+        }
+    }
+
+    // J25: the daily levels open once stage 3 is won; the easy tier of the first scene is fought through the stage
+    // detail and the preview, which takes one of the scene's attempts and its stamina.
+    [Fact]
+    public void DailyLevelTakesAnAttempt()
+    {
+        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)"))
+        {
+            string screen = game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\ntree\n"
+                + "click fightBtn\nwait 0.5\nclick fightbtn\nwait 1");
+            Assert.Contains("GComponent LevelDetailPanel \"铜钱试炼·简单\"", screen);
+            Assert.Contains("challengeTimes \"今日剩余次数：3/3\"", screen);
+            Assert.Equal("1", game.Save("SELECT ChallengeTimes FROM DailyScene WHERE ID=1001"));
+            Assert.Equal("90", game.Save("SELECT Power FROM Account"));
+        }
+    }
+
+    // Attempts and stamina: a stage with today's attempts used is refused for fight and sweep; with too little
+    // stamina a fight and a sweep without free sweeps are refused; a sweep needs three stars. Nothing is taken.
+    [Fact]
+    public void StagesAreRefusedWithoutAttemptsStaminaOrThreeStars()
+    {
+        using (Game game = NewGame("INSERT INTO Level(ID,Star,ChallengeTimes) VALUES(1,3,3),(2,3,0)", "UPDATE Account SET Power=3, FreeMopUpCount=0"))
+        {
+            string[] s = Steps(game.Run(Map + Stage1 + "click fightBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
+                + "click mopUpBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick LevelDetailPanel/CloseBtn\nwait 0.5\nclick mark\n"
+                + "click ChooseLevelPanel/cha2/level2\nwait 0.5\nclick fightBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
+                + "click mopUpBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick LevelDetailPanel/CloseBtn\nwait 0.5\nclick mark\n"
+                + "click ChooseLevelPanel/cha2/level3\nwait 0.5\nclick mopUpBtn\nwait 0.5\ntree"));
+            Assert.Contains("content \"今日次数已用完\"", s[0]);
+            Assert.Contains("content \"今日次数已用完\"", s[1]);
+            Assert.Contains("content \"体力不足\"", s[2]);
+            Assert.Contains("content \"体力不足\"", s[3]);
+            Assert.Contains("content \"三星通关后才能扫荡\"", s[4]);
+            Assert.DoesNotContain("BattlePreviewPanel", string.Concat(s));
+            Assert.DoesNotContain("MopUpPanel", string.Concat(s));
+            Assert.Equal("3", game.Save("SELECT Power FROM Account"));
+            Assert.Equal("0", game.Save("SELECT ChallengeTimes FROM Level WHERE ID=2"));
+        }
+    }
+
+    // Star boxes: two stars on the chapter's big stages open nothing; three open the first box (and only it), whose
+    // rewards land and mark it taken.
+    [Fact]
+    public void ThreeStarsOpenTheChapterBox()
+    {
+        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,2)"))
+        {
+            string screen = game.Run(Map + "tree");
+            Assert.Contains("hasStar \"2\"", screen);
+            Assert.DoesNotContain("BoxPanel", screen);
+
+            Exec(game, "UPDATE Level SET Star=3 WHERE ID=3");
+            string[] s = Steps(game.Run(Map + "tree\nclick mark\nclick BoxBtn\nwait 3\nclick BoxBtn\nwait 1\ntree"));
+            Assert.Contains("GComponent BoxPanel c1=1/", s[0]);
+            Assert.DoesNotContain("BoxPanel", s[1]);
+            Assert.Equal("1", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
+            Assert.Equal("2000", game.Save("SELECT Coin FROM Account"));
+        }
+    }
+
+    // Daily tiers: the tier after a starred one is open and chosen, the next stays locked and out of the remote's
+    // reach; a scene with today's attempts used shows 0 left and is refused.
+    [Fact]
+    public void DailyTiersOpenByTheStarBeforeThemAndAttemptsEndForTheDay()
+    {
+        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)", "INSERT INTO DailyLevel(ID,Star) VALUES(1001,1)",
+            "INSERT INTO DailyScene(ID,ChallengeTimes) VALUES(1002,3)"))
+        {
+            string[] s = Steps(game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nkey RightArrow\nwait 0.2\ntree\nclick mark\n"
+                + "click DailyLevelDetailPanel/CloseBtn\nwait 0.5\nclick DailyLevelPanel/level2\nwait 0.5\ntree"));
+            Assert.Contains("GComponent #0 c1=0/2\n", s[0]);
+            Assert.Contains("GComponent #1 c1=0/2 [focus]", s[0]);
+            Assert.Contains("GComponent #2 c1=1/2\n", s[0]);
+            Assert.Contains("challengeTimes \"今日挑战次数：0/3\"", s[1]);
+            Assert.Contains("content \"今日次数已用完\"", s[1]);
+            Assert.DoesNotContain("DailyLevelDetailPanel", s[1]);
+        }
+    }
+}
