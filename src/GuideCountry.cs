@@ -66,14 +66,15 @@ public class GuideCountry : GuideBase
             }
             return;
         }
-        if (MissionDetailPanel.GetInstance().transform != null)
-        {
-            MissionStep();
-        }
-        else if (ChooseHeroPanel.GetInstance().transform != null && ChooseHeroPanel.GetInstance().btnlist.Count > 0)
+        // 选武将界面开在任务详情之上
+        if (ChooseHeroPanel.GetInstance().transform != null && ChooseHeroPanel.GetInstance().btnlist.Count > 0)
         {
             HeroSave hero = ChooseHeroPanel.GetInstance().btnlist[0].herosave;
             Go("选择一名武将。", ChooseHeroPanel.GetInstance().btnlist[0].gcom, () => ChooseHeroPanel.GetInstance().ClickHero(hero));
+        }
+        else if (MissionDetailPanel.GetInstance().transform != null)
+        {
+            MissionStep();
         }
         else if (MissionPanel.GetInstance().IsShow())
         {

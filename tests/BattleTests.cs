@@ -60,7 +60,7 @@ public class BattleTests
         using (Game game = NewGame())
         {
             const string match = Enter + "click ArenaBtn\nwait 3\nclick BattleBtn\nwait 80\n";
-            Exec(game, "UPDATE Account SET Team='0,601,0,0,0,0', Rank='2,1'");
+            Exec(game, "UPDATE Account SET Team='0,601,0,0,0,0', Rank='2,1', HighestRank=2");
             Assert.Contains("GComponent AILosePanel", game.Run(match + "tree"));
             Assert.Equal("2,0", game.Save("SELECT Rank FROM Account"));
 

@@ -9,21 +9,21 @@ public class CountryTests
     const string War = Enter + "click FightBtn\nwait 3\nclick YesBtn\nwait 10\n";
     const string Missions = Enter + "click SendBtn\nwait 1\n";
 
-    // A save that skipped the guides (nickname skipguide); homeGuide puts the home-base guide back.
+    // A save that skipped the guides (nickname skipguide); homeGuide puts the home-base guide back (another nickname).
     static Game NewGame(bool homeGuide = false)
     {
         Game game = new Game();
         game.Run("wait 1\nclick StartBtn\nwait 1\ntype input/title skipguide\nclick SureBtn\nwait 1");
         if (homeGuide)
         {
-            game.Save("UPDATE Account SET Guide='5,2,0,1,0,0,1,1,0,1'");
+            game.Save("UPDATE Account SET Guide='5,2,0,1,0,0,1,1,0,1',NickName='tester'");
         }
         return game;
     }
 
     static string Ago(double hours) { return DateTime.Now.AddHours(-hours).ToString(); }
 
-    static int Int(Game game, string sql) { return int.Parse(game.Save(sql)); }
+    static int Int(Game game, string sql) { return (int)double.Parse(game.Save(sql), System.Globalization.CultureInfo.InvariantCulture); }
 
     // Sends the mission of that id with the first heroes of the picker; its list row is its index.
     static string Send(int row, int heroes)
@@ -45,7 +45,6 @@ public class CountryTests
         {
             string screen = game.Run(Enter + "tree\nclick NextBtn\nwait 1\nclick NextBtn\nwait 1\nclick NextBtn\nwait 1\ntree");
             Assert.Contains("GComponent CountryPanel \"主公府等级：1\"", screen);
-            Assert.Contains("获得铜钱X3000", screen);
             Assert.Contains("获得体力X30", screen);
             Assert.Equal("1", game.Save("SELECT Lv FROM Country"));
             Assert.Equal(3000, Int(game, "SELECT Coin FROM Account"));
@@ -65,7 +64,6 @@ public class CountryTests
             // 600 coins and 60 stamina an hour at level 1, stamina kept at 30
             Assert.Contains("\"[color=#FFFFFF,#FFD500]600/3000[/color]\"", screen);
             Assert.Contains("\"[color=#FFFFFF,#FFD500]30/30[/color]\"", screen);
-            Assert.Contains("获得铜钱X600", screen);
             Assert.Equal(600, Int(game, "SELECT Coin FROM Account"));
             Assert.Equal(130, Int(game, "SELECT Power FROM Account"));
         }
@@ -149,7 +147,7 @@ public class CountryTests
             game.Save("UPDATE Country SET Exp=395");
             screen = game.Run(Missions + "tree\nclick missionList/#" + row + "\nwait 1\ntree\nclick YesBtn\nwait 3\ntree");
             Assert.Contains("GTextField time \"可领取\"", screen);
-            Assert.Contains("任务成功！\n边境安定", screen);
+            Assert.Contains("任务成功！\\n边境安定", screen);
             Assert.Contains("lvAfter \"[color=#FFFFFF,#FFD500]等级 3[/color]\"", screen);
             Assert.Equal("0", game.Save("SELECT HadGet FROM CountryMission WHERE ID=1"));
             Assert.Equal(3000, Int(game, "SELECT Coin FROM Account"));

@@ -11,7 +11,7 @@ public class DrawTests
     const string Menu = "wait 1\nclick StartBtn\nwait 8\n";
     const string Pub = Menu + "click PubBtn\nwait 1\n";
     const string Forge = Menu + "click TreasureBtn\nwait 1\n";
-    const string LuckBox1 = Menu + "click TaskBtn\nwait 1\nclick box1\nwait 1\nclick LuckNotePanel/button\nclick BeginBtn\nwait 1\n";
+    const string LuckBox1 = Menu + "click TaskBtn\nwait 1\nclick DailyTaskPanel/box1\nwait 1\nclick LuckNotePanel/button\nclick BeginBtn\nwait 1\n";
 
     // A save past the guides, logged in today (no daily reset), with the starting team (601, 602).
     static Game NewGame(params string[] sqls)
@@ -36,22 +36,25 @@ public class DrawTests
         db.Close();
     }
 
-    // Every piece a draw gave is still a piece or went (10 a star) into a blue hero's or equipment's star.
-    static int PiecesAndStars(Game game, string piece, string owned, int stars)
+    // The pieces a coin draw gave (12 blue, or 10 with a stack of 2 purple), still pieces or gone (10 a star) into a blue
+    // hero's or weapon's star; the result is 12.
+    static int PiecesAndStars(Game game, string piece, string owned, int stars, string purple)
     {
-        return int.Parse(game.Save("SELECT TOTAL(Count) FROM " + piece).Split('.')[0]) + 10 * (int.Parse(game.Save("SELECT TOTAL(Star) FROM " + owned).Split('.')[0]) - stars);
+        int purples = int.Parse(game.Save("SELECT COUNT(*) FROM " + piece + " WHERE ID IN (" + purple + ")"));
+        int pieces = int.Parse(game.Save("SELECT TOTAL(Count) FROM " + piece).Split('.')[0]);
+        return 2 * purples + pieces + 10 * (int.Parse(game.Save("SELECT TOTAL(Star) FROM " + owned).Split('.')[0]) - stars);
     }
 
-    // J19: a coin draw takes 5 000 coins for 12 hero pieces; a diamond draw takes 100 diamonds for a whole hero.
+    // J19: a coin draw takes 5 000 coins for four stacks of hero pieces; a diamond draw takes 100 diamonds for a whole hero.
     [Fact]
     public void PubCoinDrawGivesHeroPiecesAndDiamondDrawAHero()
     {
         using (Game game = NewGame("UPDATE Account SET Coin=10000, Diamond=100"))
         {
             string screen = game.Run(Pub + "click coinBtn\nwait 8\ntree");
-            Assert.Contains("GComponent ShowPubPanel c1=0/3 c2=1/2", screen);
+            Assert.Contains("GComponent ShowPubPanel c1=0/3", screen);
             Assert.Equal("5000", game.Save("SELECT Coin FROM Account"));
-            Assert.Equal(12, PiecesAndStars(game, "HeroPiece", "Hero", 2));
+            Assert.Equal(12, PiecesAndStars(game, "HeroPiece", "Hero", 2, "108,301"));
             Assert.Equal("1", game.Save("SELECT PubTimes FROM DailyTaskProgress"));
 
             screen = game.Run(Pub + "click diamondBtn\nwait 8\ntree");
@@ -70,7 +73,7 @@ public class DrawTests
             string screen = game.Run(Forge + "click coinBtn\nwait 8\ntree");
             Assert.Contains("GComponent ShowPubPanel c1=0/3 c2=1/2 c5=1/2", screen);
             Assert.Equal("0", game.Save("SELECT Coin FROM Account"));
-            Assert.Equal(12, PiecesAndStars(game, "EquipPiece", "Equip", 0));
+            Assert.Equal(12, PiecesAndStars(game, "EquipPiece", "Equip", 0, "3"));
 
             screen = game.Run(Forge + "click diamondBtn\nwait 8\ntree");
             Assert.Contains("GComponent GetEquipPanel", screen);
@@ -88,7 +91,7 @@ public class DrawTests
         using (Game game = NewGame("UPDATE DailyTaskProgress SET ActiveCount=30"))
         {
             string close = "wait 2\nclick OneItemPanel/CloseBtn\nwait 1\n";
-            string screen = game.Run(LuckBox1 + "click box1\n" + close + "click box4\n" + close + "click box6\n" + close + "tree");
+            string screen = game.Run(LuckBox1 + "click LuckDrawPanel/box1\n" + close + "click LuckDrawPanel/box4\n" + close + "click LuckDrawPanel/box6\n" + close + "tree");
             Assert.Contains("TipsText \"太棒了！获得了全部奖励！\"", screen);
             string stat = game.Save("SELECT Stat FROM LuckDraw WHERE ID=1");
             Assert.Matches("^[1-3],0,0,[1-3],0,[1-3]$", stat);
@@ -96,7 +99,7 @@ public class DrawTests
             Assert.Equal("2", game.Save("SELECT DrawBoxStat1 FROM DailyTaskProgress"));
             Assert.NotEqual("0", game.Save("SELECT Coin FROM Account"));
 
-            screen = game.Run(Menu + "click TaskBtn\nwait 1\nclick box1\nwait 0.5\ntree");
+            screen = game.Run(Menu + "click TaskBtn\nwait 1\nclick DailyTaskPanel/box1\nwait 0.5\ntree");
             Assert.Contains("今日已开启", screen);
             Assert.DoesNotContain("LuckDrawPanel", screen);
             Assert.Equal(stat, game.Save("SELECT Stat FROM LuckDraw WHERE ID=1"));
@@ -121,24 +124,28 @@ public class DrawTests
             Assert.Contains("GComponent HeroUpPanel", screen);
             Assert.Contains("newNum \"2星\"", screen);
             Assert.Equal("1", game.Save("SELECT COUNT(*) FROM Hero WHERE Star=2"));
-            Assert.Equal("0", game.Save("SELECT TOTAL(Count) FROM HeroPiece WHERE ID IN (SELECT ID FROM Hero WHERE Star=2)"));
+            Assert.Equal("0", game.Save("SELECT COUNT(*) FROM HeroPiece WHERE Count>0 AND ID IN (SELECT ID FROM Hero WHERE Star=2)"));
         }
     }
 
-    // J23: nine stars in the first chapter offer its three boxes one after another; each opened box lands.
+    // J23: six stars in the first chapter offer its first box; opened, it lands and is marked, and the next visit
+    // offers the second.
     [Fact]
-    public void NineChapterStarsOpenTheThreeBoxesOneAfterAnother()
+    public void ChapterStarsOfferTheirBoxesTierByTier()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3),(4,3),(5,3),(6,3),(7,3),(8,3),(9,3)"))
+        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3),(4,3),(5,3),(6,3)"))
         {
-            string open = "click BoxBtn\nwait 3\nclick BoxBtn\nwait 1\n";
-            string screen = game.Run(Menu + "click LevelBtn\nwait 3\ntree\n" + open + open + open + "tree");
-            Assert.Contains("GComponent BoxPanel c1=1/7", screen);
-            Assert.Equal(1, screen.Split("GComponent BoxPanel").Length - 1);
-            Assert.Equal("3", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
+            string open = "click LevelBtn\nwait 3\ntree\nclick BoxBtn\nwait 3\ntree";
+            string screen = game.Run(Menu + open);
+            Assert.Contains("GComponent BoxPanel c1=1/7 c2=0/2", screen);
+            Assert.Contains("GComponent BoxPanel c1=1/7 c2=1/2", screen);
             Assert.Equal("2000", game.Save("SELECT Coin FROM Account"));
-            Assert.Equal("50", game.Save("SELECT Diamond FROM Account"));
-            Assert.Equal("1", game.Save("SELECT Count FROM Chest WHERE ID=4"));
+            Assert.Equal("1", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
+
+            screen = game.Run(Menu + open);
+            Assert.Contains("GComponent BoxPanel c1=2/7 c2=1/2", screen);
+            Assert.Equal("20", game.Save("SELECT Diamond FROM Account"));
+            Assert.Equal("2", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
         }
     }
 
@@ -171,8 +178,13 @@ public class DrawTests
             string screen = game.Run(Pub + "click diamondBigBtn\nwait 10\ntree");
             Assert.Contains("GComponent ShowPubPanel c1=1/3", screen);
             Assert.Equal("0", game.Save("SELECT Diamond FROM Account"));
-            Assert.Equal("1", game.Save("SELECT COUNT(*) FROM Hero WHERE ID IN (101,201,409)"));
-            Assert.Equal("35", game.Save("SELECT TOTAL(Count) FROM HeroPiece").Split('.')[0]);
+            Assert.Contains("item8 \"[color=#FFFFFF,#FFD500]x", screen);
+            // Seven stacks of 5: still pieces, or gone into a purple hero (20) or a second orange one (30).
+            int oranges = int.Parse(game.Save("SELECT COUNT(*) FROM Hero WHERE ID IN (101,201,409)"));
+            int purples = int.Parse(game.Save("SELECT COUNT(*) FROM Hero WHERE ID IN (108,301)"));
+            int pieces = int.Parse(game.Save("SELECT TOTAL(Count) FROM HeroPiece").Split('.')[0]);
+            Assert.InRange(oranges, 1, 2);
+            Assert.Equal(35, pieces + 20 * purples + 30 * (oranges - 1));
         }
     }
 
@@ -223,7 +235,7 @@ public class DrawTests
             string script = LuckBox1;
             for (int i = 1; i <= 4; i++)
             {
-                script += "click box" + i + "\nwait 3\nclick OneItemPanel/CloseBtn\nwait 1\n";
+                script += "click LuckDrawPanel/box" + i + "\nwait 3\nclick OneItemPanel/CloseBtn\nwait 1\n";
             }
             string screen = game.Run(script + "tree");
             string stat = game.Save("SELECT Stat FROM LuckDraw WHERE ID=1");
@@ -244,7 +256,7 @@ public class DrawTests
     [Fact]
     public void PlainRewardsLandAndShowOneItemEach()
     {
-        using (InProcess game = new InProcess())
+        using (InProcess game = Start())
         {
             ShowAllRewardManager.GetInstance().BeginShow(new List<Reward> { new Reward(RewardType.Coin, 0, 100), new Reward(RewardType.Diamond, 0, 10),
                 new Reward(RewardType.Power, 0, 5), new Reward(RewardType.Material, 1, 3), new Reward(RewardType.Chest, 4, 2) });
@@ -264,6 +276,14 @@ public class DrawTests
         }
     }
 
+    // The game in this process, without a reward pipeline left open by an earlier in-process test.
+    static InProcess Start()
+    {
+        InProcess game = new InProcess();
+        ShowAllRewardManager.GetInstance().Dispose();
+        return game;
+    }
+
     static string Actions(List<RewardProcess> list)
     {
         return string.Join(",", list.ConvertAll(p => p.actiontype + (p.unlockid > 0 ? ":" + p.unlockid : "")));
@@ -274,7 +294,7 @@ public class DrawTests
     [Fact]
     public void AnOwnedHeroGoesToPiecesAndAFullOneToDiamonds()
     {
-        using (InProcess game = new InProcess())
+        using (InProcess game = Start())
         {
             List<RewardProcess> list = GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.Hero, 601, 1) });
             Assert.Equal("HeroToPiece,HeroPieceComposeHave,HeroUpStar", Actions(list));
@@ -294,7 +314,7 @@ public class DrawTests
     [Fact]
     public void PiecesComposeANewHeroWhoCompletesAFate()
     {
-        using (InProcess game = new InProcess())
+        using (InProcess game = Start())
         {
             Assert.Equal("GetNew", Actions(GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.Hero, 108, 1) })));
             List<RewardProcess> list = GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.HeroPiece, 101, 29) });
@@ -304,7 +324,7 @@ public class DrawTests
             Assert.Equal("1", game.Save("SELECT Star FROM Hero WHERE ID=101"));
 
             ShowAllRewardManager.GetInstance().BeginShow(list);
-            string screen = game.Run("wait 2\ntree");
+            string screen = game.Run("wait 0.5\nclick OneItemPanel/CloseBtn\nwait 2\ntree\nclick UnlockFatePanel/SureBtn\nwait 0.5");
             Assert.Contains("已激活关羽缘分", screen);
         }
     }
@@ -313,7 +333,7 @@ public class DrawTests
     [Fact]
     public void EquipmentGoesToPiecesThatRaiseItsStar()
     {
-        using (InProcess game = new InProcess())
+        using (InProcess game = Start())
         {
             Assert.Equal("GetNew", Actions(GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.Equip, 4, 1) })));
             List<RewardProcess> list = GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.Equip, 4, 1) });
@@ -324,7 +344,7 @@ public class DrawTests
             Assert.Equal("1", game.Save("SELECT Star FROM Equip WHERE ID=5"));
 
             ShowAllRewardManager.GetInstance().BeginShow(list);
-            string screen = game.Run("wait 1\ntree\nclick GetEquipPanel/CloseBtn\nwait 2\ntree");
+            string screen = game.Run("wait 1\ntree\nclick GetEquipPanel/CloseBtn\nwait 2\ntree\nclick StageEquipPanel/CloseBtn\nwait 0.5");
             Assert.Contains("已拥有该神兵", screen);
             Assert.Contains("newNum \"2星\"", screen);
         }

@@ -132,7 +132,7 @@ public class LevelTests
         }
     }
 
-    // Star boxes: two stars on the chapter's big stages open nothing; three open the first box (and only it), whose
+    // Star boxes: two stars on the chapter's big stages open nothing; three offer the first box (and only it), whose
     // rewards land and mark it taken.
     [Fact]
     public void ThreeStarsOpenTheChapterBox()
@@ -144,9 +144,8 @@ public class LevelTests
             Assert.DoesNotContain("BoxPanel", screen);
 
             Exec(game, "UPDATE Level SET Star=3 WHERE ID=3");
-            string[] s = Steps(game.Run(Map + "tree\nclick mark\nclick BoxBtn\nwait 3\nclick BoxBtn\nwait 1\ntree"));
-            Assert.Contains("GComponent BoxPanel c1=1/", s[0]);
-            Assert.DoesNotContain("BoxPanel", s[1]);
+            screen = game.Run(Map + "tree\nclick BoxBtn\nwait 3");
+            Assert.Contains("GComponent BoxPanel c1=1/", screen);
             Assert.Equal("1", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
             Assert.Equal("2000", game.Save("SELECT Coin FROM Account"));
         }

@@ -1,5 +1,4 @@
 // The TV remote (issue 6) through a real panel: the shop opened from the main menu.
-using System.IO;
 using Xunit;
 
 public class RemoteTests
@@ -9,16 +8,9 @@ public class RemoteTests
     [Fact]
     public void KeysWalkTheShopPacksOpenTheQuestionAndBackOut()
     {
-        using (Game game = new Game())
+        using (Game game = ShopTests.Played(new Game()))
         {
-            game.Run("wait 0.2");
-            SQLiteDB db = new SQLiteDB();
-            db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
-            SQLiteQuery q = new SQLiteQuery(db, "UPDATE Account SET NickName='曹操', Guide='5,2,0,1,0,0,1,1,3,1'");
-            q.Step();
-            q.Release();
-            db.Close();
-            string[] screens = game.Run("wait 1\nclick StartBtn\nwait 7\nclick ShopBtn\nwait 1\ntree\nkey RightArrow\nkey RightArrow\nkey DownArrow\ntree\n"
+            string[] screens = game.Run(ShopTests.Enter + "click ShopBtn\nwait 1\ntree\nkey RightArrow\nkey RightArrow\nkey DownArrow\ntree\n"
                 + "key Return\nwait 0.5\ntree\nkey Escape\nwait 0.5\nkey LeftArrow\ntree\nkey Escape\nwait 1\ntree").Split("GComponent MainMenu");
             Assert.Contains("GButton button3 [focus]", screens[1]);
             Assert.Contains("GButton button5 [focus]", screens[2]);

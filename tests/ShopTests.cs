@@ -14,10 +14,10 @@ using Stub = server::StubServer;
 
 public class ShopTests
 {
-    const string Enter = "wait 1\nclick StartBtn\nwait 7\n";
+    internal const string Enter = "wait 1\nclick StartBtn\nwait 7\n";
 
-    // A save past the guides, made by a first run; sql changes it further before the next run.
-    static Game Played(Game game)
+    // A save past the guides, made by a first run (so the start goes to the main menu).
+    internal static Game Played(Game game)
     {
         game.Run("wait 0.2");
         Exec(game, "UPDATE Account SET NickName='曹操', Guide='5,2,0,1,0,0,1,1,3,1'");
@@ -60,8 +60,8 @@ public class ShopTests
         {
             d.maxCharacters = 1;
             d.accounts.Add(Online.Account("P_tester", 1));
-            d.accounts[0].characters[0].mails.Add(new Stub.Mail { title = "补偿", content = "请收下", award = "[{\"Type\":2,\"Count\":50}]" });
-            d.accounts[0].characters[0].mails.Add(new Stub.Mail { title = "公告", content = "无奖励", award = "[]" });
+            d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 1, title = "补偿", content = "请收下", award = "[{\"Type\":2,\"Count\":50}]" });
+            d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 2, title = "公告", content = "无奖励", award = "[]" });
         }))
         using (Game game = Played(online.Game()))
         {
@@ -139,9 +139,9 @@ public class ShopTests
         {
             d.maxCharacters = 1;
             d.accounts.Add(Online.Account("P_tester", 1));
-            d.accounts[0].characters[0].mails.Add(new Stub.Mail { title = "旧", award = "[{\"Type\":2,\"Count\":50}]", time = 100 });
-            d.accounts[0].characters[0].mails.Add(new Stub.Mail { title = "已领", award = "[{\"Type\":2,\"Count\":70}]", status = 2, time = 300 });
-            d.accounts[0].characters[0].mails.Add(new Stub.Mail { title = "新", award = "[{\"Type\":2,\"Count\":30},{\"Type\":1,\"Count\":500}]", time = 200 });
+            d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 1, title = "旧", award = "[{\"Type\":2,\"Count\":50}]", time = 100 });
+            d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 2, title = "已领", award = "[{\"Type\":2,\"Count\":70}]", status = 2, time = 300 });
+            d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 3, title = "新", award = "[{\"Type\":2,\"Count\":30},{\"Type\":1,\"Count\":500}]", time = 200 });
         }))
         using (Game game = Played(online.Game()))
         {
