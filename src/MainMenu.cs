@@ -16,6 +16,7 @@ public class MainMenu : GPanelBase
     private const int POWERMINUTES = 6;
     private static MainMenu _instance;
     private float refreshTime;
+    private bool backToMenu;
     public bool mailRedPoint;
     public bool saveRedPoint;
 
@@ -50,7 +51,7 @@ public class MainMenu : GPanelBase
         AddButton("SpecialBtn", () => SpecialHeroPanel.GetInstance().Open(), btns);
         AddButton("TrainBtn", () => TrainPanel.GetInstance().Open(), btns);
         AddButton("BagBtn", () => BagPanel.GetInstance().Open(), btns);
-        AddButton("DicBtn", () => DicPanel.GetInstance().Show(true), btns);
+        AddButton("DicBtn", () => DicPanel.GetInstance().Refresh(), btns);
         AddButton("TaskBtn", () => DailyTaskPanel.GetInstance().Open(), btns);
         AddButton("ShopBtn", () => ShopPanel.GetInstance().Show(true), btns);
         AddButton("GiftBtn", () => GiftPanel.GetInstance().Show(true), btns);
@@ -66,21 +67,12 @@ public class MainMenu : GPanelBase
             unlockBuildingList.Add(c.GetChild(type + "Btn"));
         }
 
-        // 从子界面返回主界面（引导界面关闭时除外），继续未完成的引导
+        // 从子界面返回主界面；引导界面关闭时除外，下一帧见Update
         control.onPanelBack = () =>
         {
-            // 开战时关卡详情最后关闭(BattlePreviewPanel)，随即进入战斗，不算回到主界面
-            if (LevelDetailPanel.GetInstance().transform != null)
-            {
-                return;
-            }
             gcom.visible = true;
-            GameManager.GetInstance().backtype = BackMainType.ROOT;
             Refresh();
-            if (control.WhereToMeControlUITVG != UIControlG.NowShowGuideControlUITV)
-            {
-                GameManager.GetInstance().CheckGuide();
-            }
+            backToMenu = control.WhereToMeControlUITVG != UIControlG.NowShowGuideControlUITV;
         };
 
         AccountUI account = new AccountUI();
@@ -159,6 +151,16 @@ public class MainMenu : GPanelBase
 
     private void Update()
     {
+        // 返回后下一帧仍停在主界面（不是关掉界面进入战斗）：回到根界面，继续未完成的引导
+        if (backToMenu)
+        {
+            backToMenu = false;
+            if (UIControlG.NowShowControlUITV == control)
+            {
+                GameManager.GetInstance().backtype = BackMainType.ROOT;
+                GameManager.GetInstance().CheckGuide();
+            }
+        }
         if (NetManager.RollMessageQue.Count > 0 && RollMessagePanel.GetInstance().status != RollMessageStatus.ROLLING)
         {
             RollMessagePanel.GetInstance().RollMessage(NetManager.RollMessageQue.Dequeue());
@@ -206,7 +208,6 @@ public class MainMenu : GPanelBase
         }
         SetButtonVisible("MailBtn", online);
         SetButtonVisible("SaveBtn", !online && GameManager.savedata.account.saveUnlock > 0 && !PlatformConfig.isNoServerSaveData());
-        SetButtonVisible("TestBtn", GameManager.GetInstance().gameType != GameType.NormalPlay);
         RefreshFlashSale();
         RefreshRedPoint();
         RefreshAccount();

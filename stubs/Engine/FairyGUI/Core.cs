@@ -81,7 +81,8 @@ namespace FairyGUI
         }
     }
 
-    // What a GObject shows through: a GameObject that MonoBehaviours can be added to. Visible = active.
+    // What a GObject shows through: a GameObject that MonoBehaviours can be added to. Hiding it is a flag: the
+    // GameObject stays active, so the remote's OK (ExecuteEvents) still reaches a hidden focused button (BoxPanel).
     public class DisplayObject : EventDispatcher
     {
         public GameObject gameObject { get; protected set; }
@@ -99,10 +100,11 @@ namespace FairyGUI
             gameObject.AddComponent<DisplayObjectInfo>().displayObject = this;
         }
 
+        bool _visible = true;
         public bool visible
         {
-            get { return !isDisposed && gameObject.activeSelf; }
-            set { if (!isDisposed) gameObject.SetActive(value); }
+            get { return !isDisposed && _visible; }
+            set { _visible = value; }
         }
 
         public virtual void Dispose()

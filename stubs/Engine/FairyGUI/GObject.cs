@@ -14,7 +14,8 @@ namespace FairyGUI
         public GComponent parent { get; private set; }
         public PackageItem packageItem { get; internal set; }
         public DisplayObject displayObject { get; protected set; }
-        public GGroup group { get; set; }
+        GGroup _group;
+        public GGroup group { get { return _group; } set { _group = value; displayObject.visible = internalVisible; } }
         public bool isDisposed { get; private set; }
         public bool focusable { get; set; }
         public bool fairyBatching { get; set; }
@@ -86,9 +87,15 @@ namespace FairyGUI
             {
                 if (_visible == value) return;
                 _visible = value;
-                displayObject.visible = value;
+                displayObject.visible = internalVisible;
+                if (this is GGroup && parent != null)
+                    foreach (GObject c in parent.GetChildren())
+                        if (c.group == this) c.displayObject.visible = c.internalVisible;
             }
         }
+
+        // Shown: visible itself and, as in FairyGUI, its group too.
+        internal bool internalVisible { get { return _visible && (_group == null || _group.internalVisible); } }
 
         public bool touchable { get { return _touchable; } set { _touchable = value; } }
         public bool grayed { get { return _grayed; } set { _grayed = value; } }
@@ -172,7 +179,7 @@ namespace FairyGUI
             DisplayObject old = displayObject;
             displayObject = obj;
             obj.gOwner = this;
-            obj.visible = _visible;
+            obj.visible = internalVisible;
             SetParent(parent);
             if (old != obj && old != null) old.Dispose();
         }

@@ -32,7 +32,7 @@ namespace FairyGUI
 
         static void Print(StringBuilder sb, GObject o, int depth, GObject focus)
         {
-            if (!o.visible) return;
+            if (!o.internalVisible) return;
             sb.Append(' ', depth * 2).Append(o.GetType().Name).Append(' ').Append(Label(o));
             string text = o is GTextField tf ? tf.displayText : o.text;
             if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
@@ -78,7 +78,7 @@ namespace FairyGUI
         {
             for (GObject p = o; p != null; p = p.parent)
             {
-                if (!p.visible) return "error: " + path + " is not visible" + (p == o ? "" : " (" + Label(p) + " is hidden)");
+                if (!p.internalVisible) return "error: " + path + " is not visible" + (p == o ? "" : " (" + Label(p) + " is hidden)");
                 if (!p.touchable) return "error: " + path + " is not touchable" + (p == o ? "" : " (" + Label(p) + " is not)");
             }
             return null;
@@ -147,7 +147,7 @@ namespace FairyGUI
         {
             for (; o != null; o = o.parent)
             {
-                if (!o.visible) return false;
+                if (!o.internalVisible) return false;
                 if (o is GRoot) return true;
             }
             return false;

@@ -120,11 +120,19 @@ namespace FairyGUI
     {
     }
 
+    // Its title child shows the value as a percentage of max (FairyGUI's default title type).
     public class GProgressBar : GComponent
     {
+        double _value, _max = 100;
         public double min { get; set; }
-        public double max { get; set; } = 100;
-        public double value { get; set; }
+        public double max { get { return _max; } set { _max = value; Update(); } }
+        public double value { get { return _value; } set { _value = value; Update(); } }
+
+        void Update()
+        {
+            GObject title = GetChild("title");
+            if (title != null) title.text = (_max == 0 ? 0 : Math.Floor(_value / _max * 100)) + "%";
+        }
     }
 
     public class GSlider : GComponent

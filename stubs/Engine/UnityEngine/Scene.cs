@@ -170,13 +170,44 @@ namespace UnityEngine
                 if (c is Transform) continue;
                 Component n = (Component)Activator.CreateInstance(c.GetType(), true);
                 foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-                    if (!f.IsDefined(typeof(NonSerializedAttribute), false)) f.SetValue(n, f.GetValue(c));
+                    if (!f.IsDefined(typeof(NonSerializedAttribute), false) && Serialized(f.FieldType)) f.SetValue(n, Value(f.GetValue(c)));
                 if (c is Behaviour b) ((Behaviour)n).isEnabled = b.isEnabled;
                 n.owner = g;
                 g.components.Add(n);
             }
             foreach (Transform t in source.transform.children) Copy(t.gameObject, g.transform);
             return g;
+        }
+
+        // What Unity serializes: plain values, Object references, [Serializable] classes and lists/arrays of them.
+        static bool Serialized(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return Serialized(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
+            return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
+        }
+
+        // Serialized classes and lists are copied by value, as Instantiate does in Unity; Object references stay shared.
+        static object Value(object v)
+        {
+            if (v == null || v is string || v is Object || v.GetType().IsValueType) return v;
+            if (v is Array a)
+            {
+                Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                for (int i = 0; i < a.Length; i++) copy.SetValue(Value(a.GetValue(i)), i);
+                return copy;
+            }
+            if (v is System.Collections.IList list)
+            {
+                System.Collections.IList copy = (System.Collections.IList)Activator.CreateInstance(v.GetType());
+                foreach (object e in list) copy.Add(Value(e));
+                return copy;
+            }
+            object o = Activator.CreateInstance(v.GetType(), true);
+            foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (!f.IsDefined(typeof(NonSerializedAttribute), false) && Serialized(f.FieldType)) f.SetValue(o, Value(f.GetValue(v)));
+            return o;
         }
     }
 }
