@@ -13,7 +13,7 @@ public class BattleManager
 
     //战斗时长上限(秒)
     public float maxtime = 90;
-    public float time;
+    private float time;
 
     //本场战斗的武将(双方)
     private List<Hero> herolist = new List<Hero>();

@@ -68,7 +68,7 @@ public class BuildingPanel : GPanelBase
 
     public bool isOnVisible()
     {
-        return transform != null && gcom.visible;
+        return IsShow();
     }
 
     /// <summary>

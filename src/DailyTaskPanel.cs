@@ -204,10 +204,7 @@ public class DailyTaskPanel : GPanelBase
             itemlist.Clear();
             Dispose();
             UIPackage.RemovePackage("ui/dailytask");
-            if (MainMenu.GetInstance().transform != null)
-            {
-                MainMenu.GetInstance().RefreshRedPoint();
-            }
+            MainMenu.GetInstance().RefreshRedPoint();
         }
     }
 }

@@ -77,7 +77,11 @@ public partial class GameManager
             foreach (int fateid in info.fatelist)
             {
                 FateInfo fateinfo = localdata.GetFateInfo(fateid);
-                for (int i = 0; ActiveFate(id, fateinfo) && i < fateinfo.addtypelist.Count; i++)
+                if (!ActiveFate(id, fateinfo))
+                {
+                    continue;
+                }
+                for (int i = 0; i < fateinfo.addtypelist.Count; i++)
                 {
                     percent.TryGetValue(fateinfo.addtypelist[i], out int sum);
                     percent[fateinfo.addtypelist[i]] = sum + fateinfo.addlist[i];
@@ -234,7 +238,7 @@ public partial class GameManager
         return savedata.herolist.Exists(p => savedata.IsOnBattle(p.id) == 0 && !savedata.IsOnCountryMission(p.id));
     }
 
-    //图鉴:已拥有的武将数和全部武将数(战车不算)
+    //图鉴:已拥有的武将数和全部武将数(战车canuse为false,不算)
     public int GetDicHave()
     {
         return savedata.herolist.FindAll(p => p.GetInfo().canuse).Count;
@@ -242,13 +246,13 @@ public partial class GameManager
 
     public int GetDicAll()
     {
-        return localdata.herolist.FindAll(p => p.canuse && p.id < GetSpecialHeroID(1)).Count;
+        return localdata.herolist.FindAll(p => p.canuse).Count;
     }
 
     //加载界面可以展示的武将
     public List<HeroInfo> GetHeroLoading()
     {
-        return localdata.herolist.FindAll(p => p.canuse && p.id < GetSpecialHeroID(1));
+        return localdata.herolist.FindAll(p => p.canuse);
     }
 
     public string GetAddTypeName(AddType type)

@@ -92,7 +92,7 @@ public class Guide01 : GuideBase
         }
         else
         {
-            Go("点击【征战】，开始讨伐敌军。", MainMenu.GetInstance().GetButton("LevelBtn"), () => MainMenu.GetInstance().OpenLevel());
+            Go("点击【征战】，开始讨伐敌军。", MainMenu.GetInstance().gcom.GetChild("LevelBtn"), () => MainMenu.GetInstance().OpenLevel());
         }
     }
 }

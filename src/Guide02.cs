@@ -43,7 +43,7 @@ public class Guide02 : GuideBase
         {
             if (PubPanel.GetInstance().transform == null)
             {
-                Go("主公，去酒馆招募更多武将吧！", MainMenu.GetInstance().GetButton("PubBtn"), () => PubPanel.GetInstance().Show(true));
+                Go("主公，去酒馆招募更多武将吧！", MainMenu.GetInstance().gcom.GetChild("PubBtn"), () => PubPanel.GetInstance().Show(true));
             }
             else
             {
@@ -64,7 +64,7 @@ public class Guide02 : GuideBase
         }
         else
         {
-            Go("新武将需要上阵才能参战，去布阵吧！", MainMenu.GetInstance().GetButton("TeamBtn"), () =>
+            Go("新武将需要上阵才能参战，去布阵吧！", MainMenu.GetInstance().gcom.GetChild("TeamBtn"), () =>
             {
                 if (PubPanel.GetInstance().transform != null)
                 {

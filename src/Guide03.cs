@@ -66,15 +66,16 @@ public class Guide03 : GuideBase
         }
         else if (HeroPanel.GetInstance().transform != null)
         {
-            Go("点击武将的装备。", HeroPanel.GetInstance().GetFixedEquip(0), () =>
+            FixedEquipItem item = HeroPanel.GetInstance().fixedlist[0];
+            Go("点击武将的装备。", item.gcom, () =>
             {
-                HeroPanel.GetInstance().ClickFixedEquip(0);
+                item.OnClick();
                 Show(true);
             });
         }
         else
         {
-            Go("主公，去武将界面强化装备吧！", MainMenu.GetInstance().GetButton("HeroBtn"), () => HeroPanel.GetInstance().Open());
+            Go("主公，去武将界面强化装备吧！", MainMenu.GetInstance().gcom.GetChild("HeroBtn"), () => HeroPanel.GetInstance().Open());
         }
     }
 }

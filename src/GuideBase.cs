@@ -88,7 +88,7 @@ public abstract class GuideBase : GPanelBase
         talk.text = s;
         nextAct = act;
         leave = _leave;
-        hand.visible = target != null && target.displayObject != null;
+        hand.visible = target != null;
         if (hand.visible)
         {
             hand.position = target.LocalToRoot(target.size * 0.5f, GRoot.inst);

@@ -35,16 +35,17 @@ public class GuideSpecial : GuideBase
 
     protected override void Step()
     {
-        SpecialHeroSave save = GameManager.savedata.GetSpecialHeroSave(2);
+        //解锁提示(UnlockModelPanel)之后开始:战车位开放
         if (GameManager.savedata.account.guide[1] == 0)
         {
-            Say("主公，攻城器械已开放！", () => GameManager.savedata.SetGuide(1, 1));
+            GameManager.savedata.SetGuide(1, 1);
         }
-        else if (save == null)
+        SpecialHeroSave save = GameManager.savedata.GetSpecialHeroSave(2);
+        if (save == null)
         {
             if (SpecialHeroPanel.GetInstance().transform == null)
             {
-                Go("去看看攻城器械吧！", MainMenu.GetInstance().GetButton("SpecialBtn"), () => SpecialHeroPanel.GetInstance().Open());
+                Go("去看看攻城器械吧！", MainMenu.GetInstance().gcom.GetChild("SpecialBtn"), () => SpecialHeroPanel.GetInstance().Open());
             }
             else
             {
@@ -56,7 +57,7 @@ public class GuideSpecial : GuideBase
         {
             if (TeamPanel.GetInstance().transform == null)
             {
-                Go("去布阵让攻城器械上阵吧！", MainMenu.GetInstance().GetButton("TeamBtn"), () =>
+                Go("去布阵让攻城器械上阵吧！", MainMenu.GetInstance().gcom.GetChild("TeamBtn"), () =>
                 {
                     if (SpecialHeroPanel.GetInstance().transform != null)
                     {

@@ -43,7 +43,7 @@ public class GuideTreasure : GuideBase
         {
             if (TreasurePanel.GetInstance().transform == null)
             {
-                Go("主公，去铁匠铺打造神兵吧！", MainMenu.GetInstance().GetButton("TreasureBtn"), () => TreasurePanel.GetInstance().Show(true));
+                Go("主公，去铁匠铺打造神兵吧！", MainMenu.GetInstance().gcom.GetChild("TreasureBtn"), () => TreasurePanel.GetInstance().Show(true));
             }
             else
             {
@@ -78,7 +78,7 @@ public class GuideTreasure : GuideBase
         {
             if (HeroPanel.GetInstance().transform == null)
             {
-                Go("把神兵交给武将吧！", MainMenu.GetInstance().GetButton("HeroBtn"), () =>
+                Go("把神兵交给武将吧！", MainMenu.GetInstance().gcom.GetChild("HeroBtn"), () =>
                 {
                     if (TreasurePanel.GetInstance().transform != null)
                     {
@@ -117,7 +117,7 @@ public class GuideTreasure : GuideBase
         }
         else
         {
-            Go("去武将界面查看神兵。", MainMenu.GetInstance().GetButton("HeroBtn"), () => HeroPanel.GetInstance().Open());
+            Go("去武将界面查看神兵。", MainMenu.GetInstance().gcom.GetChild("HeroBtn"), () => HeroPanel.GetInstance().Open());
         }
     }
 }

@@ -16,7 +16,7 @@ public class HeroPanel : GPanelBase
     private GList heroList;
     private HeroDetail detail = new HeroDetail();
     private List<HeroIcon> iconlist = new List<HeroIcon>();
-    private List<FixedEquipItem> fixedlist = new List<FixedEquipItem>();
+    public List<FixedEquipItem> fixedlist = new List<FixedEquipItem>();
     private List<SkillItem> skilllist = new List<SkillItem>();
     private List<TalentItem> talentlist = new List<TalentItem>();
     private List<FateItem> fatelist = new List<FateItem>();
@@ -117,7 +117,7 @@ public class HeroPanel : GPanelBase
         RefreshList();
         if (backEquipIndex > 0)
         {
-            ClickFixedEquip(backEquipIndex - 1);
+            fixedlist[backEquipIndex - 1].OnClick();
             FixedEquipPanel.GetInstance().OpenByBackType();
         }
         else
@@ -247,16 +247,6 @@ public class HeroPanel : GPanelBase
             equipBtn.text = info.name;
             equipBtn.asCom.GetController("quality").selectedIndex = (int)info.quality;
         }
-    }
-
-    public GObject GetFixedEquip(int index)
-    {
-        return fixedlist[index].gcom;
-    }
-
-    public void ClickFixedEquip(int index)
-    {
-        fixedlist[index].OnClick();
     }
 
     /// <summary>

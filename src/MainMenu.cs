@@ -90,15 +90,6 @@ public class MainMenu : GPanelBase
         btns.Add(UIManager.GetInstance().AddTvBtnG(btn));
     }
 
-    public GObject GetButton(string name)
-    {
-        if (gcom == null || transform == null)
-        {
-            return null;
-        }
-        return gcom.GetChild(name);
-    }
-
     /// <summary>
     /// 征战：云层过渡后打开最新关卡所在章节
     /// </summary>
@@ -208,6 +199,8 @@ public class MainMenu : GPanelBase
         }
         SetButtonVisible("MailBtn", online);
         SetButtonVisible("SaveBtn", !online && GameManager.savedata.account.saveUnlock > 0 && !PlatformConfig.isNoServerSaveData());
+        //测试面板只在测试包(发布类型不是NormalPlay,开始时要过口令)里有
+        SetButtonVisible("TestBtn", GameManager.GetInstance().gameType != GameType.NormalPlay);
         RefreshFlashSale();
         RefreshRedPoint();
         RefreshAccount();

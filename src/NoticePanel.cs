@@ -51,7 +51,7 @@ public class NoticePanel : GPanelBase
         this.reward.Refresh(reward, 2);
     }
 
-    //反编译的调用以(Action<NoticePanel>)null作第6个参数
+    //ClientCommand以(Action<NoticePanel>)null作第6个参数
     public void Refresh(string content, bool showno, System.Action yesact, bool defaultno, bool isMoney, System.Delegate noact)
     {
         Refresh(content, showno, yesact, defaultno, isMoney, noact == null ? null : (System.Action)(() => noact.DynamicInvoke(this)));

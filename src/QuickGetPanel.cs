@@ -93,10 +93,7 @@ public class QuickGetPanel : GPanelBase
     /// </summary>
     public void OpenByBackType()
     {
-        if (control.buttons.Count >= nowBtnIndex)
-        {
-            control.ChangeChooseBtn(nowBtnIndex);
-        }
+        control.ChangeChooseBtn(nowBtnIndex);
     }
 
     public override void Show(bool b)

@@ -81,10 +81,6 @@ public class TrainDetailPanel : GPanelBase
             int targetlv = Math.Min(GameManager.savedata.GetHeroSave(heroid).lv + TRAINLEVEL, GameManager.GetInstance().HeroMaxLevel);
             GameManager.savedata.SetTrainHero(trainsave.id, heroid, targetlv);
             Open(trainsave);
-            if (TrainPanel.GetInstance().transform != null)
-            {
-                TrainPanel.GetInstance().Refresh();
-            }
         });
     }
 
@@ -131,10 +127,6 @@ public class TrainDetailPanel : GPanelBase
         HeroSave hero = GameManager.savedata.UpToLvHeroSave(save.heroid, save.targetlv);
         GameManager.savedata.SetTrainOver(save.id);
         HeroUpPanel.GetInstance().Refresh(new HeroStageUpInfo(hero, old), null, true);
-        if (TrainPanel.GetInstance().transform != null)
-        {
-            TrainPanel.GetInstance().Refresh();
-        }
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ public class TrainPanel : GPanelBase
         Refresh();
     }
 
-    public void Refresh()
+    private void Refresh()
     {
         for (int i = 0; i < posList.Count; i++)
         {

@@ -8,31 +8,15 @@ using Xunit;
 
 public class ArenaTests
 {
-    const string Arena = "wait 1\nclick StartBtn\nwait 7\nclick ArenaBtn\nwait 1\n";
+    const string Arena = Game.Menu + "click ArenaBtn\nwait 1\n";
     const string Match = Arena + "click BattleBtn\nwait 75\n";
-
-    // A save past the guides and logged in today (no daily restock), made by a first run; sql changes it further.
-    static Game Prepared(Game game, params string[] sql)
-    {
-        game.Run("wait 0.2");
-        SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
-        foreach (string s in new[] { "UPDATE Account SET NickName='曹操', Guide='5,2,0,1,0,0,1,1,3,1', LoginDate='" + DateTime.Now + "'" }.Concat(sql))
-        {
-            SQLiteQuery q = new SQLiteQuery(db, s);
-            q.Step();
-            q.Release();
-        }
-        db.Close();
-        return game;
-    }
 
     // J29: a rank above the highest reached opens its reward box; the leaderboard puts the player after every AI of
     // his rank or above; the rules show each tier's discount.
     [Fact]
     public void ArenaGivesTheRankBoxAndPlacesThePlayerOnTheLeaderboard()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Rank='4,0', HighestRank=3"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Rank='4,0', HighestRank=3"))
         {
             string screen = game.Run(Arena + "tree\nclick RankBtn\nwait 0.5\ntree\nclick TopPanel/CloseBtn\nwait 0.5\nclick DescriptionBtn\nwait 0.5\ntree");
             Assert.Contains("BoxPanel \"[color=#FFFFFF,#FFD500]什长III奖励", screen);
@@ -49,7 +33,7 @@ public class ArenaTests
     [Fact]
     public void MatchIsFoundAndAWinAddsARankStar()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Hero SET Lv=30"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Hero SET Lv=30"))
         {
             string screen = game.Run(Arena + "click BattleBtn\nwait 6.5\ntree\nwait 70\ntree");
             Assert.Contains("GComponent play04 \"LV.30\" c1=0/2", screen);
@@ -64,7 +48,7 @@ public class ArenaTests
     [Fact]
     public void RankShopSellsAtTheRankDiscountAndRefusesWithoutTheMoney()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Rank='4,0', HighestRank=4, Coin=1000",
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Rank='4,0', HighestRank=4, Coin=1000",
             "UPDATE RankShop SET InfoID=1, ItemID=1, Count=2, Buy=0 WHERE ID=1", "UPDATE RankShop SET InfoID=6, ItemID=7, Count=1, Buy=0 WHERE ID=2"))
         {
             string screen = game.Run(Arena + "click RankShopBtn\nwait 1\nclick ItemList/#0\nwait 1\ntree\nclick buyBtn\nwait 2\n"
@@ -83,10 +67,10 @@ public class ArenaTests
     [Fact]
     public void MysteryShopSellsForDiamondsAndRefusesWithoutThem()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Diamond=40",
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Diamond=40",
             "UPDATE Mystery SET InfoID=4, ItemID=4, Count=5, Buy=0 WHERE ID=1", "UPDATE Mystery SET InfoID=3, ItemID=101, Count=10, Buy=0 WHERE ID=2"))
         {
-            string screen = game.Run("wait 1\nclick StartBtn\nwait 7\nclick MysteryBtn\nwait 1\nclick ItemList/#0\nwait 1\nclick buyBtn\nwait 2\ntree\n"
+            string screen = game.Run(Game.Menu + "click MysteryBtn\nwait 1\nclick ItemList/#0\nwait 1\nclick buyBtn\nwait 2\ntree\n"
                 + "click ItemList/#1\nwait 1\nclick buyBtn\nwait 1\ntree");
             Assert.Contains("GTextField itemName \"铁甲碎片\"", screen);
             Assert.Equal("30", game.Save("SELECT Diamond FROM Account"));
@@ -102,17 +86,17 @@ public class ArenaTests
     [Fact]
     public void ThirdStarRaisesTheRankAndALossAtNoStarLowersIt()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Rank='1,2'", "UPDATE Hero SET Lv=30"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Rank='1,2'", "UPDATE Hero SET Lv=30"))
         {
             game.Run(Match);
             Assert.Equal("2,0", game.Save("SELECT Rank FROM Account"));
         }
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Rank='10,0', HighestRank=10"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Rank='10,0', HighestRank=10"))
         {
             Assert.Contains("GComponent AILosePanel", game.Run(Match + "tree"));
             Assert.Equal("9,2", game.Save("SELECT Rank FROM Account"));
         }
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Rank='19,3', HighestRank=19"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Rank='19,3', HighestRank=19"))
         {
             Assert.Contains("GComponent AILosePanel c1=3/4 c2=1/2", game.Run(Match + "tree"));
             Assert.Equal("19,2", game.Save("SELECT Rank FROM Account"));
@@ -123,13 +107,13 @@ public class ArenaTests
     [Fact]
     public void EmptyTeamIsRefusedAndQuittingMidMatchCostsAStar()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Rank='3,0', HighestRank=3, Team='0,0,0,0,0,0'"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Rank='3,0', HighestRank=3, Team='0,0,0,0,0,0'"))
         {
             string screen = game.Run(Arena + "click BattleBtn\nwait 1\ntree");
             Assert.Contains("至少上阵1个武将才能\\n参加战斗！", screen);
             Assert.DoesNotContain("ChooseEnemyPanel", screen);
 
-            Prepared(game, "UPDATE Account SET Team='0,601,0,0,602,0'");
+            game.Exec("UPDATE Account SET Team='0,601,0,0,602,0'");
             game.Run(Arena + "click BattleBtn\nwait 8");
             Assert.Equal("3,0|1", game.Save("SELECT Rank||'|'||IsAIBattling FROM Account"));
             game.Run("wait 0.2");
@@ -142,7 +126,7 @@ public class ArenaTests
     [Fact]
     public void RefreshIsFreeOnceThenCostsFiveDiamondsPerRefreshMade()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Account SET Diamond=14", "UPDATE RankShop SET Buy=1"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Diamond=14", "UPDATE RankShop SET Buy=1"))
         {
             const string refresh = "click updateBtn\nwait 0.5\nclick YesBtn\nwait 1\n", close = "click YesBtn\nwait 0.5\n";
             string screen = game.Run(Arena + "click RankShopBtn\nwait 1\n" + refresh + close + refresh + close + refresh + "tree");
@@ -150,8 +134,8 @@ public class ArenaTests
             Assert.Equal("9|2", game.Save("SELECT Diamond||'|'||RankShopUpdate FROM Account"));
             Assert.Equal("0", game.Save("SELECT max(Buy) FROM RankShop"));
 
-            Prepared(game, "UPDATE Account SET MysteryShopUpdate=1");
-            game.Run("wait 1\nclick StartBtn\nwait 7\nclick MysteryBtn\nwait 1\n" + refresh + close);
+            game.Exec("UPDATE Account SET MysteryShopUpdate=1");
+            game.Run(Game.Menu + "click MysteryBtn\nwait 1\n" + refresh + close);
             Assert.Equal("4|2", game.Save("SELECT Diamond||'|'||MysteryShopUpdate FROM Account"));
         }
     }
@@ -161,10 +145,10 @@ public class ArenaTests
     [Fact]
     public void MaxedMysteryPieceIsReplacedByOneOfTheSameQuality()
     {
-        using (Game game = Prepared(new Game(), "UPDATE Hero SET Star=5", "INSERT INTO Hero VALUES(604,1,5,0,'1,1,1,1,1,1','1,1,1,1,1,1')",
+        using (Game game = new Game().Played(Game.Today, "UPDATE Hero SET Star=5", "INSERT INTO Hero VALUES(604,1,5,0,'1,1,1,1,1,1','1,1,1,1,1,1')",
             "UPDATE Mystery SET InfoID=1, ItemID=601, Count=10, Buy=0 WHERE ID=1"))
         {
-            game.Run("wait 1\nclick StartBtn\nwait 7\nclick MysteryBtn\nwait 1");
+            game.Run(Game.Menu + "click MysteryBtn\nwait 1");
             Assert.Equal("1|603", game.Save("SELECT InfoID||'|'||ItemID FROM Mystery WHERE ID=1"));
         }
     }

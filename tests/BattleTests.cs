@@ -1,94 +1,21 @@
-// Battles (issue 8): every kind of battle from the program's start, decided by the two teams' numbers, with the
-// result in the save; then the fight rules (damage, time-out, skills and buffs) in-process.
+// Battles (issue 8): a stage fight from the program's start lost by the weaker team (the wins are the jobs' tests in
+// LevelTests, ArenaTests and CountryTests); then the fight rules (damage, time-out, skills and buffs) in-process.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class BattleTests
 {
-    // A save past the tutorial guides (auto/speed unlocked) with the starting team (601, 602) and stage 1 won.
-    static Game NewGame()
-    {
-        Game game = new Game();
-        game.Run("wait 1");
-        Exec(game, "UPDATE Account SET Guide='5,2,0,1,1,1,1,1,3,1', NickName='tester'", "INSERT INTO Level(ID,Star) VALUES(1,3)");
-        return game;
-    }
-
-    static void Exec(Game game, params string[] sqls)
-    {
-        SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
-        foreach (string sql in sqls)
-        {
-            SQLiteQuery q = new SQLiteQuery(db, sql);
-            q.Step();
-            q.Release();
-        }
-        db.Close();
-    }
-
-    const string Enter = "wait 1\nclick StartBtn\nwait 10\n";
-    const string CloseRewards = "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick CloseBtn\nwait 1\n";
-
-    // J26: stage 2 (two level-2 heroes) beats the level-1 starting team and leaves no star; at level 20 the same
-    // team wins it with 3 stars (nobody fell), gets its drops and ends on the best-hero screen.
+    // Stage 2 (two level-2 heroes) beats the level-1 starting team: the battle ends lost and the stage keeps no star.
     [Fact]
-    public void StageIsWonOrLostByTheTeamsNumbersAndSavesItsStars()
+    public void StageIsLostByTheWeakerTeamAndKeepsNoStar()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played("INSERT INTO Level(ID,Star) VALUES(1,3)"))
         {
-            const string stage = Enter + "click LevelBtn\nwait 3\nkey Return\nwait 1\nclick fightBtn\nwait 1\nclick fightbtn\nwait 60\n";
-            string screen = game.Run(stage + "tree");
+            string screen = game.Run(Game.Menu + "click LevelBtn\nwait 3\nkey Return\nwait 1\nclick fightBtn\nwait 1\nclick fightbtn\nwait 60\ntree");
             Assert.Contains("战斗失败", screen);
             Assert.Null(game.Save("SELECT Star FROM Level WHERE ID=2"));
-
-            Exec(game, "UPDATE Hero SET Lv=20");
-            screen = game.Run(stage + CloseRewards + "tree");
-            Assert.Contains("GComponent BestHeroPanel", screen);
-            Assert.Equal("3", game.Save("SELECT Star FROM Level WHERE ID=2"));
-            Assert.Equal("200", game.Save("SELECT Coin FROM Account"));
-        }
-    }
-
-    // J30: one level-1 hero loses the arena match and a rank star; the level-30 team wins and gains one.
-    [Fact]
-    public void ArenaMatchMovesTheRankStarByTheResult()
-    {
-        using (Game game = NewGame())
-        {
-            const string match = Enter + "click ArenaBtn\nwait 3\nclick BattleBtn\nwait 80\n";
-            Exec(game, "UPDATE Account SET Team='0,601,0,0,0,0', Rank='2,1', HighestRank=2");
-            Assert.Contains("GComponent AILosePanel", game.Run(match + "tree"));
-            Assert.Equal("2,0", game.Save("SELECT Rank FROM Account"));
-
-            Exec(game, "UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=30");
-            Assert.Contains("GComponent AIWinPanel", game.Run(match + "tree"));
-            Assert.Equal("2,1", game.Save("SELECT Rank FROM Account"));
-        }
-    }
-
-    // J41: one level-1 hero loses to a city's AI and robs nothing; the level-30 team destroys it, robs its coin
-    // (recorded in the fight record) and ends on the best-hero screen.
-    [Fact]
-    public void WarCityRobsCoinOnlyWhenWon()
-    {
-        using (Game game = NewGame())
-        {
-            const string city = Enter + "click CountryBtn\nwait 3\nclick FightBtn\nwait 5\nclick city1\nwait 1\nclick fightBtn\nwait 60\n";
-            Exec(game, "UPDATE Account SET Team='0,601,0,0,0,0'");
-            Assert.Contains("战斗失败", game.Run(city + "tree"));
-            Assert.Null(game.Save("SELECT RobbedCoin FROM CountryFightRecord"));
-
-            Exec(game, "UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=30");
-            string screen = game.Run(city + CloseRewards + "tree");
-            Assert.Contains("GComponent BestHeroPanel", screen);
-            string robbed = game.Save("SELECT RobbedCoin FROM CountryFightRecord");
-            Assert.True(int.Parse(robbed) > 0);
-            Assert.Equal(robbed, game.Save("SELECT Coin FROM Account"));
-            Assert.Equal("1", game.Save("SELECT count(*) FROM CountryFight WHERE Bad=1"));
         }
     }
 

@@ -4,22 +4,10 @@ using Xunit;
 
 public class CountryTests
 {
-    const string Enter = "wait 1\nclick StartBtn\nwait 7\nclick CountryBtn\nwait 2\n";
+    const string Enter = Game.Menu + "click CountryBtn\nwait 2\n";
     // The war map; a special event that may turn up is watched first.
     const string War = Enter + "click FightBtn\nwait 3\nclick YesBtn\nwait 10\n";
     const string Missions = Enter + "click SendBtn\nwait 1\n";
-
-    // A save that skipped the guides (nickname skipguide); homeGuide puts the home-base guide back (another nickname).
-    static Game NewGame(bool homeGuide = false)
-    {
-        Game game = new Game();
-        game.Run("wait 1\nclick StartBtn\nwait 1\ntype input/title skipguide\nclick SureBtn\nwait 1");
-        if (homeGuide)
-        {
-            game.Save("UPDATE Account SET Guide='5,2,0,1,0,0,1,1,0,1',NickName='tester'");
-        }
-        return game;
-    }
 
     static string Ago(double hours) { return DateTime.Now.AddHours(-hours).ToString(); }
 
@@ -41,7 +29,7 @@ public class CountryTests
     [Fact]
     public void HomeBaseIsBuiltAtLevelOneAndItsGuideCollectsTheMines()
     {
-        using (Game game = NewGame(true))
+        using (Game game = new Game().Played("UPDATE Account SET Guide='5,2,0,1,0,0,1,1,0,1'"))
         {
             string screen = game.Run(Enter + "tree\nclick NextBtn\nwait 1\nclick NextBtn\nwait 1\nclick NextBtn\nwait 1\ntree");
             Assert.Contains("GComponent CountryPanel \"主公府等级：1\"", screen);
@@ -56,10 +44,10 @@ public class CountryTests
     [Fact]
     public void MinesFillWithTimeUpToTheirCap()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played())
         {
             game.Run(Enter);
-            game.Save("UPDATE Country SET CoinMineGetTime='" + Ago(1) + "',PowerMineGetTime='" + Ago(100) + "'");
+            game.Exec("UPDATE Country SET CoinMineGetTime='" + Ago(1) + "',PowerMineGetTime='" + Ago(100) + "'");
             string screen = game.Run(Enter + "click MineBtn\nwait 1\ntree\nclick coinBtn\nwait 1\nclick powerBtn\nwait 1\ntree");
             // 600 coins and 60 stamina an hour at level 1, stamina kept at 30
             Assert.Contains("\"[color=#FFFFFF,#FFD500]600/3000[/color]\"", screen);
@@ -69,18 +57,26 @@ public class CountryTests
         }
     }
 
+    // One level-1 hero loses to a city's AI and robs nothing; the level-30 team sacks it, takes the coin the city
+    // showed (written in the fight record) and ends on the best-hero screen.
     [Fact]
     public void WarCityIsSackedAndTheWinTakesItsCoin()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played("UPDATE Account SET Team='0,601,0,0,0,0'"))
         {
-            game.Save("UPDATE Hero SET Lv=30");
-            string screen = game.Run(War + "click city1\nwait 0.5\nclick city1\nwait 1\ntree\nclick fightBtn\nwait 60");
+            const string city = War + "click city1\nwait 0.5\nclick city1\nwait 1\ntree\nclick fightBtn\nwait 60\n";
+            Assert.Contains("战斗失败", game.Run(city + "tree"));
+            Assert.Null(game.Save("SELECT RobbedCoin FROM CountryFightRecord"));
+
+            game.Exec("UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=30");
+            string screen = game.Run(city + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree");
             int robbed = Int(game, "SELECT RobbedCoin FROM CountryFightRecord");
             Assert.Contains("GTextField coinCount \"X" + robbed + "\"", screen);
+            Assert.Contains("GComponent BestHeroPanel", screen);
             Assert.True(robbed > 0);
             Assert.Equal(robbed, Int(game, "SELECT Coin FROM Account"));
             Assert.Equal("1", game.Save("SELECT Bad FROM CountryFight WHERE City=1"));
+            Assert.Equal("1", game.Save("SELECT COUNT(*) FROM CountryFight WHERE Bad=1"));
             Assert.Equal("0", game.Save("SELECT RecordType FROM CountryFightRecord"));
         }
     }
@@ -88,22 +84,22 @@ public class CountryTests
     [Fact]
     public void BoxOpensAtFiveSackedCitiesAndTheNextDayResetsTheWar()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played())
         {
             game.Run(War);
-            game.Save("UPDATE CountryFight SET Bad=1 WHERE City<=4");
+            game.Exec("UPDATE CountryFight SET Bad=1 WHERE City<=4");
             string screen = game.Run(War + "tree");
             Assert.Contains("GTextField badNum \"4\"", screen);
             Assert.DoesNotContain("BoxPanel", screen);
 
-            game.Save("UPDATE CountryFight SET Bad=1 WHERE City<=5");
-            screen = game.Run(Enter + "click FightBtn\nwait 3\ntree\nclick BoxBtn\nwait 5\nclick BoxBtn\nwait 1");
+            game.Exec("UPDATE CountryFight SET Bad=1 WHERE City<=5");
+            screen = game.Run(Enter + "click FightBtn\nwait 3\ntree\nclick BoxBtn\nwait 5");
             Assert.Contains("GComponent BoxPanel c1=4/7", screen);
             Assert.Equal("1", game.Save("SELECT BoxIndex FROM Country"));
             Assert.Equal(5000, Int(game, "SELECT Coin FROM Account"));
             Assert.Equal(110, Int(game, "SELECT Power FROM Account"));
 
-            game.Save("UPDATE Account SET LoginDate='" + Ago(24) + "'");
+            game.Exec("UPDATE Account SET LoginDate='" + Ago(24) + "'");
             game.Run(Enter);
             Assert.Equal("0", game.Save("SELECT BoxIndex FROM Country"));
             Assert.Equal("0", game.Save("SELECT COUNT(*) FROM CountryFight WHERE Bad=1"));
@@ -114,10 +110,10 @@ public class CountryTests
     [Fact]
     public void AiRobsAShareOfTheStoresOnceInTwoHoursAndRevengeTakesItBack()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played())
         {
             game.Run(War);
-            game.Save("UPDATE Country SET LastAiFightTime='" + Ago(3) + "',CoinMineMemory=3000,PowerMineMemory=30");
+            game.Exec("UPDATE Country SET LastAiFightTime='" + Ago(3) + "',CoinMineMemory=3000,PowerMineMemory=30");
             string screen = game.Run(Enter + "wait 3\ntree\nclick CountryNoticePanel/CloseBtn\nwait 1\nclick HistoryBtn\nwait 1\nclick RevengeBtn\nwait 3");
             int robbed = Int(game, "SELECT RobbedCoin FROM CountryFightRecord");
             Assert.Contains("GTextField coinCount \"X" + robbed + "\"", screen);
@@ -135,7 +131,7 @@ public class CountryTests
     [Fact]
     public void MissionIsSentAndCollectedWhenItsTimeIsUpRaisingTheLevel()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played())
         {
             game.Run(Missions);
             int row = Row(game, 1);
@@ -143,8 +139,8 @@ public class CountryTests
             Assert.Contains("成功率：[color=#00FF00]高[/color]", screen);
             Assert.Equal("1", game.Save("SELECT HadGet FROM CountryMission WHERE ID=1"));
 
-            game.Save("UPDATE CountryMission SET BeginTime='" + Ago(0.6) + "' WHERE ID=1");
-            game.Save("UPDATE Country SET Exp=395");
+            game.Exec("UPDATE CountryMission SET BeginTime='" + Ago(0.6) + "' WHERE ID=1");
+            game.Exec("UPDATE Country SET Exp=395");
             screen = game.Run(Missions + "tree\nclick missionList/#" + row + "\nwait 1\ntree\nclick YesBtn\nwait 3\ntree");
             Assert.Contains("GTextField time \"可领取\"", screen);
             Assert.Contains("任务成功！\\n边境安定", screen);
@@ -161,7 +157,7 @@ public class CountryTests
     [Fact]
     public void MissionWithoutItsCampIsRefusedAndALowPowerOneAsksFirst()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played())
         {
             game.Run(Missions);
             string screen = game.Run(Missions + Send(Row(game, 3), 1) + "click YesBtn\nwait 1\nclick MissionDetailPanel/CloseBtn\nwait 1\n"

@@ -1,40 +1,15 @@
 // Draws and rewards (jobs J19-J23): pub, forge, lucky draw, the reward pipeline and chests, played from the main
 // menu on a save past the guides; then the rules they rest on. The ToGetReward rules run the game in this process
-// (InProcess, ShopTests.cs) to read the processes it hands to the pipeline.
+// (InProcess, Game.cs) to read the processes it hands to the pipeline.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 public class DrawTests
 {
-    const string Menu = "wait 1\nclick StartBtn\nwait 8\n";
-    const string Pub = Menu + "click PubBtn\nwait 1\n";
-    const string Forge = Menu + "click TreasureBtn\nwait 1\n";
-    const string LuckBox1 = Menu + "click TaskBtn\nwait 1\nclick DailyTaskPanel/box1\nwait 1\nclick LuckNotePanel/button\nclick BeginBtn\nwait 1\n";
-
-    // A save past the guides, logged in today (no daily reset), with the starting team (601, 602).
-    static Game NewGame(params string[] sqls)
-    {
-        Game game = new Game();
-        game.Run("wait 0.2");
-        Exec(game, "UPDATE Account SET Guide='5,2,0,1,1,1,1,1,3,1', NickName='tester', LoginDate='" + DateTime.Now + "'");
-        Exec(game, sqls);
-        return game;
-    }
-
-    static void Exec(Game game, params string[] sqls)
-    {
-        SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
-        foreach (string sql in sqls)
-        {
-            SQLiteQuery q = new SQLiteQuery(db, sql);
-            q.Step();
-            q.Release();
-        }
-        db.Close();
-    }
+    const string Pub = Game.Menu + "click PubBtn\nwait 1\n";
+    const string Forge = Game.Menu + "click TreasureBtn\nwait 1\n";
+    const string LuckBox1 = Game.Menu + "click TaskBtn\nwait 1\nclick DailyTaskPanel/box1\nwait 1\nclick LuckNotePanel/button\nclick BeginBtn\nwait 1\n";
 
     // The pieces a coin draw gave (12 blue, or 10 with a stack of 2 purple), still pieces or gone (10 a star) into a blue
     // hero's or weapon's star; the result is 12.
@@ -49,7 +24,7 @@ public class DrawTests
     [Fact]
     public void PubCoinDrawGivesHeroPiecesAndDiamondDrawAHero()
     {
-        using (Game game = NewGame("UPDATE Account SET Coin=10000, Diamond=100"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Coin=10000, Diamond=100"))
         {
             string screen = game.Run(Pub + "click coinBtn\nwait 8\ntree");
             Assert.Contains("GComponent ShowPubPanel c1=0/3", screen);
@@ -68,7 +43,7 @@ public class DrawTests
     [Fact]
     public void ForgeCoinDrawGivesEquipmentPiecesAndDiamondDrawAWeapon()
     {
-        using (Game game = NewGame("UPDATE Account SET Coin=5000, Diamond=100"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Coin=5000, Diamond=100"))
         {
             string screen = game.Run(Forge + "click coinBtn\nwait 8\ntree");
             Assert.Contains("GComponent ShowPubPanel c1=0/3 c2=1/2 c5=1/2", screen);
@@ -88,7 +63,7 @@ public class DrawTests
     [Fact]
     public void FirstLuckyDrawFindsThreePrizesAndTheTableKeepsTheRound()
     {
-        using (Game game = NewGame("UPDATE DailyTaskProgress SET ActiveCount=30"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE DailyTaskProgress SET ActiveCount=30"))
         {
             string close = "wait 2\nclick OneItemPanel/CloseBtn\nwait 1\n";
             string screen = game.Run(LuckBox1 + "click LuckDrawPanel/box1\n" + close + "click LuckDrawPanel/box4\n" + close + "click LuckDrawPanel/box6\n" + close + "tree");
@@ -99,7 +74,7 @@ public class DrawTests
             Assert.Equal("2", game.Save("SELECT DrawBoxStat1 FROM DailyTaskProgress"));
             Assert.NotEqual("0", game.Save("SELECT Coin FROM Account"));
 
-            screen = game.Run(Menu + "click TaskBtn\nwait 1\nclick DailyTaskPanel/box1\nwait 0.5\ntree");
+            screen = game.Run(Game.Menu + "click TaskBtn\nwait 1\nclick DailyTaskPanel/box1\nwait 0.5\ntree");
             Assert.Contains("今日已开启", screen);
             Assert.DoesNotContain("LuckDrawPanel", screen);
             Assert.Equal(stat, game.Save("SELECT Stat FROM LuckDraw WHERE ID=1"));
@@ -111,12 +86,12 @@ public class DrawTests
     public void AnOwnedHeroFromThePubTurnsToPiecesAndRaisesHisStar()
     {
         string[] owned = { "101", "108", "201", "301", "409" };
-        List<string> sqls = new List<string> { "UPDATE Account SET Diamond=100" };
+        List<string> sqls = new List<string> { Game.Today, "UPDATE Account SET Diamond=100" };
         foreach (string id in owned)
         {
             sqls.Add("INSERT INTO Hero VALUES(" + id + ",1,1,0,'1,1,1,1,1,1','1,1,1,1,1,1')");
         }
-        using (Game game = NewGame(sqls.ToArray()))
+        using (Game game = new Game().Played(sqls.ToArray()))
         {
             string screen = game.Run(Pub + "click diamondBtn\nwait 8\ntree\nclick NewHeroPanel/SureBtn\nwait 3\ntree");
             Assert.Contains("Have=1/2", screen);
@@ -128,22 +103,19 @@ public class DrawTests
         }
     }
 
-    // J23: six stars in the first chapter offer its first box; opened, it lands and is marked, and the next visit
-    // offers the second.
+    // J23: six stars in the first chapter offer its first box; opened, it lands and is marked, the remote's OK closes
+    // it and the second follows, which the OK opens in turn.
     [Fact]
     public void ChapterStarsOfferTheirBoxesTierByTier()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3),(4,3),(5,3),(6,3)"))
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3),(4,3),(5,3),(6,3)"))
         {
-            string open = "click LevelBtn\nwait 3\ntree\nclick BoxBtn\nwait 3\ntree";
-            string screen = game.Run(Menu + open);
+            string screen = game.Run(Game.Menu + "click LevelBtn\nwait 3\ntree\nclick BoxBtn\nwait 3\ntree\nkey Return\nwait 1\ntree\nkey Return\nwait 3\ntree");
             Assert.Contains("GComponent BoxPanel c1=1/7 c2=0/2", screen);
             Assert.Contains("GComponent BoxPanel c1=1/7 c2=1/2", screen);
-            Assert.Equal("2000", game.Save("SELECT Coin FROM Account"));
-            Assert.Equal("1", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
-
-            screen = game.Run(Menu + open);
+            Assert.Contains("GComponent BoxPanel c1=2/7 c2=0/2", screen);
             Assert.Contains("GComponent BoxPanel c1=2/7 c2=1/2", screen);
+            Assert.Equal("2000", game.Save("SELECT Coin FROM Account"));
             Assert.Equal("20", game.Save("SELECT Diamond FROM Account"));
             Assert.Equal("2", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
         }
@@ -153,7 +125,7 @@ public class DrawTests
     [Fact]
     public void DrawsWithoutTheMoneyAreRefusedWithTheShopPrompt()
     {
-        using (Game game = NewGame("UPDATE Account SET Coin=4999, Diamond=99"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Coin=4999, Diamond=99"))
         {
             string screen = game.Run(Pub + "click coinBtn\nwait 1\ntree");
             Assert.Contains("铜钱不足", screen);
@@ -173,7 +145,7 @@ public class DrawTests
     [Fact]
     public void BigDiamondDrawBringsAnOrangeHero()
     {
-        using (Game game = NewGame("UPDATE Account SET Diamond=200"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Diamond=200"))
         {
             string screen = game.Run(Pub + "click diamondBigBtn\nwait 10\ntree");
             Assert.Contains("GComponent ShowPubPanel c1=1/3", screen);
@@ -192,7 +164,7 @@ public class DrawTests
     [Fact]
     public void ACompleteQualityGreysItsDraw()
     {
-        using (Game game = NewGame("UPDATE Account SET Coin=10000, Diamond=200", "UPDATE Hero SET Star=5",
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Coin=10000, Diamond=200", "UPDATE Hero SET Star=5",
             "INSERT INTO Hero VALUES(603,1,5,0,'1,1,1,1,1,1','1,1,1,1,1,1'),(604,1,5,0,'1,1,1,1,1,1','1,1,1,1,1,1')",
             "INSERT INTO Equip(ID,Lv,Star) VALUES(1,1,5),(2,1,5),(8,1,5)"))
         {
@@ -213,9 +185,9 @@ public class DrawTests
     [Fact]
     public void ForgeGuideForgesWeaponEightForFree()
     {
-        using (Game game = NewGame("UPDATE Account SET Guide='4,2,0,1,1,1,1,1,3,1'"))
+        using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Guide='4,2,0,1,1,1,1,1,3,1'"))
         {
-            string screen = game.Run(Menu + "tree\nclick NextBtn\nwait 1\nclick NextBtn\nwait 8\nclick GetEquipPanel/CloseBtn\nwait 1\nclick ShowPubPanel/CloseBtn\nwait 1\ntree");
+            string screen = game.Run(Game.Menu + "tree\nclick NextBtn\nwait 1\nclick NextBtn\nwait 8\nclick GetEquipPanel/CloseBtn\nwait 1\nclick ShowPubPanel/CloseBtn\nwait 1\ntree");
             Assert.Contains("去铁匠铺打造神兵吧", screen);
             Assert.Contains("把神兵交给武将吧", screen);
             Assert.Equal("1", game.Save("SELECT Star FROM Equip WHERE ID=8"));
@@ -229,7 +201,7 @@ public class DrawTests
     [Fact]
     public void LuckyDrawRoundEndsOnABombOrThreePrizesAndANewDayClearsIt()
     {
-        using (Game game = NewGame("UPDATE DailyTaskProgress SET ActiveCount=30",
+        using (Game game = new Game().Played(Game.Today, "UPDATE DailyTaskProgress SET ActiveCount=30",
             "UPDATE Account SET Action='{\"pay\":0,\"nopayday\":0,\"sendherocount\":0,\"sendherodate\":0,\"sendherotoday\":0,\"heroID\":0,\"canshow\":1,\"playdays\":0,\"drawLuck\":1}'"))
         {
             string script = LuckBox1;
@@ -246,8 +218,8 @@ public class DrawTests
             bool bomb = stat.Substring(0, 5).Contains("0");
             Assert.Contains(bomb ? "下次再来挑战吧！" : "太棒了！获得了全部奖励！", screen);
 
-            Exec(game, "UPDATE Account SET LoginDate='" + DateTime.Now.AddDays(-1) + "'");
-            game.Run(Menu);
+            game.Exec("UPDATE Account SET LoginDate='" + DateTime.Now.AddDays(-1) + "'");
+            game.Run(Game.Menu);
             Assert.Null(game.Save("SELECT Stat FROM LuckDraw"));
         }
     }

@@ -1,14 +1,18 @@
-// Test helper: runs the game as the README starts it (dotnet Program.dll), on a data folder of its own,
-// drives it through the console and reads its save.
+// Test helpers: Game runs the game as the README starts it (dotnet Program.dll), on a data folder of its own,
+// drives it through the console and reads its save; InProcess runs it in the test process (for what only code sees).
 using System;
 using System.Diagnostics;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public sealed class Game : IDisposable
 {
+    // From the start screen to the main menu (through the loading screen).
+    public const string Menu = "wait 1\nclick StartBtn\nwait 7\n";
+
     public readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     // Frames without sleeping unless a test needs real time (network time-outs).
     public bool RealTime;
@@ -48,11 +52,42 @@ public sealed class Game : IDisposable
         }
     }
 
+    // The save a first run makes (once; each Played copies it).
+    static readonly Lazy<string> first = new Lazy<string>(() =>
+    {
+        Game game = new Game();
+        game.Run("wait 0.2");
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => game.Dispose();
+        return game.Data;
+    });
+
+    // A save past the guides (so the start goes to the main menu), as a first run made it; sqls change it further.
+    public Game Played(params string[] sqls)
+    {
+        foreach (string file in Directory.GetFiles(first.Value, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(Data, Path.GetRelativePath(first.Value, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to);
+        }
+        Exec("UPDATE Account SET NickName='曹操', Guide='5,2,0,1,0,0,1,1,3,1'");
+        Exec(sqls);
+        return this;
+    }
+
+    // Logged in today: the next start makes no new day.
+    public static string Today { get { return "UPDATE Account SET LoginDate='" + DateTime.Now + "'"; } }
+
     // A value from the save database (sgry/savedata.db in the data folder).
     public string Save(string sql)
     {
+        return Query(Data, sql);
+    }
+
+    public static string Query(string data, string sql)
+    {
         SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(Data, "sgry", "savedata.db"));
+        db.Open(Path.Combine(data, "sgry", "savedata.db"));
         try
         {
             SQLiteQuery q = new SQLiteQuery(db, sql);
@@ -66,8 +101,69 @@ public sealed class Game : IDisposable
         }
     }
 
+    // Changes the save between runs.
+    public void Exec(params string[] sqls)
+    {
+        SQLiteDB db = new SQLiteDB();
+        db.Open(Path.Combine(Data, "sgry", "savedata.db"));
+        foreach (string sql in sqls)
+        {
+            SQLiteQuery q = new SQLiteQuery(db, sql);
+            q.Step();
+            q.Release();
+        }
+        db.Close();
+    }
+
     public void Dispose()
     {
+        try { Directory.Delete(Data, true); } catch (IOException) { }
+    }
+}
+
+// The game run in this process on a data folder of its own (scene 0 as GameStart builds it, offline).
+public sealed class InProcess : IDisposable
+{
+    public readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    readonly string oldData = Environment.GetEnvironmentVariable("GAME_DATA");
+
+    public InProcess()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA", Data);
+        Player.RealTime = false;
+        Player.Reset();
+        Player.Start(() =>
+        {
+            new GameObject("Main Camera").AddComponent<Camera>();
+            GameObject obj = new GameObject("GameManager");
+            obj.AddComponent<UIManager>();
+            obj.AddComponent<AudioSource>();
+            obj.AddComponent<AudioManager>();
+            obj.AddComponent<GameManager>();
+        });
+        Run("wait 0.2");
+    }
+
+    // Console commands, one a line; returns what they printed.
+    public string Run(string script)
+    {
+        string output = "";
+        foreach (string line in script.Split('\n'))
+        {
+            output += Player.Execute(line);
+        }
+        return output;
+    }
+
+    public string Save(string sql)
+    {
+        return Game.Query(Data, sql);
+    }
+
+    public void Dispose()
+    {
+        Player.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA", oldData);
         try { Directory.Delete(Data, true); } catch (IOException) { }
     }
 }

@@ -1,40 +1,23 @@
 // Team, heroes, fixed equipment, divine weapons, special heroes, dictionary and bag (jobs J33-J39), then the rules
 // they rest on. The job tests play the program from the start screen on a save past the guides; the rule tests run
-// the game in this process (InProcess, ShopTests.cs) to read values a screen only shows in part.
+// the game in this process (InProcess, Game.cs) to read values a screen only shows in part.
 using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 public class HeroTests
 {
-    // The start screen, the main menu, then the script; sql prepares the save (guides over) before the run.
-    static string Play(Game game, string script, params string[] sql)
-    {
-        game.Run("wait 0.2");
-        SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
-        foreach (string s in new List<string>(sql) { "UPDATE Account SET Guide='5,2,0,1,0,0,1,1,3,1'" })
-        {
-            SQLiteQuery q = new SQLiteQuery(db, s);
-            q.Step();
-            q.Release();
-        }
-        db.Close();
-        return game.Run("wait 1\nclick StartBtn\nwait 7\n" + script);
-    }
-
     const string Hero101 = "INSERT INTO Hero VALUES(101,1,1,0,'1,1,1,1,1,1','1,1,1,1,1,1')";
 
     // J33: a hero goes into an empty slot and out again; the account's fight power follows.
     [Fact]
     public void TeamTakesAHeroInAndOutAndTheFightPowerFollows()
     {
-        using (Game game = new Game())
+        using (Game game = new Game().Played(Hero101))
         {
-            string screen = Play(game, "click TeamBtn\nwait 0.5\nclick TeamPanel/pos1\nwait 0.5\nclick ChooseHeroPanel/heroList/#0\nwait 3\ntree", Hero101);
+            string screen = game.Run(Game.Menu + "click TeamBtn\nwait 0.5\nclick TeamPanel/pos1\nwait 0.5\nclick ChooseHeroPanel/heroList/#0\nwait 3\ntree");
             Assert.Contains("fightpower \"1008\"", screen);
             Assert.Equal("101,601,0,0,602,0", game.Save("SELECT Team FROM Account"));
-            screen = game.Run("wait 1\nclick StartBtn\nwait 7\nclick TeamBtn\nwait 0.5\nclick TeamPanel/pos1\nwait 0.5\nclick Down\nwait 0.5\ntree");
+            screen = game.Run(Game.Menu + "click TeamBtn\nwait 0.5\nclick TeamPanel/pos1\nwait 0.5\nclick Down\nwait 0.5\ntree");
             Assert.Contains("fightpower \"580\"", screen);
             Assert.Equal("0,601,0,0,602,0", game.Save("SELECT Team FROM Account"));
         }
@@ -45,10 +28,10 @@ public class HeroTests
     [Fact]
     public void HeroScreenShowsTheHeroAndTrainingTakesAHero()
     {
-        using (Game game = new Game())
+        using (Game game = new Game().Played(Hero101, "INSERT INTO Train VALUES(1,0,'0',0,0)"))
         {
-            string screen = Play(game, "click HeroBtn\nwait 0.5\nclick HeroPanel/heroList/#2\nwait 0.5\ntree\nclick HeroPanel/CloseBtn\nwait 0.5\n"
-                + "click TrainBtn\nwait 0.5\nclick TrainPanel/pos1\nwait 0.5\nclick ChooseHeroPanel/heroList/#0\nwait 0.5\ntree", Hero101, "INSERT INTO Train VALUES(1,0,'0',0,0)");
+            string screen = game.Run(Game.Menu + "click HeroBtn\nwait 0.5\nclick HeroPanel/heroList/#2\nwait 0.5\ntree\nclick HeroPanel/CloseBtn\nwait 0.5\n"
+                + "click TrainBtn\nwait 0.5\nclick TrainPanel/pos1\nwait 0.5\nclick ChooseHeroPanel/heroList/#0\nwait 0.5\ntree");
             Assert.Contains("Name \"关羽\"", screen);
             Assert.Contains("skill2 \"鼓舞\" quality=3/4 lock=1/2", screen);
             Assert.Contains("lv \"(2星解锁)\"", screen);
@@ -63,10 +46,10 @@ public class HeroTests
     [Fact]
     public void FixedEquipLevelsForCoinsAndIsRefusedWithout()
     {
-        using (Game game = new Game())
+        using (Game game = new Game().Played("UPDATE Account SET Coin=200"))
         {
-            string screen = Play(game, "click HeroBtn\nwait 0.5\nclick HeroPanel/fixedequip1\nwait 0.5\nclick FixedEquipPanel/button\nwait 3\n"
-                + "click FixedEquipPanel/button\nwait 0.5\ntree", "UPDATE Account SET Coin=200");
+            string screen = game.Run(Game.Menu + "click HeroBtn\nwait 0.5\nclick HeroPanel/fixedequip1\nwait 0.5\nclick FixedEquipPanel/button\nwait 3\n"
+                + "click FixedEquipPanel/button\nwait 0.5\ntree");
             Assert.Equal("80", game.Save("SELECT Coin FROM Account"));
             Assert.Equal("2,1,1,1,1,1", game.Save("SELECT FixedEquipLv FROM Hero WHERE ID=601"));
             Assert.Contains("铜钱不足", screen);
@@ -77,10 +60,10 @@ public class HeroTests
     [Fact]
     public void WeaponIsWornAndLevelsWithMaterial()
     {
-        using (Game game = new Game())
+        using (Game game = new Game().Played("INSERT INTO Equip VALUES(1,1,1,0)", "INSERT INTO Metiarial VALUES(1,5)"))
         {
-            Play(game, "click HeroBtn\nwait 0.5\nclick HeroPanel/changeBtn\nwait 0.5\nclick ChangeEquipPanel/itemList/#0\nwait 1\n"
-                + "click HeroPanel/equipBtn\nwait 0.5\nclick EquipPanel/button\nwait 4", "INSERT INTO Equip VALUES(1,1,1,0)", "INSERT INTO Metiarial VALUES(1,5)");
+            game.Run(Game.Menu + "click HeroBtn\nwait 0.5\nclick HeroPanel/changeBtn\nwait 0.5\nclick ChangeEquipPanel/itemList/#0\nwait 1\n"
+                + "click HeroPanel/equipBtn\nwait 0.5\nclick EquipPanel/button\nwait 4");
             Assert.Equal("601", game.Save("SELECT Host FROM Equip"));
             Assert.Equal("2", game.Save("SELECT Lv FROM Equip"));
             Assert.Equal("4", game.Save("SELECT Count FROM Metiarial"));
@@ -91,10 +74,9 @@ public class HeroTests
     [Fact]
     public void SpecialHeroUnlocksAndLevels()
     {
-        using (Game game = new Game())
+        using (Game game = new Game().Played("UPDATE Account SET Coin=600"))
         {
-            Play(game, "click SpecialBtn\nwait 1\nclick hero2/buttonBg\nwait 0.5\nclick UnlockHeroPanel/button\nwait 0.5\nclick hero2/buttonBg\nwait 3",
-                "UPDATE Account SET Coin=600");
+            game.Run(Game.Menu + "click SpecialBtn\nwait 1\nclick hero2/buttonBg\nwait 0.5\nclick UnlockHeroPanel/button\nwait 0.5\nclick hero2/buttonBg\nwait 3");
             Assert.Equal("2", game.Save("SELECT Lv FROM SpecialHero WHERE ID=2"));
             Assert.Equal("100", game.Save("SELECT Coin FROM Account"));
         }
@@ -104,9 +86,9 @@ public class HeroTests
     [Fact]
     public void DictionaryMarksTheOwnedHeroes()
     {
-        using (Game game = new Game())
+        using (Game game = new Game().Played())
         {
-            string screen = Play(game, "click DicBtn\nwait 0.5\nclick dicContent/shu\nwait 0.5\ntree");
+            string screen = game.Run(Game.Menu + "click DicBtn\nwait 0.5\nclick dicContent/shu\nwait 0.5\ntree");
             Assert.Contains("\"关羽\" c3=1/2", screen);
             Assert.Contains("\"周仓\" c3=0/2", screen);
         }
@@ -116,12 +98,11 @@ public class HeroTests
     [Fact]
     public void BagOpensAChestAndSellsAMaterial()
     {
-        using (Game game = new Game())
+        using (Game game = new Game().Played("INSERT INTO Chest VALUES(1,1)", "INSERT INTO Metiarial VALUES(22,3)",
+                "INSERT INTO SpecialHero VALUES(1,2,10,1)", "INSERT INTO SpecialHero VALUES(2,2,10,1)", "INSERT INTO SpecialHero VALUES(3,2,10,1)"))
         {
-            Play(game, "click BagBtn\nwait 0.5\nclick BagPanel/itemList/#0\nwait 0.5\nclick saleBtn\nwait 2\nclick OneItemPanel/CloseBtn\nwait 1\n"
-                + "click BagPanel/itemList/#0\nwait 0.5\nclick saleBtn\nwait 0.5\nclick YesBtn\nwait 0.5",
-                "INSERT INTO Chest VALUES(1,1)", "INSERT INTO Metiarial VALUES(22,3)",
-                "INSERT INTO SpecialHero VALUES(1,2,10,1)", "INSERT INTO SpecialHero VALUES(2,2,10,1)", "INSERT INTO SpecialHero VALUES(3,2,10,1)");
+            game.Run(Game.Menu + "click BagBtn\nwait 0.5\nclick BagPanel/itemList/#0\nwait 0.5\nclick saleBtn\nwait 2\nclick OneItemPanel/CloseBtn\nwait 1\n"
+                + "click BagPanel/itemList/#0\nwait 0.5\nclick saleBtn\nwait 0.5\nclick YesBtn\nwait 0.5");
             Assert.Equal("0", game.Save("SELECT Count FROM Chest"));
             Assert.Equal("0", game.Save("SELECT Count FROM Metiarial"));
             int coin = int.Parse(game.Save("SELECT Coin FROM Account"));

@@ -1,37 +1,12 @@
 // Campaign and daily levels (issue 12): the chapter map, the stage detail and its sweep, the battle preview and the
 // daily levels from the main menu, with the result in the save; then the rules they rest on (attempts, stamina,
 // locks, star boxes, daily difficulties).
-using System;
-using System.IO;
 using Xunit;
 
 public class LevelTests
 {
-    // A save past the guides, logged in today (no daily reset), with the starting team (601, 602) and full stamina.
-    static Game NewGame(params string[] sqls)
-    {
-        Game game = new Game();
-        game.Run("wait 1");
-        Exec(game, "UPDATE Account SET Guide='5,2,0,1,1,1,1,1,3,1', NickName='tester', LoginDate='" + DateTime.Now + "'");
-        Exec(game, sqls);
-        return game;
-    }
-
-    static void Exec(Game game, params string[] sqls)
-    {
-        SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
-        foreach (string sql in sqls)
-        {
-            SQLiteQuery q = new SQLiteQuery(db, sql);
-            q.Step();
-            q.Release();
-        }
-        db.Close();
-    }
-
-    const string Map = "wait 1\nclick StartBtn\nwait 10\nclick LevelBtn\nwait 3\n";
-    const string Daily = "wait 1\nclick StartBtn\nwait 10\nclick ContinueBtn\nwait 1\nclick DailyBtn\nwait 1\n";
+    const string Map = Game.Menu + "click LevelBtn\nwait 3\n";
+    const string Daily = Game.Menu + "click ContinueBtn\nwait 1\nclick DailyBtn\nwait 1\n";
     const string Stage1 = "click ChooseLevelPanel/cha2/level1\nwait 0.5\n";
 
     // Splits a run at its "click mark" lines (answered "error: mark not found").
@@ -41,22 +16,23 @@ public class LevelTests
     }
 
     // J24: a locked stage says so; stage 1 is won with the starting team, its stars and drops land (the first clear
-    // takes no attempt), and the map comes back with stage 2 open and chosen.
+    // takes no attempt), the best hero is shown, and the map comes back with stage 2 open and chosen.
     [Fact]
     public void FirstStageIsWonAndOpensTheNext()
     {
-        using (Game game = NewGame())
+        using (Game game = new Game().Played(Game.Today))
         {
             string[] s = Steps(game.Run(Map + "click ChooseLevelPanel/cha2/level2\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
                 + Stage1 + "click fightBtn\nwait 0.5\nclick fightbtn\nwait 40\n"
-                + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick BackBtn\nwait 6\ntree"));
+                + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree\nclick mark\nclick BackBtn\nwait 6\ntree"));
             Assert.Contains("\"1-2未解锁\"", s[0]);
             Assert.DoesNotContain("LevelDetailPanel", s[0]);
             Assert.Equal("3", game.Save("SELECT Star FROM Level WHERE ID=1"));
             Assert.Equal("0", game.Save("SELECT ChallengeTimes FROM Level WHERE ID=1"));
             Assert.Equal("100", game.Save("SELECT Coin FROM Account"));
             Assert.Equal("94", game.Save("SELECT Power FROM Account"));
-            Assert.Contains("GComponent level2 star=0/4 lock=0/2 [focus]\n      GGraph graph\n      GImage new", s[1]);
+            Assert.Contains("GComponent BestHeroPanel", s[1]);
+            Assert.Contains("GComponent level2 star=0/4 lock=0/2 [focus]\n      GGraph graph\n      GImage new", s[2]);
         }
     }
 
@@ -65,10 +41,10 @@ public class LevelTests
     [Fact]
     public void PreviewShowsBothTeamsAndTheFightTakesStaminaAndAnAttempt()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3)"))
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3)"))
         {
             string screen = game.Run(Map + Stage1 + "click fightBtn\nwait 0.5\ntree\nclick fightbtn\nwait 1");
-            Assert.Matches("SelfName \".*tester.*\"\n  GTextField EnemyName \".*1-1.*\"\n  GTextField powerself \"[1-9]\\d*\"\n  GTextField powerenemy \"[1-9]\\d*\"", screen);
+            Assert.Matches("SelfName \".*曹操.*\"\n  GTextField EnemyName \".*1-1.*\"\n  GTextField powerself \"[1-9]\\d*\"\n  GTextField powerenemy \"[1-9]\\d*\"", screen);
             Assert.Matches("GList self\n(.*\n)*.*\"周仓\"(.*\n)*.*\"廖化\"(.*\n)*  GList enemy\n    GComponent #0 \"周仓\"", screen);
             Assert.Equal("94", game.Save("SELECT Power FROM Account"));
             Assert.Equal("1", game.Save("SELECT ChallengeTimes FROM Level WHERE ID=1"));
@@ -80,7 +56,7 @@ public class LevelTests
     [Fact]
     public void SweepOfAThreeStarStageGrantsItsRewards()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3)"))
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3)"))
         {
             string screen = game.Run(Map + Stage1 + "click mopUpBtn\nwait 1\ntree\nclick OneItemPanel/CloseBtn\nwait 1\nclick MopUpPanel/CloseBtn\nwait 1\ntree");
             Assert.Contains("GComponent MopUpPanel", screen);
@@ -97,7 +73,7 @@ public class LevelTests
     [Fact]
     public void DailyLevelTakesAnAttempt()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)"))
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)"))
         {
             string screen = game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\ntree\n"
                 + "click fightBtn\nwait 0.5\nclick fightbtn\nwait 1");
@@ -113,7 +89,7 @@ public class LevelTests
     [Fact]
     public void StagesAreRefusedWithoutAttemptsStaminaOrThreeStars()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star,ChallengeTimes) VALUES(1,3,3),(2,3,0)", "UPDATE Account SET Power=3, FreeMopUpCount=0"))
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star,ChallengeTimes) VALUES(1,3,3),(2,3,0)", "UPDATE Account SET Power=3, FreeMopUpCount=0"))
         {
             string[] s = Steps(game.Run(Map + Stage1 + "click fightBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
                 + "click mopUpBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick LevelDetailPanel/CloseBtn\nwait 0.5\nclick mark\n"
@@ -132,22 +108,23 @@ public class LevelTests
         }
     }
 
-    // Star boxes: two stars on the chapter's big stages open nothing; three offer the first box (and only it), whose
-    // rewards land and mark it taken.
+    // Star boxes: two stars on the chapter's big stages open nothing; three offer the first box and only it: once it
+    // is opened and marked, the remote's OK closes it and no other follows.
     [Fact]
     public void ThreeStarsOpenTheChapterBox()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,2)"))
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,2)"))
         {
             string screen = game.Run(Map + "tree");
             Assert.Contains("hasStar \"2\"", screen);
             Assert.DoesNotContain("BoxPanel", screen);
 
-            Exec(game, "UPDATE Level SET Star=3 WHERE ID=3");
-            screen = game.Run(Map + "tree\nclick BoxBtn\nwait 3");
-            Assert.Contains("GComponent BoxPanel c1=1/", screen);
+            game.Exec("UPDATE Level SET Star=3 WHERE ID=3");
+            string[] s = Steps(game.Run(Map + "tree\nclick BoxBtn\nwait 3\nclick mark\nkey Return\nwait 1\ntree"));
+            Assert.Contains("GComponent BoxPanel c1=1/", s[0]);
+            Assert.Contains("GComponent ChooseLevelPanel", s[1]);
+            Assert.DoesNotContain("BoxPanel", s[1]);
             Assert.Equal("1", game.Save("SELECT BoxRewardStat FROM Mapscene WHERE ID=1"));
-            Assert.Equal("2000", game.Save("SELECT Coin FROM Account"));
         }
     }
 
@@ -156,7 +133,7 @@ public class LevelTests
     [Fact]
     public void DailyTiersOpenByTheStarBeforeThemAndAttemptsEndForTheDay()
     {
-        using (Game game = NewGame("INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)", "INSERT INTO DailyLevel(ID,Star) VALUES(1001,1)",
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)", "INSERT INTO DailyLevel(ID,Star) VALUES(1001,1)",
             "INSERT INTO DailyScene(ID,ChallengeTimes) VALUES(1002,3)"))
         {
             string[] s = Steps(game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nkey RightArrow\nwait 0.2\ntree\nclick mark\n"

@@ -8,9 +8,9 @@ public class RemoteTests
     [Fact]
     public void KeysWalkTheShopPacksOpenTheQuestionAndBackOut()
     {
-        using (Game game = ShopTests.Played(new Game()))
+        using (Game game = new Game().Played())
         {
-            string[] screens = game.Run(ShopTests.Enter + "click ShopBtn\nwait 1\ntree\nkey RightArrow\nkey RightArrow\nkey DownArrow\ntree\n"
+            string[] screens = game.Run(Game.Menu + "click ShopBtn\nwait 1\ntree\nkey RightArrow\nkey RightArrow\nkey DownArrow\ntree\n"
                 + "key Return\nwait 0.5\ntree\nkey Escape\nwait 0.5\nkey LeftArrow\ntree\nkey Escape\nwait 1\ntree").Split("GComponent MainMenu");
             Assert.Contains("GButton button3 [focus]", screens[1]);
             Assert.Contains("GButton button5 [focus]", screens[2]);

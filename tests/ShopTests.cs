@@ -1,49 +1,24 @@
 // Shop, order recovery, mail, gift codes and the flash-sale hero (jobs J14-J18).
 // Most tests drive the program through the console; the pay stand-in can only be switched to paid from this
-// process, so those few run the game here (InProcess below).
+// process, so those few run the game here (InProcess, Game.cs).
 extern alias server;
 using System;
-using System.IO;
 using System.Linq;
 using GSDKUnityLib;
 using GSDKUnityLib.Pay;
 using GSDKUnityLib.Pay.CheckOrder;
-using UnityEngine;
 using Xunit;
 using Stub = server::StubServer;
 
 public class ShopTests
 {
-    internal const string Enter = "wait 1\nclick StartBtn\nwait 7\n";
-
-    // A save past the guides, made by a first run (so the start goes to the main menu).
-    internal static Game Played(Game game)
-    {
-        game.Run("wait 0.2");
-        Exec(game, "UPDATE Account SET NickName='曹操', Guide='5,2,0,1,0,0,1,1,3,1'");
-        return game;
-    }
-
-    static void Exec(Game game, params string[] sqls)
-    {
-        SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(game.Data, "sgry", "savedata.db"));
-        foreach (string sql in sqls)
-        {
-            SQLiteQuery q = new SQLiteQuery(db, sql);
-            q.Step();
-            q.Release();
-        }
-        db.Close();
-    }
-
     // J14: a pack bought from the main menu's shop ends unpaid: the pay code's failure, no diamonds, no payment.
     [Fact]
     public void PurchaseFromTheShopEndsUnpaid()
     {
-        using (Game game = Played(new Game()))
+        using (Game game = new Game().Played())
         {
-            string screen = game.Run(Enter + "click ShopBtn\nwait 1\nclick button1\nwait 0.5\ntree\nclick YesBtn\nwait 1");
+            string screen = game.Run(Game.Menu + "click ShopBtn\nwait 1\nclick button1\nwait 0.5\ntree\nclick YesBtn\nwait 1");
             Assert.Contains("是否花费5元购买", screen);
             Assert.Contains("支付失败~~", game.Log);
             Assert.Equal("0", game.Save("SELECT Diamond FROM Account"));
@@ -63,9 +38,9 @@ public class ShopTests
             d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 1, title = "补偿", content = "请收下", award = "[{\"Type\":2,\"Count\":50}]" });
             d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 2, title = "公告", content = "无奖励", award = "[]" });
         }))
-        using (Game game = Played(online.Game()))
+        using (Game game = online.Game().Played())
         {
-            string screen = game.Run("wait 2\nkey LeftArrow\nkey Return\nwait 8\nclick MailBtn\nwait 2\ntree\nkey Return\nwait 1\nkey Return\nwait 2\ntree", "--online");
+            string screen = game.Run("wait 1\nkey LeftArrow\nkey Return\nwait 8\nclick MailBtn\nwait 1\ntree\nkey Return\nwait 1\nkey Return\nwait 1\ntree", "--online");
             Assert.Contains("邮件数:2", screen);
             Assert.Contains("GButton #0 \"补偿\" c2=0/2 c3=0/2 [focus]", screen);
             Assert.Contains("GComponent MailDetailPanel \"补偿\" c1=1/3", screen);
@@ -78,11 +53,11 @@ public class ShopTests
     [Fact]
     public void LocalGiftCodeGrantsItsCoinsOnce()
     {
-        using (Game game = Played(new Game()))
+        using (Game game = new Game().Played())
         {
             game.Env["GAME_CHANNEL"] = "HebeGameTV";
             const string code = "type scaler/giftLeft/input/title {0}\nclick Button\nwait 1\n";
-            string screen = game.Run(Enter + "click GiftBtn\nwait 1\n" + string.Format(code, "C001") + "tree\nclick OneItemPanel/CloseBtn\nwait 1\n"
+            string screen = game.Run(Game.Menu + "click GiftBtn\nwait 1\n" + string.Format(code, "C001") + "tree\nclick OneItemPanel/CloseBtn\nwait 1\n"
                 + string.Format(code, "C001") + "tree\nclick YesBtn\nwait 1\n" + string.Format(code, "C999") + "tree");
             Assert.Contains("铜钱X100000", screen);
             Assert.Equal(2, screen.Split("content \"礼包码不正确\"").Length - 1);
@@ -95,10 +70,10 @@ public class ShopTests
     public void OnlineGiftCodeIsGrantedOnce()
     {
         using (Online online = new Online(d => d.giftcodes.Add(new Stub.GiftCode { code = "GIFT100", type = 2, num = 100, name = "元宝" })))
-        using (Game game = Played(online.Game()))
+        using (Game game = online.Game().Played())
         {
-            const string code = "type scaler/giftLeft/input/title GIFT100\nclick Button\nwait 2\n";
-            string screen = game.Run(Enter + "click GiftBtn\nwait 1\n" + code + "click OneItemPanel/CloseBtn\nwait 1\n" + code + "tree");
+            const string code = "type scaler/giftLeft/input/title GIFT100\nclick Button\nwait 1\n";
+            string screen = game.Run(Game.Menu + "click GiftBtn\nwait 1\n" + code + "click OneItemPanel/CloseBtn\nwait 1\n" + code + "tree");
             Assert.Contains("content \"礼包码已使用\"", screen);
             Assert.Equal("100", game.Save("SELECT Diamond FROM Account"));
             Assert.True(online.Data.giftcodes.Single().used);
@@ -110,19 +85,19 @@ public class ShopTests
     [Fact]
     public void FlashSaleHeroIsBoughtWithEnoughDiamondsOnly()
     {
-        using (Game game = Played(new Game()))
+        using (Game game = new Game().Played())
         {
-            game.Run(Enter);
-            Exec(game, "UPDATE Account SET Action=json_set(Action,'$.heroID',601,'$.canshow',0,'$.sendherocount',1,'$.sendherodate','" + DateTime.Now + "')");
+            game.Run(Game.Menu);
+            game.Exec("UPDATE Account SET Action=json_set(Action,'$.heroID',601,'$.canshow',0,'$.sendherocount',1,'$.sendherodate','" + DateTime.Now + "')");
             const string buy = "click SendHeroBtn\nwait 1\nclick buyBtn\nwait 1\ntree\n";
-            string screen = game.Run(Enter + buy + "click YesBtn\nwait 1");
+            string screen = game.Run(Game.Menu + buy + "click YesBtn\nwait 1");
             Assert.Contains("GButton SendHeroBtn \"29:", screen);
             Assert.Contains("元宝不足\\n是否花费20元购买", screen);
             Assert.Contains("支付失败~~", game.Log);
             Assert.Contains("\"heroID\":601", game.Save("SELECT Action FROM Account"));
 
-            Exec(game, "UPDATE Account SET Diamond=200");
-            screen = game.Run(Enter + buy + "wait 3\ntree");
+            game.Exec("UPDATE Account SET Diamond=200");
+            screen = game.Run(Game.Menu + buy + "wait 3\ntree");
             Assert.DoesNotContain("SendHeroBtn", screen.Substring(screen.LastIndexOf("GComponent MainMenu")));
             Assert.Equal("20", game.Save("SELECT Diamond FROM Account"));
             Assert.Equal("2", game.Save("SELECT Star FROM Hero WHERE ID=601"));
@@ -143,9 +118,9 @@ public class ShopTests
             d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 2, title = "已领", award = "[{\"Type\":2,\"Count\":70}]", status = 2, time = 300 });
             d.accounts[0].characters[0].mails.Add(new Stub.Mail { id = 3, title = "新", award = "[{\"Type\":2,\"Count\":30},{\"Type\":1,\"Count\":500}]", time = 200 });
         }))
-        using (Game game = Played(online.Game()))
+        using (Game game = online.Game().Played())
         {
-            string screen = game.Run("wait 2\nkey LeftArrow\nkey Return\nwait 8\nclick MailBtn\nwait 2\ntree\nclick takeall\nwait 2\ntree", "--online");
+            string screen = game.Run("wait 1\nkey LeftArrow\nkey Return\nwait 8\nclick MailBtn\nwait 1\ntree\nclick takeall\nwait 1\ntree", "--online");
             Assert.Matches("#0 \"新\"[^#]*#1 \"旧\"[^#]*#2 \"已领\"", screen);
             Assert.Contains("diamond \"80\"", screen);
             Assert.Contains("coin \"500\"", screen);
@@ -158,11 +133,11 @@ public class ShopTests
     [Fact]
     public void LocalGiftCodesOfEachTableGrantTheirTypeOnce()
     {
-        using (Game game = Played(new Game()))
+        using (Game game = new Game().Played())
         {
             game.Env["GAME_CHANNEL"] = "HebeGameTV";
             const string code = "type scaler/giftLeft/input/title {0}\nclick Button\nwait 1\nclick CloseBtn\nwait 1\n";
-            string screen = game.Run(Enter + "click GiftBtn\nwait 1\n" + string.Format(code, "N31") + string.Format(code, "666666")
+            string screen = game.Run(Game.Menu + "click GiftBtn\nwait 1\n" + string.Format(code, "N31") + string.Format(code, "666666")
                 + "type scaler/giftLeft/input/title N31\nclick Button\nwait 1\ntree");
             Assert.Contains("content \"礼包码不正确\"", screen);
             Assert.Equal("5100", game.Save("SELECT Diamond FROM Account"));
@@ -262,58 +237,5 @@ public class ShopTests
             GameManager.savedata.SetAction(action.Replace(date, DateTime.Parse(date).AddMinutes(-31).ToString()), false, false);
             Assert.Contains("c1=1/2", game.Run("wait 0.5\ntree"));
         }
-    }
-}
-
-// The game run in this process on a data folder of its own (scene 0 as GameStart builds it, offline).
-public sealed class InProcess : IDisposable
-{
-    public readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-    readonly string oldData = Environment.GetEnvironmentVariable("GAME_DATA");
-
-    public InProcess()
-    {
-        Environment.SetEnvironmentVariable("GAME_DATA", Data);
-        Player.RealTime = false;
-        Player.Reset();
-        Player.Start(() =>
-        {
-            new GameObject("Main Camera").AddComponent<Camera>();
-            GameObject obj = new GameObject("GameManager");
-            obj.AddComponent<UIManager>();
-            obj.AddComponent<AudioSource>();
-            obj.AddComponent<AudioManager>();
-            obj.AddComponent<GameManager>();
-        });
-        Run("wait 0.2");
-    }
-
-    // Console commands, one a line; returns what they printed.
-    public string Run(string script)
-    {
-        string output = "";
-        foreach (string line in script.Split('\n'))
-        {
-            output += Player.Execute(line);
-        }
-        return output;
-    }
-
-    public string Save(string sql)
-    {
-        SQLiteDB db = new SQLiteDB();
-        db.Open(Path.Combine(Data, "sgry", "savedata.db"));
-        SQLiteQuery q = new SQLiteQuery(db, sql);
-        string v = q.Step() ? q.GetString(sql.Substring(7, sql.IndexOf(" FROM ", StringComparison.Ordinal) - 7)) : null;
-        q.Release();
-        db.Close();
-        return v;
-    }
-
-    public void Dispose()
-    {
-        Player.Reset();
-        Environment.SetEnvironmentVariable("GAME_DATA", oldData);
-        try { Directory.Delete(Data, true); } catch (IOException) { }
     }
 }

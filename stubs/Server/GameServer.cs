@@ -52,21 +52,6 @@ namespace StubServer
             lock (sessions) foreach (Session s in sessions.ToArray()) s.socket.Shutdown(SocketShutdown.Both);
         }
 
-        // Adds a mail for a character and tells the character's player when online.
-        public void AddMail(long characterId, Mail mail)
-        {
-            lock (store)
-            {
-                store.Refresh();
-                mail.id = store.NextMailId();
-                if (mail.time == 0) mail.time = Store.Now();
-                store.Character(characterId).mails.Add(mail);
-                store.newMails.Add(mail);
-                store.Save();
-                Announce();
-            }
-        }
-
         void Announce()
         {
             foreach (Mail m in store.newMails)

@@ -7,11 +7,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading;
+using CyvaTec.Games.Runtime.Security;
 
 namespace StubServer
 {
@@ -120,17 +120,12 @@ namespace StubServer
             return form;
         }
 
-        public static string Md5(string text)
-        {
-            return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
-        }
-
         // The token of the cloud saves and of the login: MD5 of the text's characters sorted.
         public static string SortedMd5(string text)
         {
             char[] chars = text.ToCharArray();
             Array.Sort(chars);
-            return Md5(new string(chars));
+            return ClientCredentials.Md5(new string(chars));
         }
 
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -148,11 +143,11 @@ namespace StubServer
                 case "gateway.game.example/api/getannouncechannel":
                     return Json(new { status = true, data = data.announcements });
                 case "gateway.game.example/api/getdata1":
-                    if (!q.TryGetValue("Where", out v) || q["token"] != Md5(q["TableName"] + v + q["time"] + SignKey)) return Json(new { status = 0 });
+                    if (!q.TryGetValue("Where", out v) || q["token"] != ClientCredentials.Md5(q["TableName"] + v + q["time"] + SignKey)) return Json(new { status = 0 });
                     string name = JsonDocument.Parse(v).RootElement.GetProperty("AccountName").GetString();
                     return Json(new { status = 1, data = data.cdkaccounts.Where(a => a.Key == name).Select(a => new { AccountID = a.Value }) });
                 case "gateway.game.example/account/createrole":
-                    if (q["token"] != Md5(q["AccountName"] + q["time"] + SignKey)) return Json(new { status = 0 });
+                    if (q["token"] != ClientCredentials.Md5(q["AccountName"] + q["time"] + SignKey)) return Json(new { status = 0 });
                     if (data.cdkaccounts.ContainsKey(q["AccountName"])) return Json(new { status = -2 });
                     string id = (1001 + data.cdkaccounts.Count).ToString();
                     data.cdkaccounts[q["AccountName"]] = id;

@@ -115,7 +115,5 @@ namespace StubServer
         public Character Character(long id) { return data.accounts.SelectMany(a => a.characters).FirstOrDefault(c => c.id == id); }
 
         public long NextCharacterId() { return data.accounts.SelectMany(a => a.characters).Select(c => c.id).DefaultIfEmpty(0).Max() + 1; }
-
-        public long NextMailId() { return data.accounts.SelectMany(a => a.characters).SelectMany(c => c.mails).Select(m => m.id).DefaultIfEmpty(0).Max() + 1; }
     }
 }

@@ -9,7 +9,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    // OutQuad is also the default ease.
+    // The only ease here, and the default.
     public enum Ease
     {
         OutQuad
@@ -18,7 +18,6 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal object target;
-        internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
         internal float duration;
         internal float elapsed;
@@ -27,26 +26,17 @@ namespace DG.Tweening
         internal abstract void Apply(float progress);
     }
 
-    public abstract class Tweener : Tween
-    {
-    }
-
-    // Tweens advance in the Player.OnFrame hooks by the scaled Time.deltaTime.
+    // Tweens advance once a frame (Player.EachFrame) by the scaled Time.deltaTime.
     public static class DOTween
     {
         private static readonly List<Tween> tweens = new List<Tween>();
-        private static bool hooked;
 
         public static TweenerCore<int, int, NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
         {
             TweenerCore<int, int, NoOptions> tween = new TweenerCore<int, int, NoOptions>(getter(), endValue, setter);
             tween.duration = duration;
-            if (!hooked)
-            {
-                Player.OnFrame += Update;
-                hooked = true;
-            }
             tweens.Add(tween);
+            Player.EachFrame(() => Step(tween));
             return tween;
         }
 
@@ -61,40 +51,35 @@ namespace DG.Tweening
             return tweens.RemoveAll(t => t.target == target);
         }
 
-        private static void Update()
+        // One frame of the tween; false once it is done, killed or has thrown.
+        private static bool Step(Tween tween)
         {
-            foreach (Tween tween in tweens.ToArray())
+            if (!tweens.Contains(tween))
             {
-                if (!tweens.Contains(tween))
-                {
-                    continue;
-                }
-                tween.elapsed += Time.deltaTime;
-                bool done = tween.elapsed >= tween.duration;
-                try
-                {
-                    float t = done ? 1f : tween.elapsed / tween.duration;
-                    tween.Apply(tween.ease == Ease.OutQuad ? t * (2f - t) : t);
-                    if (done)
-                    {
-                        tweens.Remove(tween);
-                        if (tween.onComplete != null)
-                        {
-                            tween.onComplete();
-                        }
-                    }
-                }
-                catch (Exception e)
-                {
-                    tweens.Remove(tween);
-                    Debug.LogException(e);
-                }
+                return false;
             }
-            if (tweens.Count == 0)
+            tween.elapsed += Time.deltaTime;
+            bool done = tween.elapsed >= tween.duration;
+            float t = done ? 1f : tween.elapsed / tween.duration;
+            try
             {
-                Player.OnFrame -= Update;
-                hooked = false;
+                tween.Apply(t * (2f - t));
             }
+            catch
+            {
+                tweens.Remove(tween);
+                throw;
+            }
+            if (!done)
+            {
+                return true;
+            }
+            tweens.Remove(tween);
+            if (tween.onComplete != null)
+            {
+                tween.onComplete();
+            }
+            return false;
         }
     }
 
@@ -106,9 +91,9 @@ namespace DG.Tweening
             return t;
         }
 
+        // OutQuad is the only ease, and tweens have it already.
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease;
             return t;
         }
 
@@ -126,7 +111,7 @@ namespace DG.Tweening.Core
     public delegate void DOSetter<in T>(T value);
 
     // Only the int tween of DOTween.To exists here.
-    public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
+    public class TweenerCore<T1, T2, TPlugOptions> : Tween where TPlugOptions : struct
     {
         private readonly int startValue;
         private readonly int endValue;

@@ -6,12 +6,12 @@ using UnityEngine;
 namespace FairyGUI
 {
     // Pages come from the view: pages="3" (named "0","1","2") or pages="up,down". Nothing is geared to them.
-    public class Controller : EventDispatcher
+    public class Controller
     {
         public string name;
-        public GComponent parent { get; internal set; }
+        internal GComponent parent;
         readonly List<string> _pages;
-        int _selectedIndex, _previousIndex = -1;
+        int _selectedIndex;
 
         public Controller(string name, List<string> pages)
         {
@@ -20,18 +20,8 @@ namespace FairyGUI
             _selectedIndex = pages.Count > 0 ? 0 : -1;
         }
 
-        public EventListener onChanged { get { return On("onChanged"); } }
         public int pageCount { get { return _pages.Count; } }
-        public int previsousIndex { get { return _previousIndex; } }
-
-        // Fires onChanged when the page changes.
-        public int selectedIndex
-        {
-            get { return _selectedIndex; }
-            set { if (Select(value)) Peek("onChanged")?.Call(); }
-        }
-
-        // Changes the page without onChanged.
+        public int selectedIndex { get { return _selectedIndex; } set { Select(value); } }
         public void SetSelectedIndex(int value) { Select(value); }
 
         public string selectedPage
@@ -40,14 +30,11 @@ namespace FairyGUI
             set { selectedIndex = Math.Max(0, _pages.IndexOf(value)); }
         }
 
-        bool Select(int value)
+        void Select(int value)
         {
             if (value < -1 || value >= _pages.Count)
                 throw new ArgumentOutOfRangeException(nameof(value), "Controller '" + name + "' of '" + parent?.name + "' has " + _pages.Count + " pages, not index " + value);
-            if (value == _selectedIndex) return false;
-            _previousIndex = _selectedIndex;
             _selectedIndex = value;
-            return true;
         }
     }
 
@@ -57,39 +44,35 @@ namespace FairyGUI
     public class Transition
     {
         public string name { get; }
-        public GComponent owner { get; }
         public bool invalidateBatchingEveryFrame;
         public bool ignoreEngineTimeScale { get; set; } = true;
-        public float totalDuration { get; }
-        public bool playing { get; private set; }
+        readonly float _time;
+        bool _playing;
         PlayCompleteCallback _onComplete;
         int _run;
 
-        public Transition(GComponent owner, string name, float time)
+        internal Transition(string name, float time)
         {
-            this.owner = owner;
             this.name = name;
-            totalDuration = time;
+            _time = time;
         }
 
-        public void Play() { Play(1, 0, null); }
-        public void Play(PlayCompleteCallback onComplete) { Play(1, 0, onComplete); }
-        public void Play(int times, float delay, PlayCompleteCallback onComplete) { Start(times, delay, onComplete); }
-        public void PlayReverse() { Play(1, 0, null); }
-        public void PlayReverse(PlayCompleteCallback onComplete) { Play(1, 0, onComplete); }
+        public void Play() { Start(1, 0, null); }
+        public void Play(PlayCompleteCallback onComplete) { Start(1, 0, onComplete); }
+        public void PlayReverse(PlayCompleteCallback onComplete) { Start(1, 0, onComplete); }
         public void PlayReverse(int times, float delay, PlayCompleteCallback onComplete) { Start(times, delay, onComplete); }
 
         // Playing again restarts; the earlier callback is dropped. times <= 0 repeats until Stop.
         void Start(int times, float delay, PlayCompleteCallback onComplete)
         {
             int run = ++_run;
-            playing = true;
+            _playing = true;
             _onComplete = onComplete;
-            float elapsed = 0, total = delay + totalDuration * times;
-            Ticker.Add(() =>
+            float elapsed = 0, total = delay + _time * times;
+            Player.EachFrame(() =>
             {
                 if (run != _run) return false;
-                elapsed += Ticker.Delta(ignoreEngineTimeScale);
+                elapsed += ignoreEngineTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
                 if (times <= 0 || elapsed < total) return true;
                 Finish(true);
                 return false;
@@ -100,35 +83,35 @@ namespace FairyGUI
 
         public void Stop(bool setToComplete, bool processCallback)
         {
-            if (playing) Finish(processCallback);
+            if (_playing) Finish(processCallback);
         }
 
         void Finish(bool processCallback)
         {
             _run++;
-            playing = false;
+            _playing = false;
             PlayCompleteCallback callback = _onComplete;
             _onComplete = null;
             if (processCallback) callback?.Invoke();
         }
     }
 
-    public enum EaseType { Linear, QuadIn, QuadOut, QuadInOut }
+    public enum EaseType { Linear, QuadOut }
 
     public delegate void GTweenCallback();
 
-    public static class GTween
+    // The running tweens, so that a disposed object's tweens stop.
+    internal static class GTween
     {
         internal static readonly List<GTweener> active = new List<GTweener>();
 
-        public static void Kill(object target) { Kill(target, false); }
-        public static void Kill(object target, bool complete)
+        internal static void Kill(object target)
         {
-            foreach (GTweener t in active.ToArray()) if (t.target == target) t.Kill(complete);
+            foreach (GTweener t in active.ToArray()) if (t.target == target) t.Kill(false);
         }
     }
 
-    // Moves one value from its start to endValue over duration (after delay) on the player loop; unscaled time by default.
+    // Moves one value from its start to endValue over duration (after delay) on the player loop, in unscaled time.
     public class GTweener
     {
         internal object target;
@@ -136,7 +119,7 @@ namespace FairyGUI
         readonly Action<float> _setter;
         float _delay, _elapsed;
         EaseType _ease = EaseType.QuadOut;
-        bool _ignoreTimeScale = true, _done;
+        bool _done;
         GTweenCallback _onComplete;
 
         internal GTweener(object target, float start, float end, float duration, Action<float> setter)
@@ -147,18 +130,17 @@ namespace FairyGUI
             _duration = duration;
             _setter = setter;
             GTween.active.Add(this);
-            Ticker.Add(Step);
+            Player.EachFrame(Step);
         }
 
         public GTweener SetDelay(float value) { _delay = value; return this; }
         public GTweener SetEase(EaseType value) { _ease = value; return this; }
-        public GTweener SetIgnoreEngineTimeScale(bool value) { _ignoreTimeScale = value; return this; }
         public GTweener OnComplete(GTweenCallback callback) { _onComplete = callback; return this; }
 
         bool Step()
         {
             if (_done) return false;
-            _elapsed += Ticker.Delta(_ignoreTimeScale);
+            _elapsed += Time.unscaledDeltaTime;
             if (_elapsed < _delay) return true;
             float t = _duration <= 0 ? 1 : Math.Min(1, (_elapsed - _delay) / _duration);
             Apply(t);
@@ -169,8 +151,7 @@ namespace FairyGUI
 
         void Apply(float t)
         {
-            float e = _ease == EaseType.QuadIn ? t * t : _ease == EaseType.QuadOut ? t * (2 - t)
-                : _ease == EaseType.QuadInOut ? (t < 0.5f ? 2 * t * t : -1 + (4 - 2 * t) * t) : t;
+            float e = _ease == EaseType.QuadOut ? t * (2 - t) : t;
             _setter(_start + (_end - _start) * e);
         }
 
@@ -182,7 +163,7 @@ namespace FairyGUI
         }
 
         // Stops the tween; with complete, jumps to the end value and calls OnComplete.
-        public void Kill(bool complete = false)
+        public void Kill(bool complete)
         {
             if (_done) return;
             if (complete) Apply(1);

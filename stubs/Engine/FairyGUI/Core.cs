@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI (events, display objects, stage, config, frame ticker): the plumbing under the GObject tree.
+// Stand-in for FairyGUI (events, display objects, stage, config): the plumbing under the GObject tree.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,60 +7,25 @@ using UnityEngine.EventSystems;
 namespace FairyGUI
 {
     public delegate void EventCallback0();
-    public delegate void EventCallback1(EventContext context);
     public delegate void PlayCompleteCallback();
 
     public enum VertAlignType { Top, Middle, Bottom }
 
-    public class EventContext
+    public class EventListener
     {
-        public EventDispatcher sender { get; internal set; }
-        public object initiator { get; internal set; }
-        public string type { get; internal set; }
-        public object data;
-        internal bool stopped;
-        public void StopPropagation() { stopped = true; }
-    }
-
-    // Add(EventCallback1) lives in this base class so that a parameterless `delegate { }`, which fits both
-    // delegate types, binds to Add(EventCallback0) of the more derived class instead of being ambiguous.
-    public class EventListenerBase
-    {
-        internal readonly List<Delegate> callbacks = new List<Delegate>();
-        public void Add(EventCallback1 callback) { if (!callbacks.Contains(callback)) callbacks.Add(callback); }
-        public void Remove(EventCallback1 callback) { callbacks.Remove(callback); }
-    }
-
-    public class EventListener : EventListenerBase
-    {
-        public EventDispatcher owner { get; }
-        public string type { get; }
-
-        public EventListener(EventDispatcher owner, string type) { this.owner = owner; this.type = type; }
+        readonly List<EventCallback0> callbacks = new List<EventCallback0>();
 
         public void Add(EventCallback0 callback) { if (!callbacks.Contains(callback)) callbacks.Add(callback); }
-        public void Remove(EventCallback0 callback) { callbacks.Remove(callback); }
         public void Clear() { callbacks.Clear(); }
-        public bool isEmpty { get { return callbacks.Count == 0; } }
-
-        public bool Call() { return Call(null); }
-        public bool Call(object data) { return Invoke(new EventContext { data = data, initiator = owner }); }
 
         // Runs every callback; one that throws is logged and the others still run.
-        internal bool Invoke(EventContext context)
+        internal void Call()
         {
-            context.sender = owner;
-            context.type = type;
-            foreach (Delegate d in callbacks.ToArray())
+            foreach (EventCallback0 callback in callbacks.ToArray())
             {
-                try
-                {
-                    if (d is EventCallback0 c0) c0();
-                    else ((EventCallback1)d)(context);
-                }
+                try { callback(); }
                 catch (Exception e) { Debug.LogException(e); }
             }
-            return callbacks.Count > 0;
         }
     }
 
@@ -71,7 +36,7 @@ namespace FairyGUI
         internal EventListener On(string type)
         {
             if (listeners == null) listeners = new Dictionary<string, EventListener>();
-            if (!listeners.TryGetValue(type, out EventListener l)) listeners[type] = l = new EventListener(this, type);
+            if (!listeners.TryGetValue(type, out EventListener l)) listeners[type] = l = new EventListener();
             return l;
         }
 
@@ -90,8 +55,6 @@ namespace FairyGUI
         public bool perspective { get; set; }
         public bool isDisposed { get; private set; }
         internal GObject gOwner;
-
-        public DisplayObject() : this("DisplayObject") { }
 
         internal DisplayObject(string goName)
         {
@@ -126,15 +89,10 @@ namespace FairyGUI
     public class GoWrapper : DisplayObject
     {
         public bool supportStencil;
-        public GameObject wrapTarget { get; private set; }
 
-        public GoWrapper() : base("GoWrapper") { }
-        public GoWrapper(GameObject go) : base("GoWrapper") { SetWrapTarget(go, false); }
-
-        public void SetWrapTarget(GameObject target, bool cloneMaterial)
+        public GoWrapper(GameObject go) : base("GoWrapper")
         {
-            wrapTarget = target;
-            if (target != null) target.transform.parent = gameObject.transform;
+            if (go != null) go.transform.parent = gameObject.transform;
         }
     }
 
@@ -192,32 +150,6 @@ namespace FairyGUI
                 return _main;
             }
         }
-    }
-
-    // Runs the timers of transitions, tweens, movie clips, books and typers on the player loop; a step returns false when done.
-    internal static class Ticker
-    {
-        static readonly List<Func<bool>> steps = new List<Func<bool>>();
-
-        public static void Add(Func<bool> step)
-        {
-            Player.OnFrame -= Run;
-            Player.OnFrame += Run;
-            steps.Add(step);
-        }
-
-        static void Run()
-        {
-            foreach (Func<bool> step in steps.ToArray())
-            {
-                bool more;
-                try { more = step(); }
-                catch (Exception e) { Debug.LogException(e); more = false; }
-                if (!more) steps.Remove(step);
-            }
-        }
-
-        public static float Delta(bool ignoreTimeScale) { return ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime; }
     }
 }
 

@@ -23,7 +23,6 @@ public class FairyBook : GComponent
     bool _turning;
 
     public EventListener onTurnComplete { get { return On("onTurnComplete"); } }
-    public bool isTurning { get { return _turning; } }
     public int pageCount { get { return _pageCount; } set { _pageCount = value; } }
 
     // The right page of the open spread; setting it opens the spread that holds the page.
@@ -56,7 +55,7 @@ public class FairyBook : GComponent
 
     public void TurnNext()
     {
-        if (!_turning && 2 * (_spread + 1) - 3 < _pageCount) Turn(_spread + 1);
+        if (!isDisposed && !_turning && 2 * (_spread + 1) - 3 < _pageCount) Turn(_spread + 1);
     }
 
     // Turns over EffectDuration (unscaled time), then shows the target spread and fires onTurnComplete.
@@ -69,7 +68,7 @@ public class FairyBook : GComponent
         }
         _turning = true;
         float elapsed = 0, duration = EffectDuration;
-        Ticker.Add(() =>
+        Player.EachFrame(() =>
         {
             if (isDisposed) return false;
             elapsed += Time.unscaledDeltaTime;
@@ -122,7 +121,7 @@ public class Typer : MonoBehaviour
         float timer = 0;
         text = text ?? "";
         _field.text = "";
-        Ticker.Add(() =>
+        Player.EachFrame(() =>
         {
             if (run != _run || this == null || _field.isDisposed) return false;
             timer += Time.unscaledDeltaTime;

@@ -10,7 +10,6 @@ namespace FairyGUI
     public class GObject : EventDispatcher
     {
         public string name = "";
-        public object data;
         public GComponent parent { get; private set; }
         public PackageItem packageItem { get; internal set; }
         public DisplayObject displayObject { get; protected set; }
@@ -34,7 +33,6 @@ namespace FairyGUI
 
         public EventListener onClick { get { return On("onClick"); } }
         public EventListener onPositionChanged { get { return On("onPositionChanged"); } }
-        public EventListener onSizeChanged { get { return On("onSizeChanged"); } }
         public EventListener onFocusIn { get { return On("onFocusIn"); } }
         public EventListener onFocusOut { get { return On("onFocusOut"); } }
 
@@ -61,9 +59,7 @@ namespace FairyGUI
 
         internal void SetSizeCore(float wv, float hv)
         {
-            if (_width == wv && _height == hv) return;
             _width = wv; _height = hv;
-            Peek("onSizeChanged")?.Call();
         }
 
         public void MakeFullScreen() { SetSize(GRoot.inst.width, GRoot.inst.height); }
@@ -99,7 +95,6 @@ namespace FairyGUI
 
         public bool touchable { get { return _touchable; } set { _touchable = value; } }
         public bool grayed { get { return _grayed; } set { _grayed = value; } }
-        public bool enabled { get { return !_grayed && _touchable; } set { grayed = !value; touchable = value; } }
 
         // Children of a component are kept in ascending sortingOrder (stable), so a higher order draws above.
         public int sortingOrder
@@ -118,7 +113,6 @@ namespace FairyGUI
         public GComponent asCom { get { return this as GComponent; } }
         public GButton asButton { get { return this as GButton; } }
         public GTextField asTextField { get { return this as GTextField; } }
-        public GRichTextField asRichTextField { get { return this as GRichTextField; } }
         public GTextInput asTextInput { get { return this as GTextInput; } }
         public GLoader asLoader { get { return this as GLoader; } }
         public GGraph asGraph { get { return this as GGraph; } }
@@ -127,7 +121,6 @@ namespace FairyGUI
         public GGroup asGroup { get { return this as GGroup; } }
         public GList asList { get { return this as GList; } }
         public GProgressBar asProgress { get { return this as GProgressBar; } }
-        public GSlider asSlider { get { return this as GSlider; } }
 
         public GTweener TweenMoveX(float endValue, float duration) { return new GTweener(this, _x, endValue, duration, v => x = v); }
         public GTweener TweenMoveY(float endValue, float duration) { return new GTweener(this, _y, endValue, duration, v => y = v); }
@@ -184,16 +177,10 @@ namespace FairyGUI
             if (old != obj && old != null) old.Dispose();
         }
 
-        // A click as a touch gives it: onClick of the object, then of each ancestor (bubbling); a list also fires onClickItem.
+        // A click as a touch gives it: onClick of the object, then of each ancestor (bubbling).
         internal void DispatchClick()
         {
-            EventContext context = new EventContext { initiator = this };
-            GObject child = null;
-            for (GObject o = this; o != null && !context.stopped; child = o, o = o.parent)
-            {
-                if (o is GList list && child != null) list.ClickItem(child);
-                o.Peek("onClick")?.Invoke(context);
-            }
+            for (GObject o = this; o != null; o = o.parent) o.Peek("onClick")?.Call();
         }
 
         public virtual void Dispose()
@@ -251,16 +238,12 @@ namespace FairyGUI
 
         internal virtual void ChildrenChanged() { }
 
-        public GObject RemoveChild(GObject child) { return RemoveChild(child, false); }
-
-        public GObject RemoveChild(GObject child, bool dispose)
+        public GObject RemoveChild(GObject child)
         {
             int i = _children.IndexOf(child);
-            if (i >= 0) RemoveChildAt(i, dispose);
+            if (i >= 0) RemoveChildAt(i, false);
             return child;
         }
-
-        public GObject RemoveChildAt(int index) { return RemoveChildAt(index, false); }
 
         public virtual GObject RemoveChildAt(int index, bool dispose)
         {

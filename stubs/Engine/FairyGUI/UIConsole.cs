@@ -8,9 +8,9 @@
 //   N-th child (`MailPanel/list/#2`). The first name may also be a name that is unique among the visible objects
 //   (`YesBtn`, `YesBtn/title`). Where names repeat, visible objects are preferred; if still several, the path is ambiguous.
 // click: refused when the object or an ancestor is invisible or not touchable; else onClick of the object and then of each
-//   ancestor, as a touch bubbles; passing a list fires its onClickItem with the item (and selects it).
+//   ancestor, as a touch bubbles.
 // type: the object is a GTextInput or a component whose "title" child is one; it takes the focus, gets the text, and fires
-//   onChanged and onSubmit.
+//   onChanged.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -70,7 +70,6 @@ namespace FairyGUI
             input.RequestFocus();
             input.text = text;
             input.Peek("onChanged")?.Call();
-            input.Peek("onSubmit")?.Call();
             return "";
         }
 

@@ -9,9 +9,9 @@
 //       <text name="label" text="..."/>  <richtext/>  <input name="age"/>
 //       <component name="notice" src="Notice"/>    child built from item Notice of this package, or src="ui://pkg/Item"
 //       <component name="box"> ...children... </component>   inline children (with or without src)
-//       <list name="n22" item="MailItem"/>          defaultItem; items come from numItems / AddItemFromPool
+//       <list name="n22" item="MailItem"/>          defaultItem: the url the game makes its items from
 //       <loader name="icon"/> <graph name="fx"/> <image name="bg"/> <movieclip name="LvUp" time="1"/>
-//       <progress/> <slider/> <group name="g"/>    a child joins a group with group="g"
+//       <progress/> <group name="g"/>              a child joins a group with group="g"
 //     </component>
 //     <image name="hero01"/>                         an image item (GetItemByURL("ui://pkg/hero01") finds it)
 //     <sound name="btn1"/>                           a sound item: GetItemAsset gives a NAudioClip
@@ -45,8 +45,6 @@ namespace FairyGUI
         readonly Dictionary<string, PackageItem> items = new Dictionary<string, PackageItem>();
 
         public string name { get; private set; }
-        public string id { get { return name; } }
-        public string assetPath { get; private set; }
 
         public static UIPackage AddPackage(string descFilePath)
         {
@@ -54,7 +52,7 @@ namespace FairyGUI
             if (packages.TryGetValue(name, out UIPackage pkg)) return pkg;
             TextAsset asset = Resources.Load<TextAsset>(descFilePath);
             if (asset == null) throw new Exception("FairyGUI: Cannot load ui package in '" + descFilePath + "'");
-            pkg = new UIPackage { name = name, assetPath = descFilePath };
+            pkg = new UIPackage { name = name };
             foreach (XElement e in XElement.Parse(asset.text).Elements())
             {
                 string itemName = (string)e.Attribute("name") ?? throw new Exception("FairyGUI: an item of " + descFilePath + " has no name");
@@ -114,11 +112,6 @@ namespace FairyGUI
             return GetByName(url.Substring(5, slash - 5))?.GetItem(url.Substring(slash + 1));
         }
 
-        public static string GetItemURL(string pkgName, string resName)
-        {
-            return GetByName(pkgName)?.GetItem(resName)?.url;
-        }
-
         public PackageItem GetItem(string itemName) { return items.TryGetValue(itemName, out PackageItem i) ? i : null; }
 
         // A <sound> item gives a NAudioClip (with a blank AudioClip); other items have no asset.
@@ -171,7 +164,7 @@ namespace FairyGUI
                     com.AddController(new Controller(name, names));
                 }
                 else if (tag == "transition")
-                    com.transitions.Add(new Transition(com, name, Float((string)e.Attribute("time"))));
+                    com.transitions.Add(new Transition(name, Float((string)e.Attribute("time"))));
                 else
                 {
                     string src = (string)e.Attribute("src");
@@ -231,7 +224,6 @@ namespace FairyGUI
                 case "image": return new GImage();
                 case "movieclip": return new GMovieClip();
                 case "progress": return new GProgressBar();
-                case "slider": return new GSlider();
                 case "group": return new GGroup();
                 default: throw new Exception("FairyGUI: no object for <" + tag + "> (item " + item?.url + ")");
             }
@@ -245,9 +237,7 @@ namespace FairyGUI.Utils
     public class XML
     {
         readonly XElement element;
-        public XML(XElement element) { this.element = element; }
-        public string name { get { return element.Name.LocalName; } }
+        internal XML(XElement element) { this.element = element; }
         public string GetAttribute(string attrName) { return (string)element.Attribute(attrName); }
-        public string GetAttribute(string attrName, string defValue) { return (string)element.Attribute(attrName) ?? defValue; }
     }
 }

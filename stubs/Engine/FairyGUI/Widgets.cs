@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI (buttons, text, loaders, graphs, images, movie clips, groups, progress bars, sliders, lists, scroll panes).
+// Stand-in for FairyGUI (buttons, text, loaders, graphs, images, movie clips, groups, progress bars, lists, scroll panes).
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -9,8 +9,6 @@ namespace FairyGUI
     public class GButton : GComponent
     {
         public NAudioClip sound;
-        public bool selected { get; set; }
-        public string title { get { return text; } set { text = value; } }
     }
 
     public class GTextField : GObject
@@ -56,7 +54,6 @@ namespace FairyGUI
     public class GTextInput : GTextField
     {
         public EventListener onChanged { get { return On("onChanged"); } }
-        public EventListener onSubmit { get { return On("onSubmit"); } }
     }
 
     public class GLoader : GObject
@@ -84,7 +81,6 @@ namespace FairyGUI
         float _elapsed;
 
         public EventListener onPlayEnd { get { return On("onPlayEnd"); } }
-        public int frame { get; set; }
 
         public bool playing
         {
@@ -94,7 +90,6 @@ namespace FairyGUI
 
         public void SetPlaySettings(int start, int end, int times, int endAt)
         {
-            frame = start;
             _times = times;
             _run++;
             if (_playing && times > 0) Start();
@@ -104,7 +99,7 @@ namespace FairyGUI
         {
             int run = ++_run;
             _elapsed = 0;
-            Ticker.Add(() =>
+            Player.EachFrame(() =>
             {
                 if (run != _run || !_playing || isDisposed) return false;
                 _elapsed += Time.unscaledDeltaTime;
@@ -120,92 +115,28 @@ namespace FairyGUI
     {
     }
 
-    // Its title child shows the value as a percentage of max (FairyGUI's default title type).
+    // Its title child shows the value as a percentage of 100 (FairyGUI's default title type and max; the game sets no other).
     public class GProgressBar : GComponent
     {
-        double _value, _max = 100;
-        public double min { get; set; }
-        public double max { get { return _max; } set { _max = value; Update(); } }
-        public double value { get { return _value; } set { _value = value; Update(); } }
+        double _value;
 
-        void Update()
+        public double value
         {
-            GObject title = GetChild("title");
-            if (title != null) title.text = (_max == 0 ? 0 : Math.Floor(_value / _max * 100)) + "%";
+            get { return _value; }
+            set
+            {
+                _value = value;
+                GObject title = GetChild("title");
+                if (title != null) title.text = Math.Floor(value) + "%";
+            }
         }
     }
 
-    public class GSlider : GComponent
-    {
-        double _value;
-        public double min { get; set; }
-        public double max { get; set; } = 100;
-        public double value { get { return _value; } set { if (_value == value) return; _value = value; onChanged.Call(); } }
-        public EventListener onChanged { get { return On("onChanged"); } }
-    }
-
-    public delegate void ListItemRenderer(int index, GObject item);
-
-    // Items sit in one column; numItems creates them from defaultItem (the view's `item`) and calls itemRenderer for each.
+    // Items sit in one column; the game adds them as children, made from defaultItem (the view's `item`).
     public class GList : GComponent
     {
         public string defaultItem;
         public bool foldInvisibleItems;
-        public ListItemRenderer itemRenderer;
-        readonly List<GObject> _pool = new List<GObject>();
-        int _selectedIndex = -1;
-
-        public EventListener onClickItem { get { return On("onClickItem"); } }
-
-        // Lists are never virtual here: every item is a real child.
-        public void SetVirtual() { }
-
-        public int numItems
-        {
-            get { return numChildren; }
-            set
-            {
-                while (numChildren < value) AddItemFromPool();
-                while (numChildren > value) RemoveChildToPoolAt(numChildren - 1);
-                if (itemRenderer != null)
-                    for (int i = 0; i < value; i++) itemRenderer(i, GetChildAt(i));
-            }
-        }
-
-        public GObject GetFromPool(string url)
-        {
-            url = url ?? defaultItem;
-            GObject o = _pool.Find(p => p.packageItem?.url == url);
-            if (o == null) return UIPackage.CreateObjectFromURL(url);
-            _pool.Remove(o);
-            return o;
-        }
-
-        public GObject AddItemFromPool() { return AddChild(GetFromPool(null)); }
-        public GObject AddItemFromPool(string url) { return AddChild(GetFromPool(url)); }
-        public void ReturnToPool(GObject obj) { _pool.Add(obj); }
-
-        public void RemoveChildToPool(GObject child) { RemoveChild(child); ReturnToPool(child); }
-        public void RemoveChildToPoolAt(int index) { ReturnToPool(RemoveChildAt(index)); }
-        public void RemoveChildrenToPool() { while (numChildren > 0) RemoveChildToPoolAt(0); }
-
-        public int selectedIndex
-        {
-            get { return _selectedIndex; }
-            set
-            {
-                _selectedIndex = value >= 0 && value < numChildren ? value : -1;
-                GObject[] items = GetChildren();
-                for (int i = 0; i < items.Length; i++)
-                    if (items[i] is GButton b) b.selected = i == _selectedIndex;
-            }
-        }
-
-        internal void ClickItem(GObject item)
-        {
-            selectedIndex = GetChildIndex(item);
-            onClickItem.Call(item);
-        }
 
         internal override void ChildrenChanged()
         {
@@ -218,34 +149,24 @@ namespace FairyGUI
             }
         }
 
-        public override void Dispose()
-        {
-            foreach (GObject o in _pool) o.Dispose();
-            _pool.Clear();
-            base.Dispose();
-        }
-
         public void ScrollToView(int index, bool ani) { ScrollToView(index, ani, false); }
         public void ScrollToView(int index, bool ani, bool setFirst) { scrollPane.ScrollToView(GetChildAt(index), ani, setFirst); }
     }
 
     // Scrolls by position only (nothing is drawn): the view is the owner's size, the content the children's bounds.
     // Animated scrolls (ani) take their end position at once.
-    public class ScrollPane : EventDispatcher
+    public class ScrollPane
     {
-        public GComponent owner { get; }
+        const float ScrollStep = 25;
+        readonly GComponent owner;
         public float TWEEN_TIME_GO = 0.5f;
-        public float scrollStep = 25;
         float _posX, _posY;
 
-        public ScrollPane(GComponent owner) { this.owner = owner; }
+        internal ScrollPane(GComponent owner) { this.owner = owner; }
 
-        public EventListener onScroll { get { return On("onScroll"); } }
         public float viewWidth { get { return owner.width; } set { owner.width = value; } }
         public float viewHeight { get { return owner.height; } set { owner.height = value; } }
 
-        public float contentWidth { get { return Bounds().x; } }
-        public float contentHeight { get { return Bounds().y; } }
         public Vector2 _overlapSize { get { Vector2 b = Bounds(); return new Vector2(Math.Max(0, b.x - viewWidth), Math.Max(0, b.y - viewHeight)); } }
 
         Vector2 Bounds()
@@ -261,7 +182,6 @@ namespace FairyGUI
             return new Vector2(w, h);
         }
 
-        public float posX { get { return _posX; } set { SetPosX(value, false); } }
         public float posY { get { return _posY; } set { SetPosY(value, false); } }
 
         public void SetPosX(float value, bool ani) { Scroll(value, _posY); }
@@ -270,18 +190,12 @@ namespace FairyGUI
         void Scroll(float xv, float yv)
         {
             Vector2 o = _overlapSize;
-            xv = Math.Clamp(xv, 0, o.x);
-            yv = Math.Clamp(yv, 0, o.y);
-            if (xv == _posX && yv == _posY) return;
-            _posX = xv;
-            _posY = yv;
-            Peek("onScroll")?.Call();
+            _posX = Math.Clamp(xv, 0, o.x);
+            _posY = Math.Clamp(yv, 0, o.y);
         }
 
-        public void ScrollUp() { ScrollUp(1, false); }
-        public void ScrollUp(float ratio, bool ani) { SetPosY(_posY - scrollStep * ratio, ani); }
-        public void ScrollDown() { ScrollDown(1, false); }
-        public void ScrollDown(float ratio, bool ani) { SetPosY(_posY + scrollStep * ratio, ani); }
+        public void ScrollUp(float ratio, bool ani) { SetPosY(_posY - ScrollStep * ratio, ani); }
+        public void ScrollDown(float ratio, bool ani) { SetPosY(_posY + ScrollStep * ratio, ani); }
         public void ScrollTop(bool ani = false) { SetPosY(0, ani); }
 
         // Brings obj into the view: to the top when setFirst, else by the least scroll.

@@ -20,9 +20,9 @@ namespace GSDKUnityLib
         // "local" is a channel that src never compares with (unlike dev, andTV, miTV, leTV, konkaTV, cyberTV,
         // HneGameTV, AheGameTV, AheGameTV1, HebeGameTV, QuanoTraTV1) and that PlatformConfig does not list,
         // so it switches on no channel-specific behaviour: the default products, no prefixes, no extra fields.
-        public const string DefaultChannel = "local";
-        public const string DefaultVersion = "1.0.0";
-        public const int DefaultAge = 18;
+        private const string DefaultChannel = "local";
+        private const string DefaultVersion = "1.0.0";
+        private const int DefaultAge = 18;
 
         // Tests may set these to answer a purchase or an order check; nothing in the game does (they are
         // internal to the Engine assembly and visible to Tests only). Unset, every purchase answers Failed
@@ -31,7 +31,6 @@ namespace GSDKUnityLib
         internal static Func<string, ECheckOrderResultStatus> CheckOrderAnswer;
 
         private static GSDK _instance;
-        private readonly List<Action> answers = new List<Action>();
         private Action<string> returnCheckOrder;
         private string wxLoginUUID = Guid.NewGuid().ToString();
         private int orderCount;
@@ -94,9 +93,7 @@ namespace GSDKUnityLib
         // No password is kept here, so there is none to restore.
         public void StartRestorePassAsync(Action<RestorePassResultInfo> callback)
         {
-            RestorePassResultInfo result = new RestorePassResultInfo();
-            result.Success = false;
-            Answer(() => callback(result));
+            Answer(() => callback(new RestorePassResultInfo()));
         }
 
         // The order-id callback hears of every order that StartPayAsync opens.
@@ -144,32 +141,14 @@ namespace GSDKUnityLib
             return extra;
         }
 
-        // Answers come like an SDK's, later and on the main thread: in the next frame's Player.OnFrame hooks.
-        private void Answer(Action answer)
+        // Answers come like an SDK's, later and on the main thread: in the player loop's next EachFrame steps.
+        private static void Answer(Action answer)
         {
-            if (this.answers.Count == 0)
+            Player.EachFrame(() =>
             {
-                Player.OnFrame += this.DeliverAnswers;
-            }
-            this.answers.Add(answer);
-        }
-
-        private void DeliverAnswers()
-        {
-            Player.OnFrame -= this.DeliverAnswers;
-            Action[] due = this.answers.ToArray();
-            this.answers.Clear();
-            foreach (Action answer in due)
-            {
-                try
-                {
-                    answer();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
+                answer();
+                return false;
+            });
         }
     }
 
@@ -198,6 +177,5 @@ namespace GSDKUnityLib
 
     public class RestorePassResultInfo
     {
-        public bool Success { get; set; }
     }
 }

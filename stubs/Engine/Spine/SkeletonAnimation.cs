@@ -16,11 +16,13 @@ public class SkeletonAnimation : MonoBehaviour
         Reset();
     }
 
-    // Builds the skeleton and its animation state anew (tracks and event handlers are dropped).
+    // Builds the skeleton and its animation state anew (tracks and event handlers are dropped); like the game's
+    // skeleton assets, it starts on its looping "idle" animation.
     public void Reset()
     {
         this.skeleton = new Spine.Skeleton(new Spine.SkeletonData());
         this.state = new Spine.AnimationState(this.skeleton.data);
+        this.state.SetAnimation(0, "idle", true);
     }
 
     protected void Update()

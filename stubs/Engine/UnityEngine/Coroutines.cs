@@ -12,7 +12,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Wait wait;
         internal object on;
@@ -87,7 +86,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { owner = owner, routine = routine };
+            Coroutine c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             running.Add(c);
             Advance(c);
@@ -157,11 +156,6 @@ namespace UnityEngine
         internal static void Stop(MonoBehaviour owner, Coroutine routine)
         {
             if (routine != null && (object)routine.owner == owner) routine.done = true;
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in running) if ((object)c.owner == owner && c.routine == routine) c.done = true;
         }
 
         internal static void StopAll(MonoBehaviour owner)

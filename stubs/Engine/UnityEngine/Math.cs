@@ -138,7 +138,6 @@ namespace UnityEngine
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-        public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
         internal static float Clamp01(float value) { return Clamp(value, 0, 1); }
         public static float Pow(float f, float p) { return MathF.Pow(f, p); }
         public static float Log10(float f) { return MathF.Log10(f); }

@@ -59,8 +59,10 @@ namespace UnityEngine
     {
         readonly byte[] data;
         public TextAsset(byte[] data) { this.data = data; }
-        public string text { get { return new System.Text.UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); } }
-        public byte[] bytes { get { return data; } }
+        public string text { get { return Text(data); } }
+
+        // UTF-8 without a leading byte order mark.
+        internal static string Text(byte[] data) { return System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
     }
 
     // A sound without samples: nothing is played.
@@ -68,12 +70,8 @@ namespace UnityEngine
     {
     }
 
-    public abstract class PropertyAttribute : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute
+    public class HeaderAttribute : Attribute
     {
         public readonly string header;
         public HeaderAttribute(string header) { this.header = header; }

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         // False lets tests step frames without sleeping; setting GAME_REALTIME=0 does the same for a whole run.
         public static bool RealTime = Environment.GetEnvironmentVariable("GAME_REALTIME") != "0";
-        public static event Action OnFrame;
 
         const float FrameTime = 1f / 30;
         const float FixedTime = 0.02f;
@@ -24,6 +23,7 @@ namespace UnityEngine
         internal static bool quit;
         internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
         internal static readonly HashSet<string> additiveScenes = new HashSet<string>();
+        static readonly List<Func<bool>> steps = new List<Func<bool>>();
 
         public static void Start(Action buildScene0)
         {
@@ -31,7 +31,11 @@ namespace UnityEngine
             scene0();
         }
 
-        // One frame: input, Start, FixedUpdate, Update, coroutines, OnFrame hooks, LateUpdate, OnGUI, end of frame.
+        // Runs step once a frame, after the coroutines, until it returns false (or throws: logged); the timers of
+        // FairyGUI (transitions, tweens, movie clips, books, typers), DOTween and the SDK's answers.
+        internal static void EachFrame(Func<bool> step) { steps.Add(step); }
+
+        // One frame: input, Start, FixedUpdate, Update, coroutines, EachFrame steps, LateUpdate, OnGUI, end of frame.
         public static void Step(float deltaTime)
         {
             if (inFrame) throw new InvalidOperationException("Player.Step called inside a frame.");
@@ -57,12 +61,13 @@ namespace UnityEngine
                     Scene.Send(b, Message.Update);
                 }
                 Coroutines.Resume(Wait.Frame);
-                if (OnFrame != null)
-                    foreach (Action hook in OnFrame.GetInvocationList())
-                    {
-                        try { hook(); }
-                        catch (Exception e) { Debug.LogException(e); }
-                    }
+                foreach (Func<bool> step in steps.ToArray())
+                {
+                    bool more;
+                    try { more = step(); }
+                    catch (Exception e) { Debug.LogException(e); more = false; }
+                    if (!more) steps.Remove(step);
+                }
                 foreach (Behaviour b in live) if (Live(b) && b.started) Scene.Send(b, Message.LateUpdate);
                 // OnGUI once for each key event of the frame, then once to repaint.
                 Input.events.Add(new Event());

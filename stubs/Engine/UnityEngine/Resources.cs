@@ -159,7 +159,7 @@ namespace UnityEngine
         public bool isDone { get { return finished; } }
         public override bool keepWaiting { get { return !finished; } }
         public byte[] bytes { get { return finished ? data : new byte[0]; } }
-        public string text { get { return finished ? new System.Text.UTF8Encoding(false).GetString(data).TrimStart('\uFEFF') : ""; } }
+        public string text { get { return finished ? TextAsset.Text(data) : ""; } }
         public string error { get { return finished ? failure : null; } }
     }
 }

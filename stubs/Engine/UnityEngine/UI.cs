@@ -1,6 +1,5 @@
 // Stand-in for Unity (UnityEngine.UI, .Events, .EventSystems, .SceneManagement, .Networking): the members the game calls.
 using System;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
@@ -9,12 +8,8 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour
-    {
-    }
-
     // The first enabled EventSystem is current.
-    public class EventSystem : UIBehaviour
+    public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
 
@@ -66,11 +61,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour
-    {
-    }
-
-    public class InputField : Selectable
+    public class InputField : MonoBehaviour
     {
         internal bool focused;
 

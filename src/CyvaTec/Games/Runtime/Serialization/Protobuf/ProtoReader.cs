@@ -118,18 +118,6 @@ namespace CyvaTec.Games.Runtime.Serialization.Protobuf
                 case WireType.Fixed32:
                     Take(4);
                     break;
-                case WireType.StartGroup:
-                    int group = fieldNumber;
-                    while (ReadFieldHeader() > 0)
-                    {
-                        if (wireType == WireType.EndGroup)
-                        {
-                            if (fieldNumber != group) break;
-                            return;
-                        }
-                        SkipField();
-                    }
-                    throw new InvalidDataException("group " + group);
                 default:
                     throw new InvalidDataException("wire type " + wireType);
             }
