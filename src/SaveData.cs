@@ -218,8 +218,14 @@ public class SaveData
         InitShopData(true);
         SetFreeMopUpCount(10, true, true);
 
+        List<HeroSave> heroes = herolist;
+        List<int> team = account.teamlist;
+        herolist = new List<HeroSave>();
+        account.teamlist = new List<int> { 0, 0, 0, 0, 0, 0 };
         AddHeroSaveById(601, true, 1, true);
         AddHeroSaveById(602, true, 1, true);
+        herolist = heroes;
+        account.teamlist = team;
 
         AddPower(GameManager.GetInstance().MaxPower, true, true);
 
@@ -1803,6 +1809,7 @@ public class SaveData
                 }
                 else
                 {
+                    query.Release();
                     SQLiteQuery query1 = new SQLiteQuery(db, "UPDATE DailyScene Set ChallengeTimes=(?) WHERE ID=" + id);
                     query1.Bind(save.challengeTimes);
                     query1.Step();

@@ -84,6 +84,24 @@ public class LevelTests
         }
     }
 
+    // A daily scene fought before today: the next fight and a sweep of it each count and pay out (the scene's row is
+    // updated, and the save stays writable after it).
+    [Fact]
+    public void DailySceneFoughtAgainAndSweptPaysOut()
+    {
+        using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)", "INSERT INTO DailyLevel(ID,Star) VALUES(1001,3)",
+            "INSERT INTO DailyScene(ID,ChallengeTimes) VALUES(1001,1)", "UPDATE Hero SET Lv=30"))
+        {
+            game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\nclick fightBtn\nwait 0.5\nclick fightbtn\nwait 40\n"
+                + "click CloseBtn\nwait 1\nclick BackBtn\nwait 6\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\nclick mopUpBtn\nwait 1");
+            Assert.DoesNotContain("locked", game.Log);
+            Assert.Equal("6000", game.Save("SELECT Coin FROM Account"));
+            Assert.Equal("90", game.Save("SELECT Power FROM Account"));
+            Assert.Equal("9", game.Save("SELECT FreeMopUpCount FROM Account"));
+            Assert.Equal("3", game.Save("SELECT ChallengeTimes FROM DailyScene WHERE ID=1001"));
+        }
+    }
+
     // Attempts and stamina: a stage with today's attempts used is refused for fight and sweep; with too little
     // stamina a fight and a sweep without free sweeps are refused; a sweep needs three stars. Nothing is taken.
     [Fact]
