@@ -154,6 +154,23 @@ public class CountryTests
         }
     }
 
+    // The level-up screen, the buildings' and the reward screen close on OK and hand the remote back: back then leaves
+    // the missions for the home base.
+    [Fact]
+    public void LevelUpScreensCloseAndTheRemoteGoesOn()
+    {
+        using (Game game = new Game().Played())
+        {
+            game.Run(Missions);
+            game.Exec("UPDATE CountryMission SET HeroId='601,0,0,0',HadGet=1,BeginTime='" + Ago(1) + "' WHERE ID=1", "UPDATE Country SET Exp=95");
+            string ok = "key Return\nwait 1\n";
+            string screen = game.Run(Missions + "click missionList/#" + Row(game, 1) + "\nwait 1\nclick YesBtn\nwait 3\n"
+                + ok + ok + ok + ok + ok + "key Escape\nwait 1\ntree");
+            Assert.DoesNotContain("MissionPanel", screen);
+            Assert.Contains("GButton SendBtn \"任务\" redpoint=0/2 [focus]", screen);
+        }
+    }
+
     [Fact]
     public void MissionWithoutItsCampIsRefusedAndALowPowerOneAsksFirst()
     {

@@ -11,7 +11,7 @@ using Xunit;
 public sealed class Game : IDisposable
 {
     // From the start screen to the main menu (through the loading screen).
-    public const string Menu = "wait 1\nclick StartBtn\nwait 7\n";
+    public const string Menu = "wait 1\nclick startBtn2\nwait 7\n";
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     // Frames without sleeping unless a test needs real time (network time-outs).
@@ -137,7 +137,7 @@ public sealed class InProcess : IDisposable
             new GameObject("Main Camera").AddComponent<Camera>();
             GameObject obj = new GameObject("GameManager");
             obj.AddComponent<UIManager>();
-            obj.AddComponent<AudioSource>();
+            obj.AddComponent<AudioSource>().loop = true;
             obj.AddComponent<AudioManager>();
             obj.AddComponent<GameManager>();
         });

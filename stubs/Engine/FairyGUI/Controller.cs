@@ -5,7 +5,8 @@ using UnityEngine;
 
 namespace FairyGUI
 {
-    // Pages come from the view: pages="3" (named "0","1","2") or pages="up,down". Nothing is geared to them.
+    // Pages come from the view: pages="3" (named "0","1","2") or pages="up,down". A child of the same component with a
+    // display gear on the controller shows only on the gear's pages.
     public class Controller
     {
         public string name;
@@ -35,7 +36,25 @@ namespace FairyGUI
             if (value < -1 || value >= _pages.Count)
                 throw new ArgumentOutOfRangeException(nameof(value), "Controller '" + name + "' of '" + parent?.name + "' has " + _pages.Count + " pages, not index " + value);
             _selectedIndex = value;
+            if (parent != null)
+                foreach (GObject c in parent.GetChildren())
+                    if (c.gearDisplay != null && c.gearDisplay.controller == this) c.displayObject.visible = c.internalVisible;
         }
+    }
+
+    // The view's <gearDisplay controller="c1" pages="0,2"/> inside a child: the child shows only on those pages.
+    internal class GearDisplay
+    {
+        internal readonly Controller controller;
+        readonly string[] _pages;
+
+        internal GearDisplay(Controller controller, string[] pages)
+        {
+            this.controller = controller;
+            _pages = pages;
+        }
+
+        internal bool connected { get { return Array.IndexOf(_pages, controller.selectedPage) >= 0; } }
     }
 
     // Plays for the view's `time` (times repeats, after delay) on the player loop, then calls back. Nothing is animated.

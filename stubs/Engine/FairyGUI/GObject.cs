@@ -90,8 +90,11 @@ namespace FairyGUI
             }
         }
 
-        // Shown: visible itself and, as in FairyGUI, its group too.
-        internal bool internalVisible { get { return _visible && (_group == null || _group.internalVisible); } }
+        // Shown on the pages of its display gear, if it has one.
+        internal GearDisplay gearDisplay;
+
+        // Shown: visible itself, on a page of its display gear and, as in FairyGUI, its group too.
+        internal bool internalVisible { get { return _visible && (gearDisplay == null || gearDisplay.connected) && (_group == null || _group.internalVisible); } }
 
         public bool touchable { get { return _touchable; } set { _touchable = value; } }
         public bool grayed { get { return _grayed; } set { _grayed = value; } }

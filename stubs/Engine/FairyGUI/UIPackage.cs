@@ -12,6 +12,7 @@
 //       <list name="n22" item="MailItem"/>          defaultItem: the url the game makes its items from
 //       <loader name="icon"/> <graph name="fx"/> <image name="bg"/> <movieclip name="LvUp" time="1"/>
 //       <progress/> <group name="g"/>              a child joins a group with group="g"
+//       <button name="b"><gearDisplay controller="c1" pages="0,2"/></button>   shown only on those pages of c1
 //     </component>
 //     <image name="hero01"/>                         an image item (GetItemByURL("ui://pkg/hero01") finds it)
 //     <sound name="btn1"/>                           a sound item: GetItemAsset gives a NAudioClip
@@ -20,6 +21,7 @@
 // group; item for lists (and for a FairyBook: its page component). A <component src="X"/> child takes the class of item X's
 // tag (so it is a GButton when X is a <button>); any other tag wins over the item's. An object made from an item is named
 // after it unless the view names it. A component's text and icon go to its "title" and "icon" children when it has them.
+// An image's fillAmount (0 to 1) starts at the view's fillAmount, else 1.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -165,10 +167,16 @@ namespace FairyGUI
                 }
                 else if (tag == "transition")
                     com.transitions.Add(new Transition(name, Float((string)e.Attribute("time"))));
-                else
+                else if (tag != "gearDisplay")
                 {
                     string src = (string)e.Attribute("src");
-                    com.AddChild(Build(src == null ? null : Resolve(src, pkg), e, pkg));
+                    GObject child = com.AddChild(Build(src == null ? null : Resolve(src, pkg), e, pkg));
+                    XElement gear = e.Element("gearDisplay");
+                    if (gear != null)
+                    {
+                        child.gearDisplay = new GearDisplay(com.GetController((string)gear.Attribute("controller")), ((string)gear.Attribute("pages")).Split(','));
+                        child.displayObject.visible = child.internalVisible;
+                    }
                 }
             }
             foreach (XElement e in parent.Elements())
@@ -192,6 +200,7 @@ namespace FairyGUI
                     case "xy": { float[] p = Pair(v); obj.SetPosition(p[0], p[1], 0); break; }
                     case "size": { float[] p = Pair(v); obj.SetSize(p[0], p[1]); break; }
                     case "time": if (obj is GMovieClip mc) mc.cycleTime = Float(v); break;
+                    case "fillAmount": if (obj is GImage img) img.fillAmount = Float(v); break;
                     case "item": if (obj is GList list) list.defaultItem = Resolve(v, pkg).url; break;
                 }
             }
