@@ -151,7 +151,11 @@ public class HeroPanel : GPanelBase
             icon.Init(heroList.AddChild(UIPackage.CreateObject("hero", "HeroIcon")).asCom);
             icon.Refresh(saves[i]);
             icon.onchoose = () => ChooseIcon(icon);
-            icon.onclick = () => ChooseIcon(icon);
+            icon.onclick = () =>
+            {
+                control.ChangeChooseBtn(icon.tvbtnG);
+                ChooseIcon(icon);
+            };
             btns.Add(icon.tvbtnG);
             iconlist.Add(icon);
             if (choose == null || saves[i].id == nowHeroId)

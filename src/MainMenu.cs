@@ -48,7 +48,17 @@ public class MainMenu : GPanelBase
         AddButton("MysteryBtn", () => MysteryPanel.GetInstance().Show(true), btns);
         AddButton("TeamBtn", () => TeamPanel.GetInstance().Show(true), btns);
         AddButton("HeroBtn", () => HeroPanel.GetInstance().Open(), btns);
-        AddButton("SpecialBtn", () => SpecialHeroPanel.GetInstance().Open(), btns);
+        AddButton("SpecialBtn", () =>
+        {
+            if (GameManager.GetInstance().IsUnlock(UnlockModelType.SpecialHero))
+            {
+                SpecialHeroPanel.GetInstance().Open();
+            }
+            else
+            {
+                NoticePanel.GetInstance().Refresh(GameManager.GetInstance().GetUnlockTips(UnlockModelType.SpecialHero, UnlockBuildingType.Daily, false), false);
+            }
+        }, btns);
         AddButton("TrainBtn", () => TrainPanel.GetInstance().Open(), btns);
         AddButton("BagBtn", () => BagPanel.GetInstance().Open(), btns);
         AddButton("DicBtn", () => DicPanel.GetInstance().Refresh(), btns);
@@ -378,6 +388,12 @@ public class MainMenu : GPanelBase
             UIControlG.GetInstance().changeUIImmediatly(this);
             AudioManager.GetInstance().ChangeBGM("main");
             GameManager.savedata.Login();
+            // 每天第一次显示主界面时推送一个限时武将
+            List<HeroSave> sendHeroList = GameManager.GetInstance().GetSendHero();
+            if (GameManager.savedata.GetAction("sendherotoday") == "0" && sendHeroList.Count > 0)
+            {
+                GameManager.savedata.AddSendHeroCount(sendHeroList[UnityEngine.Random.Range(0, sendHeroList.Count)].id);
+            }
             Refresh();
             if (GameManager.GetInstance().backtype != BackMainType.ROOT)
             {

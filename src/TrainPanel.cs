@@ -36,6 +36,8 @@ public class TrainPanel : GPanelBase
         List<TVBtnG> btns = new List<TVBtnG>();
         for (int i = 1; i <= POSCOUNT; i++)
         {
+            // 训练位的开启条件：SaveData、存档模板、data表和GameManager的解锁表都没有给出，所以界面上的训练位(pos1..pos4)从一开始就全部开启
+            GameManager.savedata.AddTrainSave(i);
             TrainPos pos = new TrainPos();
             pos.index = i;
             pos.Init(c.GetChild("pos" + i).asCom);

@@ -42,6 +42,34 @@ public class HeroTests
         }
     }
 
+    // J34: a new save opens its training slots; a hero trains 20 levels, refused before the time, granted after it.
+    [Fact]
+    public void TrainingSlotOpensOnANewSaveAndTrainsAHeroOverTime()
+    {
+        using (Game game = new Game().Played())
+        {
+            string screen = game.Run(Game.Menu + "click TrainBtn\nwait 0.5\nclick TrainPanel/pos1\nwait 0.5\nclick ChooseHeroPanel/heroList/#0\nwait 0.5\n"
+                + "click TrainDetailPanel/getBtn\nwait 0.5\ntree");
+            Assert.Contains("训练尚未完成", screen);
+            Assert.Equal("1", game.Save("SELECT Lv FROM Hero WHERE ID=601"));
+            game.Exec("UPDATE Train SET TrainTime='" + System.DateTime.Now.AddHours(-6) + "' WHERE ID=1");
+            game.Run(Game.Menu + "click TrainBtn\nwait 0.5\nclick TrainPanel/pos1\nwait 0.5\nclick TrainDetailPanel/getBtn\nwait 3");
+            Assert.Equal("21", game.Save("SELECT Lv FROM Hero WHERE ID=601"));
+        }
+    }
+
+    // J34: a tapped hero takes the remote's focus, so he stays chosen after a sub-panel closes.
+    [Fact]
+    public void TappedHeroStaysChosenAfterASubPanelCloses()
+    {
+        using (Game game = new Game().Played(Hero101))
+        {
+            string screen = game.Run(Game.Menu + "click HeroBtn\nwait 0.5\nclick HeroPanel/heroList/#2\nwait 0.5\nclick HeroPanel/fixedequip1\nwait 0.5\n"
+                + "click FixedEquipPanel/CloseBtn\nwait 0.5\ntree");
+            Assert.Contains("Name \"关羽\"", screen);
+        }
+    }
+
     // J35: a fixed item levels up for its price in coins; without the coins it is refused.
     [Fact]
     public void FixedEquipLevelsForCoinsAndIsRefusedWithout()
@@ -74,11 +102,25 @@ public class HeroTests
     [Fact]
     public void SpecialHeroUnlocksAndLevels()
     {
-        using (Game game = new Game().Played("UPDATE Account SET Coin=600"))
+        using (Game game = new Game().Played("UPDATE Account SET Coin=600", "INSERT INTO Level VALUES(9,3,0)"))
         {
             game.Run(Game.Menu + "click SpecialBtn\nwait 1\nclick hero2/buttonBg\nwait 0.5\nclick UnlockHeroPanel/button\nwait 0.5\nclick hero2/buttonBg\nwait 3");
             Assert.Equal("2", game.Save("SELECT Lv FROM SpecialHero WHERE ID=2"));
             Assert.Equal("100", game.Save("SELECT Coin FROM Account"));
+        }
+    }
+
+    // J37: the main menu's siege-engine button refuses with the unlock tip before 1-9 is cleared and opens after.
+    [Fact]
+    public void SiegeButtonRefusesBeforeOneNineAndOpensAfter()
+    {
+        using (Game game = new Game().Played())
+        {
+            string screen = game.Run(Game.Menu + "click SpecialBtn\nwait 1\ntree");
+            Assert.Contains("通关1-9后开启攻城器械", screen);
+            Assert.DoesNotContain("SpecialHeroPanel", screen);
+            game.Exec("INSERT INTO Level VALUES(9,3,0)");
+            Assert.Contains("GComponent SpecialHeroPanel", game.Run(Game.Menu + "click SpecialBtn\nwait 1\ntree"));
         }
     }
 

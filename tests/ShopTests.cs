@@ -105,6 +105,42 @@ public class ShopTests
         }
     }
 
+    // J18: the day's first main menu offers a flash-sale hero the player has; bought for 180 diamonds it is granted,
+    // and the next start that day offers none.
+    [Fact]
+    public void MainMenuOffersAFlashSaleHeroOnceADay()
+    {
+        using (Game game = new Game().Played("UPDATE Account SET Diamond=180"))
+        {
+            string screen = game.Run(Game.Menu + "tree\nclick SendHeroBtn\nwait 1\nclick buyBtn\nwait 3");
+            Assert.Contains("GButton SendHeroBtn \"", screen);
+            string hero = System.Text.RegularExpressions.Regex.Match(game.Save("SELECT Action FROM Account"), "\"heroID\":(\\d+)").Groups[1].Value;
+            Assert.Equal("2", game.Save("SELECT Star FROM Hero WHERE ID=" + hero));
+            Assert.Equal("0", game.Save("SELECT Diamond FROM Account"));
+            Assert.DoesNotContain("SendHeroBtn", game.Run(Game.Menu + "tree"));
+        }
+    }
+
+    // J15: with order checks on, an unpaid purchase leaves its order and the shop shows 补单; each re-check answers
+    // not paid and counts, the third drops the order; nothing is granted.
+    [Fact]
+    public void UnpaidOrderIsReCheckedUntilDropped()
+    {
+        using (Game game = new Game().Played())
+        {
+            game.Env["GAME_CHECKORDER"] = "1";
+            const string shop = "click ShopBtn\nwait 1\n", budan = "click budan\nwait 0.5\n";
+            string screen = game.Run(Game.Menu + shop + "click button1\nwait 0.5\nclick YesBtn\nwait 1\ntree\n" + budan + budan);
+            Assert.Contains("GButton budan \"补单\"", screen);
+            Assert.Equal(2, game.Log.Split("收到回调NotPaid").Length - 1);
+            Assert.Equal("2", game.Save("SELECT Count FROM PayStrList"));
+            game.Run(Game.Menu + shop + budan);
+            Assert.Contains("收到回调NotPaid", game.Log);
+            Assert.Null(game.Save("SELECT Count FROM PayStrList"));
+            Assert.Equal("0", game.Save("SELECT Diamond FROM Account"));
+        }
+    }
+
     // Take-all grants the sum of every claimable mail in one go and the server marks them all received; the list
     // shows unread mails first, newest first, then claimed ones.
     [Fact]

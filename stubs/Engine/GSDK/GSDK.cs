@@ -14,7 +14,7 @@ using UnityEngine;
 namespace GSDKUnityLib
 {
     // Settings (environment): GAME_CHANNEL channel name, GAME_VERSION package version, GAME_ACCOUNT and GAME_AGE
-    // the account id and age that phone and WeChat sign-in answer with.
+    // the account id and age that phone and WeChat sign-in answer with, GAME_CHECKORDER 1 opens order checks.
     public class GSDK
     {
         // "local" is a channel that src never compares with (unlike dev, andTV, miTV, leTV, konkaTV, cyberTV,
@@ -52,7 +52,7 @@ namespace GSDKUnityLib
 
         public bool IsInternalNetworkPlatform() { return false; }
         public bool hasPlatformExitGame() { return false; }
-        public bool GetIsOpenCheckOrder() { return false; }
+        public bool GetIsOpenCheckOrder() { return Setting("GAME_CHECKORDER", "0") == "1"; }
         public string GetExchangeName() { return "Currency"; }
 
         // Prices come in fen; the plain currency is the yuan.
