@@ -191,6 +191,8 @@ public class BattleManager
         LoadingPanel.GetInstance().LoadScene("battle", () =>
         {
             Create(self, enemy, enemyspecial, end);
+            //加载界面暂停了音乐
+            AudioManager.GetInstance().ContinueBGM();
             BattlePanel.GetInstance().Show(true);
             if (unlock)
             {

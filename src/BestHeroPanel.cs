@@ -98,7 +98,7 @@ public class BestHeroPanel : GPanelBase
 
         if (!info.sound.Equals("0"))
         {
-            AudioManager.GetInstance().PlaySound("sgry/sound/hero/" + info.sound);
+            AudioManager.GetInstance().PlaySound("hero/" + info.sound);
         }
     }
 

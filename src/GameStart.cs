@@ -27,7 +27,7 @@ public static class GameStart
         new GameObject("Main Camera").AddComponent<Camera>();
         GameObject obj = new GameObject("GameManager");
         obj.AddComponent<UIManager>();
-        obj.AddComponent<AudioSource>();
+        obj.AddComponent<AudioSource>().loop = true;
         obj.AddComponent<AudioManager>();
         obj.AddComponent<GameManager>().gamenettype = online ? GameNetType.INTERNET : GameNetType.NONE;
     }

@@ -19,6 +19,24 @@ public class BattleTests
         }
     }
 
+    // The first start's story battle (skipped to with back held): once the loading screen has brought the battle in,
+    // the scene's music source plays bg_battle again, not left paused by the loading screen.
+    [Fact]
+    public void BattleMusicPlaysOnceTheLoadingScreenHasBroughtTheBattleIn()
+    {
+        using (InProcess game = new InProcess())
+        {
+            // An earlier in-process test may have played the story: this run's guide has not.
+            Guide01.DisposeSelf();
+            string screen = game.Run("wait 1\nclick startBtn2\nwait 1\ntype input/title 刘备\nclick SureBtn\nwait 3\nkey Escape down\nwait 1.5\nkey Escape up\nwait 7\ntree");
+            AudioSource music = AudioManager.GetInstance().GetComponent<AudioSource>();
+            Assert.Contains("GComponent BattlePanel", screen);
+            Assert.Equal("bg_battle", music.clip.name);
+            Assert.True(music.playing);
+            Assert.False(music.paused);
+        }
+    }
+
     static InProcess Fight(List<HeroIDLV> self, List<HeroIDLV> enemy, List<HeroIDLV> enemyspecial, Action<bool> end)
     {
         InProcess game = new InProcess();

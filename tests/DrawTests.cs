@@ -224,6 +224,23 @@ public class DrawTests
         }
     }
 
+    // The best-hero screen after the first start's story battle (skipped to with back held) plays that hero's voice:
+    // the music source is asked to play a clip that was found, the one the hero table names for 关羽.
+    [Fact]
+    public void BestHeroScreenPlaysTheHerosVoice()
+    {
+        using (InProcess game = new InProcess())
+        {
+            // An earlier in-process test may have played the story: this run's guide has not.
+            Guide01.DisposeSelf();
+            string screen = game.Run("wait 1\nclick startBtn2\nwait 1\ntype input/title 刘备\nclick SureBtn\nwait 3\nkey Escape down\nwait 1.5\nkey Escape up\nwait 20\ntree");
+            Assert.Contains("GComponent BestHeroPanel \"关羽\"", screen);
+            UnityEngine.AudioClip voice = AudioManager.GetInstance().GetComponent<UnityEngine.AudioSource>().oneShot;
+            Assert.NotNull(voice);
+            Assert.Equal(GameManager.localdata.GetHeroInfo(101).sound, voice.name);
+        }
+    }
+
     // ToGetReward: coin, diamond, stamina, material and chest land in the save and show one by one.
     [Fact]
     public void PlainRewardsLandAndShowOneItemEach()
