@@ -38,7 +38,8 @@ namespace StubServer
             game = Listen(gamePort, s => new Session(this, s).Run());
             LoginPort = ((IPEndPoint)login.LocalEndpoint).Port;
             GamePort = ((IPEndPoint)game.LocalEndpoint).Port;
-            // Mails a tester writes into the data file reach a player online as they appear.
+            // Mails and roll messages a tester writes into the data file reach the players online as they appear, and
+            // a mail the tester removes is deleted for its player.
             watch = new Timer(_ => { lock (store) { store.Refresh(); Announce(); } }, null, 1000, 1000);
         }
 
@@ -59,6 +60,28 @@ namespace StubServer
                     foreach (Session s in sessions.Where(s => s.character != null && s.character.mails.Any(x => x.id == m.id)))
                         s.Send(GameClientServiceMethods.MailCreated, Session.ToData(m));
             store.newMails.Clear();
+            lock (sessions)
+            {
+                foreach (Roll r in store.newRolls)
+                    foreach (Session s in sessions.Where(s => s.character != null))
+                        s.Send(GameClientServiceMethods.RollMessage, new RollMessage { Message = r.message, Times = r.times });
+                foreach ((long character, long mail) in store.removedMails)
+                    foreach (Session s in sessions.Where(s => s.characterId == character))
+                        s.Send(GameClientServiceMethods.MailDeleted, new IdMessage { Id = mail });
+            }
+            store.newRolls.Clear();
+            store.removedMails.Clear();
+        }
+
+        // A second login of an account ends the session it had: the game shows the reason and goes back to its start.
+        internal void EndEarlier(Session session)
+        {
+            lock (sessions)
+                foreach (Session s in sessions.Where(s => s != session && s.accountName == session.accountName).ToArray())
+                {
+                    s.Send(GameClientServiceMethods.Disconnect, new DisconnectionRequest { Message = "帐号已在别处登录" });
+                    sessions.Remove(s);
+                }
         }
 
         static TcpListener Listen(int port, Action<Socket> serve)

@@ -1,6 +1,7 @@
 // Stand-in for the game node's service: one player's connection. Each request of GameServerServiceProxy gets its
 // answer (GameClientServiceMethods ids): login with the account's characters, new characters, entering the game with
-// the stored save entities, entity uploads echoed back, account binding and the mailbox.
+// the stored save entities, entity uploads echoed back, account binding and the mailbox. A login ends the account's
+// earlier session.
 using System;
 using System.Linq;
 using System.Net.Sockets;
@@ -15,8 +16,8 @@ namespace StubServer
         readonly GameServer server;
         internal readonly Socket socket;
         // By name and id: the store's objects are new each time the data file is read again.
-        string accountName;
-        long characterId;
+        internal string accountName;
+        internal long characterId;
 
         GameAccount account { get { return server.store.Account(accountName); } }
 
@@ -77,6 +78,7 @@ namespace StubServer
                 res.User = new UserData();
                 res.GameRule = new GameRuleData { MaxCharacterCount = server.store.data.maxCharacters, AddictionCategory = GameAddictionCategory.User };
                 res.Characters.AddRange(account.characters.Select(c => new CharacterData { Id = c.id, Name = c.name }));
+                server.EndEarlier(this);
             }
             Send(GameClientServiceMethods.LoginResponse, res);
         }

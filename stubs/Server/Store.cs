@@ -1,6 +1,7 @@
 // Stand-in for the servers' storage: what the gateway, the cloud saves and the game node keep, in one JSON file.
 // It is read at start and again whenever someone else has changed it (a tester adding a mail or a gift code),
-// and written after every change. Mails and archives without an id get one when read.
+// and written after every change. Mails and archives without an id get one when read, roll messages without a time
+// get the time; what was added or removed is kept for the game node to tell its players.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,7 @@ namespace StubServer
         public Dictionary<string, string> cdkaccounts = new Dictionary<string, string>();
         public List<GiftCode> giftcodes = new List<GiftCode>();
         public List<Archive> archives = new List<Archive>();
+        public List<Roll> rollmessages = new List<Roll>();
     }
 
     public class Announce { public string title; public string content; }
@@ -48,6 +50,9 @@ namespace StubServer
     // award: JSON [{"Type":RewardType,"Count":n}]; status: 0 unread, 1 read, 2 received, 3 deleted; time: Unix seconds.
     public class Mail { public long id; public string title; public string content; public string award; public int status; public long time; }
 
+    // A marquee text shown times times over; time (Unix seconds) 0 marks one not yet sent to the players online.
+    public class Roll { public string message; public int times = 1; public long time; }
+
     // type: 1 coins, 2 diamonds, 3 hero (no = hero id), 4 stamina; num: the amount.
     public class GiftCode { public string code; public int type; public int num; public string name; public string no = "0"; public bool used; }
 
@@ -73,6 +78,9 @@ namespace StubServer
         public ServerData data = new ServerData();
         // Mails that got their id on the last read: new mails to announce.
         public List<Mail> newMails = new List<Mail>();
+        // Roll messages that got their time on the last read, and mails gone from the file (character id, mail id).
+        public List<Roll> newRolls = new List<Roll>();
+        public List<(long character, long mail)> removedMails = new List<(long, long)>();
 
         public Store(string file)
         {
@@ -88,6 +96,7 @@ namespace StubServer
         public void Refresh()
         {
             if (File.Exists(file) && File.GetLastWriteTimeUtc(file) == stamp) return;
+            List<(long, long)> before = MailIds();
             data = JsonSerializer.Deserialize<ServerData>(File.ReadAllText(file), options);
             stamp = File.GetLastWriteTimeUtc(file);
             newMails.Clear();
@@ -101,7 +110,15 @@ namespace StubServer
             }
             long archive = data.archives.Select(a => a.id).DefaultIfEmpty(0).Max();
             foreach (Archive a in data.archives.Where(a => a.id == 0)) a.id = ++archive;
-            if (newMails.Count > 0) Save();
+            newRolls = data.rollmessages.Where(r => r.time == 0).ToList();
+            foreach (Roll r in newRolls) r.time = Now();
+            removedMails = before.Except(MailIds()).ToList();
+            if (newMails.Count > 0 || newRolls.Count > 0) Save();
+        }
+
+        List<(long, long)> MailIds()
+        {
+            return data.accounts.SelectMany(a => a.characters).SelectMany(c => c.mails.Select(m => (c.id, m.id))).ToList();
         }
 
         public void Save()

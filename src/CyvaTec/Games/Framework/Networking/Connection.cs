@@ -171,7 +171,7 @@ namespace CyvaTec.Games.Framework.Networking
                     Socket s = socket;
                     if (s == null || !s.Connected) return;
                     int result = s.EndReceive(asyncResult);
-                    if (result <= 0) { s.Close(); NotifyDisconnectedEvent(); return; }
+                    if (result <= 0) { if (Disconnected != null) { s.Close(); NotifyDisconnectedEvent(); } return; }
                     int offest = 0;
 
                     while (result > 0)
@@ -289,6 +289,7 @@ namespace CyvaTec.Games.Framework.Networking
 
         public void DisConnect()
         {
+            Disconnected = null;
             if (socket != null && socket.Connected)
             {
                 socket.Disconnect(true);
