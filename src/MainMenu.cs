@@ -40,7 +40,7 @@ public class MainMenu : GPanelBase
         control = c.displayObject.gameObject.AddComponent<ControlUITVG>();
         List<TVBtnG> btns = new List<TVBtnG>();
         AddButton("LevelBtn", OpenLevel, btns);
-        AddButton("DailyBtn", () => OpenBuilding(UnlockBuildingType.Daily, () => ChooseDailyPanel.GetInstance().Open()), btns);
+        AddButton("DailyBtn", () => OpenUnlocked(UnlockBuildingType.Daily, true, () => ChooseDailyPanel.GetInstance().Open()), btns);
         AddButton("ArenaBtn", () => ArenaPanel.GetInstance().Open(), btns);
         AddButton("CountryBtn", () => CountryPanel.GetInstance().Open(true, true), btns);
         AddButton("PubBtn", () => PubPanel.GetInstance().Show(true), btns);
@@ -48,17 +48,7 @@ public class MainMenu : GPanelBase
         AddButton("MysteryBtn", () => MysteryPanel.GetInstance().Show(true), btns);
         AddButton("TeamBtn", () => TeamPanel.GetInstance().Show(true), btns);
         AddButton("HeroBtn", () => HeroPanel.GetInstance().Open(), btns);
-        AddButton("SpecialBtn", () =>
-        {
-            if (GameManager.GetInstance().IsUnlock(UnlockModelType.SpecialHero))
-            {
-                SpecialHeroPanel.GetInstance().Open();
-            }
-            else
-            {
-                NoticePanel.GetInstance().Refresh(GameManager.GetInstance().GetUnlockTips(UnlockModelType.SpecialHero, UnlockBuildingType.Daily, false), false);
-            }
-        }, btns);
+        AddButton("SpecialBtn", () => OpenUnlocked(UnlockBuildingType.Daily, false, () => SpecialHeroPanel.GetInstance().Open()), btns);
         AddButton("TrainBtn", () => TrainPanel.GetInstance().Open(), btns);
         AddButton("BagBtn", () => BagPanel.GetInstance().Open(), btns);
         AddButton("DicBtn", () => DicPanel.GetInstance().Refresh(), btns);
@@ -109,17 +99,17 @@ public class MainMenu : GPanelBase
     }
 
     /// <summary>
-    /// 建筑未解锁时提示解锁条件
+    /// 建筑(b为true)或模块(攻城器械)未解锁时提示解锁条件
     /// </summary>
-    private void OpenBuilding(UnlockBuildingType type, Action open)
+    private void OpenUnlocked(UnlockBuildingType type, bool b, Action open)
     {
-        if (GameManager.GetInstance().IsUnlock(type))
+        if (b ? GameManager.GetInstance().IsUnlock(type) : GameManager.GetInstance().IsUnlock(UnlockModelType.SpecialHero))
         {
             open();
         }
         else
         {
-            NoticePanel.GetInstance().Refresh(GameManager.GetInstance().GetUnlockTips(UnlockModelType.SpecialHero, type, true), false);
+            NoticePanel.GetInstance().Refresh(GameManager.GetInstance().GetUnlockTips(UnlockModelType.SpecialHero, type, b), false);
         }
     }
 

@@ -26,9 +26,7 @@ public class BattleTests
     {
         using (InProcess game = new InProcess())
         {
-            // An earlier in-process test may have played the story: this run's guide has not.
-            Guide01.DisposeSelf();
-            string screen = game.Run("wait 1\nclick startBtn2\nwait 1\ntype input/title 刘备\nclick SureBtn\nwait 3\nkey Escape down\nwait 1.5\nkey Escape up\nwait 7\ntree");
+            string screen = game.Run(InProcess.StoryBattle + "wait 7\ntree");
             AudioSource music = AudioManager.GetInstance().GetComponent<AudioSource>();
             Assert.Contains("GComponent BattlePanel", screen);
             Assert.Equal("bg_battle", music.clip.name);

@@ -231,9 +231,7 @@ public class DrawTests
     {
         using (InProcess game = new InProcess())
         {
-            // An earlier in-process test may have played the story: this run's guide has not.
-            Guide01.DisposeSelf();
-            string screen = game.Run("wait 1\nclick startBtn2\nwait 1\ntype input/title 刘备\nclick SureBtn\nwait 3\nkey Escape down\nwait 1.5\nkey Escape up\nwait 20\ntree");
+            string screen = game.Run(InProcess.StoryBattle + "wait 20\ntree");
             Assert.Contains("GComponent BestHeroPanel \"关羽\"", screen);
             UnityEngine.AudioClip voice = AudioManager.GetInstance().GetComponent<UnityEngine.AudioSource>().oneShot;
             Assert.NotNull(voice);

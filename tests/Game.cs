@@ -132,6 +132,8 @@ public sealed class InProcess : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA", Data);
         Player.RealTime = false;
         Player.Reset();
+        // The guide of an earlier run in this process belongs to its save, not to this one.
+        Guide01.DisposeSelf();
         Player.Start(() =>
         {
             new GameObject("Main Camera").AddComponent<Camera>();
@@ -143,6 +145,9 @@ public sealed class InProcess : IDisposable
         });
         Run("wait 0.2");
     }
+
+    // A new save from the start screen into the story battle (the story skipped with back held).
+    public const string StoryBattle = "wait 1\nclick startBtn2\nwait 1\ntype input/title 刘备\nclick SureBtn\nwait 3\nkey Escape down\nwait 1.5\nkey Escape up\n";
 
     // Console commands, one a line; returns what they printed.
     public string Run(string script)

@@ -55,13 +55,11 @@ namespace StubServer
 
         void Announce()
         {
-            foreach (Mail m in store.newMails)
-                lock (sessions)
-                    foreach (Session s in sessions.Where(s => s.character != null && s.character.mails.Any(x => x.id == m.id)))
-                        s.Send(GameClientServiceMethods.MailCreated, Session.ToData(m));
-            store.newMails.Clear();
             lock (sessions)
             {
+                foreach (Mail m in store.newMails)
+                    foreach (Session s in sessions.Where(s => s.character != null && s.character.mails.Any(x => x.id == m.id)))
+                        s.Send(GameClientServiceMethods.MailCreated, Session.ToData(m));
                 foreach (Roll r in store.newRolls)
                     foreach (Session s in sessions.Where(s => s.character != null))
                         s.Send(GameClientServiceMethods.RollMessage, new RollMessage { Message = r.message, Times = r.times });
@@ -69,6 +67,7 @@ namespace StubServer
                     foreach (Session s in sessions.Where(s => s.characterId == character))
                         s.Send(GameClientServiceMethods.MailDeleted, new IdMessage { Id = mail });
             }
+            store.newMails.Clear();
             store.newRolls.Clear();
             store.removedMails.Clear();
         }
