@@ -29,7 +29,15 @@ public partial class GameManager
                     savedata.AddChestById(re.id, re.count);
                     break;
                 case RewardType.Exp:
-                    savedata.AddCountryExp(re.count);
+                    //主公府升级时与任务一样弹出升级和升级奖励界面
+                    if (savedata.AddCountryExp(re.count))
+                    {
+                        CountryLevelUpPanel.GetInstance().Open(() => CountryUpRewardPanel.GetInstance().Open());
+                    }
+                    if (CountryPanel.GetInstance().transform != null)
+                    {
+                        CountryPanel.GetInstance().RefreshUi();
+                    }
                     break;
                 case RewardType.Hero:
                     for (int i = 0; i < re.count; i++)

@@ -194,6 +194,18 @@ public class LevelDetailPanel : GPanelBase
         List<RewardProcess> prolist = GameManager.GetInstance().ToGetReward(rewardss[0]);
         MopUpPanel.GetInstance().Refresh(rewardss[0], prolist, 1, free);
         RefreshChallengeTimes();
+        // 过关斩将的场景列表和难度列表也显示今日次数
+        if (levelinfo.isDaily)
+        {
+            if (DailyLevelDetailPanel.GetInstance().IsShow())
+            {
+                DailyLevelDetailPanel.GetInstance().Refresh();
+            }
+            if (ChooseDailyPanel.GetInstance().IsShow())
+            {
+                ChooseDailyPanel.GetInstance().Refresh();
+            }
+        }
         UIManager.GetInstance().RefreshAccount();
     }
 

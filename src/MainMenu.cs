@@ -60,6 +60,8 @@ public class MainMenu : GPanelBase
         AddButton("SendHeroBtn", () => SendHeroPanel.GetInstance().Show(true), btns);
         AddButton("TestBtn", () => TestPanel.GetInstance().Show(true), btns);
         control.refreshButtonsTable(btns, btns.Count, 5);
+        // 返回键与开始界面一样退出游戏
+        control.backAction = StartPanel.GetInstance().Quit;
 
         unlockBuildingList.Clear();
         foreach (UnlockBuildingType type in Enum.GetValues(typeof(UnlockBuildingType)))
@@ -142,6 +144,11 @@ public class MainMenu : GPanelBase
 
     private void Update()
     {
+        // 进入战斗时主界面已销毁，本帧仍会收到Update
+        if (transform == null)
+        {
+            return;
+        }
         // 返回后下一帧仍停在主界面（不是关掉界面进入战斗）：回到根界面，继续未完成的引导
         if (backToMenu)
         {

@@ -372,7 +372,8 @@ public class NetManager {
 						HttpLoadingPanel.GetInstance().Show(false);
 						connection.MessageReceived = Connection_MessageReceived;
 						connection.MessageSended = Connection_MessageSended;
-						connection.Disconnected = Connection_Disconnected;
+						//断开连接在socket线程上回调，交给主线程动作队列
+						connection.Disconnected = (sender) => actionQue.Enqueue(() => Connection_Disconnected(sender));
 						
 						connection.Start();
 						//正式登录

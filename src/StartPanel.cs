@@ -467,7 +467,7 @@ public class StartPanel : GPanelBase
         }
     }
 
-    private void Quit()
+    public void Quit()
     {
         if (GSDK.Instance.hasPlatformExitGame())
         {
@@ -481,7 +481,7 @@ public class StartPanel : GPanelBase
         }
         else
         {
-            NoticePanel.GetInstance().Refresh("是否退出游戏？",true, GameManager.GetInstance().QuitGame);
+            NoticePanel.GetInstance().Refresh("是否退出游戏？",true, GameManager.GetInstance().QuitGame, PlatformConfig.isQuitDefaultNo());
         }
     }
 

@@ -113,8 +113,8 @@ public class CountryTests
         using (Game game = new Game().Played())
         {
             game.Run(War);
-            game.Exec("UPDATE Country SET LastAiFightTime='" + Ago(3) + "',CoinMineMemory=3000,PowerMineMemory=30");
-            string screen = game.Run(Enter + "wait 3\ntree\nclick CountryNoticePanel/CloseBtn\nwait 1\nclick HistoryBtn\nwait 1\nclick RevengeBtn\nwait 3");
+            game.Exec("UPDATE Country SET LastAiFightTime='" + Ago(3) + "',CoinMineMemory=3000,PowerMineMemory=30,Exp=95");
+            string screen = game.Run(Enter + "wait 3\ntree\nclick CountryNoticePanel/CloseBtn\nwait 1\nclick HistoryBtn\nwait 1\nclick RevengeBtn\nwait 3\ntree");
             int robbed = Int(game, "SELECT RobbedCoin FROM CountryFightRecord");
             Assert.Contains("GTextField coinCount \"X" + robbed + "\"", screen);
             // 10% to 15% against cities of higher level
@@ -122,6 +122,9 @@ public class CountryTests
             Assert.Equal(3000 - robbed, Int(game, "SELECT CoinMineMemory FROM Country"));
             Assert.Equal("2", game.Save("SELECT RecordType FROM CountryFightRecord"));
             Assert.Equal(robbed, Int(game, "SELECT Coin FROM Account"));
+            // the revenge's exp raises the home base: its level-up screen under the rewards, the home base redrawn
+            Assert.Contains("lvAfter \"[color=#FFFFFF,#FFD500]等级 2[/color]\"", screen);
+            Assert.Contains("GTextField title \"主公府等级：2\"", screen);
 
             game.Run(Enter);
             Assert.Equal("1", game.Save("SELECT COUNT(*) FROM CountryFightRecord"));

@@ -6,7 +6,8 @@ using Xunit;
 public class LevelTests
 {
     const string Map = Game.Menu + "click LevelBtn\nwait 3\n";
-    const string Daily = Game.Menu + "click ContinueBtn\nwait 1\nclick DailyBtn\nwait 1\n";
+    // 0.8 s: a fight started from here begins in the frame of the main menu's once-a-second refresh
+    const string Daily = Game.Menu + "click ContinueBtn\nwait 0.8\nclick DailyBtn\nwait 1\n";
     const string Stage1 = "click ChooseLevelPanel/cha2/level1\nwait 0.5\n";
 
     // Splits a run at its "click mark" lines (answered "error: mark not found").
@@ -85,16 +86,20 @@ public class LevelTests
     }
 
     // A daily scene fought before today: the next fight and a sweep of it each count and pay out (the scene's row is
-    // updated, and the save stays writable after it).
+    // updated, and the save stays writable after it); the main menu is not refreshed once the fight has disposed it.
     [Fact]
     public void DailySceneFoughtAgainAndSweptPaysOut()
     {
         using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)", "INSERT INTO DailyLevel(ID,Star) VALUES(1001,3)",
             "INSERT INTO DailyScene(ID,ChallengeTimes) VALUES(1001,1)", "UPDATE Hero SET Lv=30"))
         {
-            game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\nclick fightBtn\nwait 0.5\nclick fightbtn\nwait 40\n"
-                + "click CloseBtn\nwait 1\nclick BackBtn\nwait 6\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\nclick mopUpBtn\nwait 1");
+            string screen = game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\nclick fightBtn\nwait 0.5\nclick fightbtn\nwait 40\n"
+                + "click CloseBtn\nwait 1\nclick BackBtn\nwait 6\nclick DailyLevelDetailPanel/levelList/#0\nwait 0.5\nclick mopUpBtn\nwait 1\ntree");
             Assert.DoesNotContain("locked", game.Log);
+            Assert.DoesNotContain("Exception", game.Log);
+            // the scene list and the tier list under the sweep show no attempt left either
+            Assert.Contains("GTextField challengeTimes \"今日挑战次数：0/3\"", screen);
+            Assert.DoesNotContain("今日剩余次数", screen);
             Assert.Equal("6000", game.Save("SELECT Coin FROM Account"));
             Assert.Equal("90", game.Save("SELECT Power FROM Account"));
             Assert.Equal("9", game.Save("SELECT FreeMopUpCount FROM Account"));
