@@ -29,10 +29,17 @@ public partial class GameManager
                     savedata.AddChestById(re.id, re.count);
                     break;
                 case RewardType.Exp:
-                    //主公府升级时与任务一样弹出升级和升级奖励界面
+                    //主公府升级时与任务一样弹出升级和升级奖励界面;攻城战的奖励在战斗中发放,等战斗结束回来(MainMenu.OpenByBackType)再弹
                     if (savedata.AddCountryExp(re.count))
                     {
-                        CountryLevelUpPanel.GetInstance().Open(() => CountryUpRewardPanel.GetInstance().Open());
+                        if (backtype == BackMainType.AiCountryWin)
+                        {
+                            countryLevelUp = true;
+                        }
+                        else
+                        {
+                            CountryLevelUpPanel.GetInstance().Open(() => CountryUpRewardPanel.GetInstance().Open());
+                        }
                     }
                     if (CountryPanel.GetInstance().transform != null)
                     {

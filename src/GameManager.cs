@@ -23,6 +23,7 @@ public partial class GameManager : MonoBehaviour
     public bool cantouch;       //可以手机操作
     public bool skiploading;    //跳过加载等待
     public BackMainType backtype;
+    public bool countryLevelUp; //攻城战中主公府升级了,战斗结束回来后再弹出升级界面
     public int MaxPower = 100;
     public int MaxLevelChallengeTimes = 3;
     public int HeroMaxLevel = 100;

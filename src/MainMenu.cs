@@ -354,6 +354,13 @@ public class MainMenu : GPanelBase
                 break;
             case BackMainType.AiCountryWin:
                 CountryPanel.GetInstance().Open(false, false);
+                //战斗中主公府升级了:先弹升级和升级奖励界面,都关掉后再回攻城地图
+                if (GameManager.GetInstance().countryLevelUp)
+                {
+                    GameManager.GetInstance().countryLevelUp = false;
+                    CountryLevelUpPanel.GetInstance().Open(() => CountryUpRewardPanel.GetInstance().Open(() => CountryFightPanel.GetInstance().Open(true)));
+                    break;
+                }
                 CountryFightPanel.GetInstance().Open(true);
                 break;
             case BackMainType.Equip:

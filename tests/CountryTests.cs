@@ -58,7 +58,8 @@ public class CountryTests
     }
 
     // One level-1 hero loses to a city's AI and robs nothing; the level-30 team sacks it, takes the coin the city
-    // showed (written in the fight record) and ends on the best-hero screen.
+    // showed (written in the fight record) and ends on the best-hero screen. Its exp raises the home base: the level-up
+    // screens come after the battle, not under its screens, and OK walks them on to the war map.
     [Fact]
     public void WarCityIsSackedAndTheWinTakesItsCoin()
     {
@@ -68,8 +69,11 @@ public class CountryTests
             Assert.Contains("战斗失败", game.Run(city + "tree"));
             Assert.Null(game.Save("SELECT RobbedCoin FROM CountryFightRecord"));
 
-            game.Exec("UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=30");
-            string screen = game.Run(city + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree");
+            game.Exec("UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=30", "UPDATE Country SET Exp=95");
+            string ok = "key Return\nwait 1\n";
+            string[] s = game.Run(city + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree\nclick mark\n"
+                + "click BackBtn\nwait 8\ntree\nclick mark\n" + ok + ok + ok + ok + "tree").Split("error: mark not found");
+            string screen = s[0];
             int robbed = Int(game, "SELECT RobbedCoin FROM CountryFightRecord");
             Assert.Contains("GTextField coinCount \"X" + robbed + "\"", screen);
             Assert.Contains("GComponent BestHeroPanel", screen);
@@ -78,6 +82,14 @@ public class CountryTests
             Assert.Equal("1", game.Save("SELECT Bad FROM CountryFight WHERE City=1"));
             Assert.Equal("1", game.Save("SELECT COUNT(*) FROM CountryFight WHERE Bad=1"));
             Assert.Equal("0", game.Save("SELECT RecordType FROM CountryFightRecord"));
+
+            Assert.DoesNotContain("LevelUpPanel", screen);
+            Assert.Contains("GTextField lvAfter \"[color=#FFFFFF,#FFD500]等级 2[/color]\"\n    GComponent icon c1=0/3\n    GButton SureBtn \"确定\" [focus]", s[1]);
+            Assert.DoesNotContain("UpRewardPanel", s[2]);
+            Assert.DoesNotContain("LevelUpPanel", s[2]);
+            // the war map's own special-event notice may come first
+            Assert.Matches("city1 \"[^\"]+\" bad=1/2 \\[focus\\]|\"出现特殊事件\"\n    GButton YesBtn \"确定\" \\[focus\\]", s[2]);
+            Assert.Equal("2", game.Save("SELECT Lv FROM Country"));
         }
     }
 
@@ -107,6 +119,7 @@ public class CountryTests
         }
     }
 
+    // The robbery report closes by back and the remote goes on to the history and its revenge.
     [Fact]
     public void AiRobsAShareOfTheStoresOnceInTwoHoursAndRevengeTakesItBack()
     {
@@ -114,7 +127,7 @@ public class CountryTests
         {
             game.Run(War);
             game.Exec("UPDATE Country SET LastAiFightTime='" + Ago(3) + "',CoinMineMemory=3000,PowerMineMemory=30,Exp=95");
-            string screen = game.Run(Enter + "wait 3\ntree\nclick CountryNoticePanel/CloseBtn\nwait 1\nclick HistoryBtn\nwait 1\nclick RevengeBtn\nwait 3\ntree");
+            string screen = game.Run(Enter + "wait 3\ntree\nkey Escape\nwait 1\nkey LeftArrow\nkey LeftArrow\nkey Return\nwait 1\nkey Return\nwait 3\ntree");
             int robbed = Int(game, "SELECT RobbedCoin FROM CountryFightRecord");
             Assert.Contains("GTextField coinCount \"X" + robbed + "\"", screen);
             // 10% to 15% against cities of higher level
