@@ -71,8 +71,8 @@ public class CountryTests
 
             game.Exec("UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=30", "UPDATE Country SET Exp=95");
             string ok = "key Return\nwait 1\n";
-            string[] s = game.Run(city + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree\nclick mark\n"
-                + "click BackBtn\nwait 8\ntree\nclick mark\n" + ok + ok + ok + ok + "tree").Split("error: mark not found");
+            string[] s = Game.Steps(game.Run(city + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree\nclick mark\n"
+                + "click BackBtn\nwait 8\ntree\nclick mark\n" + ok + ok + ok + ok + "tree"));
             string screen = s[0];
             int robbed = Int(game, "SELECT RobbedCoin FROM CountryFightRecord");
             Assert.Contains("GTextField coinCount \"X" + robbed + "\"", screen);

@@ -52,6 +52,12 @@ public sealed class Game : IDisposable
         }
     }
 
+    // Splits a run at its "click mark" lines (answered "error: mark not found").
+    public static string[] Steps(string output)
+    {
+        return output.Split("error: mark not found");
+    }
+
     // The save a first run makes (once; each Played copies it).
     static readonly Lazy<string> first = new Lazy<string>(() =>
     {

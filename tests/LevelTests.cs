@@ -10,12 +10,6 @@ public class LevelTests
     const string Daily = Game.Menu + "click ContinueBtn\nwait 0.8\nclick DailyBtn\nwait 1\n";
     const string Stage1 = "click ChooseLevelPanel/cha2/level1\nwait 0.5\n";
 
-    // Splits a run at its "click mark" lines (answered "error: mark not found").
-    static string[] Steps(string output)
-    {
-        return output.Split("error: mark not found");
-    }
-
     // J24: a locked stage says so; stage 1 is won with the starting team, its stars and drops land (the first clear
     // takes no attempt), the best hero is shown, and the map comes back with stage 2 open and chosen.
     [Fact]
@@ -23,7 +17,7 @@ public class LevelTests
     {
         using (Game game = new Game().Played(Game.Today))
         {
-            string[] s = Steps(game.Run(Map + "click ChooseLevelPanel/cha2/level2\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
+            string[] s = Game.Steps(game.Run(Map + "click ChooseLevelPanel/cha2/level2\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
                 + Stage1 + "click fightBtn\nwait 0.5\nclick fightbtn\nwait 40\n"
                 + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree\nclick mark\nclick BackBtn\nwait 6\ntree"));
             Assert.Contains("\"1-2未解锁\"", s[0]);
@@ -114,7 +108,7 @@ public class LevelTests
     {
         using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star,ChallengeTimes) VALUES(1,3,3),(2,3,0)", "UPDATE Account SET Power=3, FreeMopUpCount=0"))
         {
-            string[] s = Steps(game.Run(Map + Stage1 + "click fightBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
+            string[] s = Game.Steps(game.Run(Map + Stage1 + "click fightBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
                 + "click mopUpBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick LevelDetailPanel/CloseBtn\nwait 0.5\nclick mark\n"
                 + "click ChooseLevelPanel/cha2/level2\nwait 0.5\nclick fightBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick mark\n"
                 + "click mopUpBtn\nwait 0.5\ntree\nclick YesBtn\nwait 0.5\nclick LevelDetailPanel/CloseBtn\nwait 0.5\nclick mark\n"
@@ -143,7 +137,7 @@ public class LevelTests
             Assert.DoesNotContain("BoxPanel", screen);
 
             game.Exec("UPDATE Level SET Star=3 WHERE ID=3");
-            string[] s = Steps(game.Run(Map + "tree\nclick BoxBtn\nwait 3\nclick mark\nkey Return\nwait 1\ntree"));
+            string[] s = Game.Steps(game.Run(Map + "tree\nclick BoxBtn\nwait 3\nclick mark\nkey Return\nwait 1\ntree"));
             Assert.Contains("GComponent BoxPanel c1=1/", s[0]);
             Assert.Contains("GComponent ChooseLevelPanel", s[1]);
             Assert.DoesNotContain("BoxPanel", s[1]);
@@ -159,7 +153,7 @@ public class LevelTests
         using (Game game = new Game().Played(Game.Today, "INSERT INTO Level(ID,Star) VALUES(1,3),(2,3),(3,3)", "INSERT INTO DailyLevel(ID,Star) VALUES(1001,1)",
             "INSERT INTO DailyScene(ID,ChallengeTimes) VALUES(1002,3)"))
         {
-            string[] s = Steps(game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nkey RightArrow\nwait 0.2\ntree\nclick mark\n"
+            string[] s = Game.Steps(game.Run(Daily + "click DailyLevelPanel/level1\nwait 0.5\nkey RightArrow\nwait 0.2\ntree\nclick mark\n"
                 + "click DailyLevelDetailPanel/CloseBtn\nwait 0.5\nclick DailyLevelPanel/level2\nwait 0.5\ntree"));
             Assert.Contains("GComponent #0 c1=0/2\n", s[0]);
             Assert.Contains("GComponent #1 c1=0/2 [focus]", s[0]);
