@@ -228,12 +228,15 @@ public class AnnoucePanel : GPanelBase
 
         titlecontrol.downAction = () =>
         {
-            // On the last title, down hands focus to the content and offers OK at once; on other
-            // titles it moves the choice through ChangeChooseBtn.
+            // On the last title, down hands focus to the content and offers OK at once unless
+            // reading is still required; on other titles it moves the choice through ChangeChooseBtn.
             if (titlecontrol.nowY >= titlecontrol.YCount - 1)
             {
                 UIControlG.GetInstance().changeUIInPanel(control.transform.gameObject);
-                AddOkBtn();
+                if (!needtofinish)
+                {
+                    AddOkBtn();
+                }
             }
             else
             {
