@@ -251,7 +251,7 @@ public class BoxPanel : GPanelBase
     public void RefreshRankBoxPanel()
     {
         action = null;
-        rewardlist = GameManager.localdata.GetRankInfo(GameManager.savedata.account.highestRank + 1).rewardList;
+        rewardlist = new List<Reward>(GameManager.localdata.GetRankInfo(GameManager.savedata.account.highestRank + 1).rewardList);
         List<RewardProcess> prolist = GameManager.GetInstance().ToGetReward(rewardlist);
         GameManager.savedata.SetHighestRank();
         if (prolist.Count > 0)
