@@ -134,7 +134,7 @@ public class ChangeEquipPanel : GPanelBase
 			}
 		}
 		this.control.refreshButtonsTable(tVBtnGs, tVBtnGs.Count, 2, 0, 0, 0);
-		if (equipSaveLists.Count <= 8)
+		if (count <= 8)
 		{
 			this.SetControllerState("c2", 1, false);
 		}
