@@ -218,7 +218,7 @@ public class CountryFightPanel : GPanelBase
                 specialcity.Init(thisobj.asCom);
                 specialcity.tvIndex = MaxCityCount + i + 1;
                 specialcity.point = point;
-                specialcity.centerpos = new Vector2(specialcity.gcom.position.x + cityWidth / 2, specialcity.gcom.position.y + cityHeight / 2);
+                specialcity.centerpos = new Vector2(specialcity.gcom.position.x + specialcityWidth / 2, specialcity.gcom.position.y + specialcityHeight / 2);
                 specialcity.visrect = getSpecialCityVisRect(specialcity);
                 specialcity.onchoose = () =>
                 {
