@@ -600,11 +600,11 @@ public class CountryPanel : GPanelBase
                     }
 
                     // Once guide[8] reaches 3, the building dot is set from the stores as they
-                    // were before this step, and is lit when either store sat exactly at its
+                    // are after this step, and is lit when either store is at or above its
                     // maximum.
                     if (GameManager.savedata.account.guide[8] >= 3)
                     {
-                        if (target == info.coinMaxMemory || powertarget == info.powerMaxMemory)
+                        if (GameManager.savedata.countrysave.coinMemory >= info.coinMaxMemory || GameManager.savedata.countrysave.powerMemory >= info.powerMaxMemory)
                         {
                             mineBtn.asCom.GetController("redpoint").selectedIndex = 1;
                         }
