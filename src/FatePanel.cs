@@ -66,9 +66,12 @@ public class FatePanel : GPanelBase
         // when it does not exist yet.
         Show(true);
 
-        gcom.GetChild("title").text = info.name;
-        gcom.GetChild("desDetail").text = info.des;
-        gcom.GetChild("add").text = info.GetAddText();
+        if (info != null)
+        {
+            gcom.GetChild("title").text = info.name;
+            gcom.GetChild("desDetail").text = info.des;
+            gcom.GetChild("add").text = info.GetAddText();
+        }
         // Clears the previous bond's icons before adding new ones, so calling Refresh repeatedly
         // never stacks entries in the list.
         for (int i = 0; i < objList.Count; i++)
