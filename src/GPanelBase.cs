@@ -130,6 +130,10 @@ public class GPanelBase
         }
         else
         {
+            if (mono != null)
+            {
+                mono.StopAllCoroutines();
+            }
             if (closetrans != null)
             {
                 closetrans.Stop();
