@@ -215,11 +215,14 @@ public class GiftPanel : GPanelBase
         if (www.error != null)
         {
             Debug.Log("提交失败" + www.error);
+            www.Dispose();
             GameManager.GetInstance().NoticeNoInternet();
         }
         else
         {
-            JsonData jsonData = LitJson.JsonMapper.ToObject(www.text);
+            string text = www.text;
+            www.Dispose();
+            JsonData jsonData = LitJson.JsonMapper.ToObject(text);
 
             Debug.Log("json ：" + jsonData.ToJson());
             bool json_stat = (bool)jsonData["status"];

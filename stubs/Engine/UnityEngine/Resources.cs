@@ -124,7 +124,7 @@ namespace UnityEngine
 
     // Reads a file path (or file:// URL) at once, and an http(s) URL on a background thread, so that isDone
     // also turns true for callers that spin on it. HttpClient takes the proxy from http_proxy / https_proxy.
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         volatile bool finished;
@@ -161,5 +161,8 @@ namespace UnityEngine
         public byte[] bytes { get { return finished ? data : new byte[0]; } }
         public string text { get { return finished ? TextAsset.Text(data) : ""; } }
         public string error { get { return finished ? failure : null; } }
+
+        // Drops what was read; the request itself is HttpClient's and ends on its own.
+        public void Dispose() { data = new byte[0]; }
     }
 }
