@@ -48,7 +48,7 @@ public class HeroComparerRecoverHp : System.Collections.Generic.IComparer<Hero>
 		}
 		else
 		{
-			result = -1;
+			result = 0;
 		}
 		return result;
 	}
