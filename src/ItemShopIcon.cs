@@ -40,6 +40,8 @@ public class ItemShopIcon : GPanelBase {
 		{
 			gcom.GetChild("recommand").visible = false;
 		}
+		else
+			gcom.GetChild("recommand").visible = true;
 
 
 		reward = new Reward(itemInfo.rewardType,shopSave.itemID,shopSave.count);
@@ -47,6 +49,8 @@ public class ItemShopIcon : GPanelBase {
 		{
 			gcom.GetChild("item").asCom.GetController("c2").selectedIndex = 1;
 		}
+		else
+			gcom.GetChild("item").asCom.GetController("c2").selectedIndex = 0;
 			
 		gcom.GetChild("item").asCom.GetController("quality").selectedIndex = (int)reward.GetQuality();
 
@@ -63,11 +67,11 @@ public class ItemShopIcon : GPanelBase {
 				SetControllerState("c3",1);
 			
 			//原价的位数
-			if(price > 10000)
+			if(price >= 10000)
 				SetControllerState("c2",3);
-			else if(price > 1000)
+			else if(price >= 1000)
 				SetControllerState("c2",2);
-			else if(price > 100)
+			else if(price >= 100)
 				SetControllerState("c2",1);
 			else
 				SetControllerState("c2",0);
