@@ -35,7 +35,7 @@ public class LuckBox : GPanelBase
     private GObject fx;
     private Card card;
     /// <summary>
-    /// Starts as the Spine bomb instance; LeiAniAction later points it at the explosion instance.
+    /// The Spine bomb instance; LeiAniAction keeps the explosion instance separately.
     /// </summary>
     private GameObject bomb;
     /// <summary>
@@ -112,10 +112,10 @@ public class LuckBox : GPanelBase
         {
             yield return new WaitForFixedUpdate();
         }
-        bomb = Object.Instantiate(Resources.Load<GameObject>("sgry/fx/ui/2D_AirExplode_01"));
-        bomb.transform.localScale = new Vector3(145, 145, 145);
-        bomb.transform.position = Vector3.zero;
-        GoWrapper go = new GoWrapper(bomb);
+        GameObject explode = Object.Instantiate(Resources.Load<GameObject>("sgry/fx/ui/2D_AirExplode_01"));
+        explode.transform.localScale = new Vector3(145, 145, 145);
+        explode.transform.position = Vector3.zero;
+        GoWrapper go = new GoWrapper(explode);
         fx.asGraph.SetNativeObject(go);
         fx.visible = true;
 
