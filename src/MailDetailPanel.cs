@@ -21,9 +21,10 @@ public class MailDetailPanel : GPanelBase
     /// </summary>
     public MailData _data;
     /// <summary>
-    /// One RewardItem per displayed reward; it is cleared only in Dispose.
+    /// One RewardItem per displayed reward; it is cleared in Dispose and when the detail is refilled.
     /// </summary>
     private List<RewardItem> itemlist = new List<RewardItem>();
+    private HashSet<long> claimedIds = new HashSet<long>();
     private static MailDetailPanel _instance;
     public static MailDetailPanel GetInstance()
     {
@@ -69,6 +70,10 @@ public class MailDetailPanel : GPanelBase
         {
             case MailStatus.None:
             case MailStatus.Read:
+                if (claimedIds.Contains(_data.Id))
+                {
+                    break;
+                }
                 IdMessage req = new IdMessage();
                 req.Id = _data.Id;
                 if (itemlist.Count > 0)
@@ -80,6 +85,7 @@ public class MailDetailPanel : GPanelBase
                     List<RewardProcess> list = GameManager.GetInstance().ToGetReward(rewardlist, true);
                     ShowAllRewardManager.GetInstance().BeginShow(list, false);
                     NetManager.Session.ReceiveMail(req);
+                    claimedIds.Add(_data.Id);
                     // For a mail with this exact title, the pay count is increased once, only
                     // while the saved "pay" action parses to 0. int.Parse throws if that saved
                     // value is not numeric.
@@ -123,6 +129,11 @@ public class MailDetailPanel : GPanelBase
             req.Id = maildata.Id;
             NetManager.Session.ReadMail(req);
         }
+        foreach (RewardItem old in itemlist)
+        {
+            old.Dispose();
+        }
+        itemlist.Clear();
         rewardlist.RemoveChildren();
         gcom.text = maildata.Title;
         gcom.GetChild("n22").text = maildata.Content;
