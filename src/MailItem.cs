@@ -35,7 +35,7 @@ public class MailItem : GPanelBase
     }
 
     /// <summary>
-    /// Creates a new TV button each time it is called.
+    /// Returns the row's TV button, added on the first call and reused after, with its choose callback set.
     /// </summary>
     public TVBtnG AddTvBtnG()
     {

@@ -244,7 +244,6 @@ public class MailPanel : GPanelBase
         GComponent com = UIPackage.CreateObjectFromURL(list.defaultItem).asCom;
         mi.Init(com);
         mi.Refresh(data);
-        tables.Add(mi.AddTvBtnG());
         list.AddChildAt(com, 0);
         itemlist.Insert(0, mi);
         for (int i = 0; i < itemlist.Count; i++)
