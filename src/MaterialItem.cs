@@ -47,13 +47,13 @@ public class MaterialItem : GPanelBase
 		else
 		{
 			SetControllerState("c1", 2);
-			if(materialsave != null)
+			if(info != null)
 			{
 				title.text = info.name + " X" + materialsave.count;
 				des.text = info.des;
 			}
 		}
-		if(materialsave != null)
+		if(info != null)
 		gcom.icon = "ui://Lib/"+info.icon;
 		else
 			gcom.icon = string.Empty;

@@ -273,6 +273,7 @@ public class Reward
 
             case RewardType.Material:
                 MaterialInfo mi = GameManager.localdata.GetMaterialById(id);
+                if (mi == null) break;
                 name = mi.name;
                 quality = mi.quality;
                 desBig = mi.desDetail;
