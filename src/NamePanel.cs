@@ -115,15 +115,21 @@ public class NamePanel : GPanelBase
             }
             qr.Release();
             dbaccess.Close();
+            stream.Dispose();
         }else{
             Debug.LogError("没有找到data");
         }
 
         dbaccess.Close();
+        www.Dispose();
         RandName();
     }
     void RandName()
     {
+        if (name01list.Count == 0 || name02list.Count == 0 || name03list.Count == 0)
+        {
+            return;
+        }
         string newname = name01list[Random.Range(0, name01list.Count)] + name02list[Random.Range(0, name02list.Count)] + name03list[Random.Range(0, name03list.Count)];
         InputText.text = newname;
         RefreshColor();
