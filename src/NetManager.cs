@@ -151,6 +151,8 @@ public class NetManager {
     /// 重发最后一次消息
     /// </summary>
 	public static void ResendMessage() {
+        if (currentMessage == null)
+            return;
         TcpLoadingPanel.GetInstance().Show(true);
 		connection.SendMessage(currentMessage);
         Debug.Log(string.Format("当前消息{0}总共消息数：{1}", currentMessage.Method, requestQue.Count));
@@ -240,12 +242,12 @@ public class NetManager {
     /// </summary>
     static void Update() {
         while (bytesQue.Count > 0) {
-            LoginOver(bytesQue.Dequeue());
+            LoginOver(Dequeue(bytesQue));
         }
         if (responseQue.Count == 0)
             CheckUploadList();
         while (responseQue.Count > 0) {
-            command.Invoke(responseQue.Dequeue());
+            command.Invoke(Dequeue(responseQue));
         }
         if (LoadingPanel.GetInstance().loadname == string.Empty) {
             if (currentMessage == null) {
@@ -265,7 +267,19 @@ public class NetManager {
         }
         //主线程操作
         if (actionQue.Count > 0) {
-            actionQue.Dequeue().Invoke();
+            Dequeue(actionQue).Invoke();
+        }
+    }
+
+    private static void Enqueue<T>(Queue<T> que, T item) {
+        lock (que) {
+            que.Enqueue(item);
+        }
+    }
+
+    private static T Dequeue<T>(Queue<T> que) {
+        lock (que) {
+            return que.Dequeue();
         }
     }
 
@@ -275,7 +289,7 @@ public class NetManager {
     /// </summary>
     /// <param name="e"></param>
     private static void Connection_MessageReceived(Message e) {
-        responseQue.Enqueue(e);
+        Enqueue(responseQue, e);
     }
     /// <summary>
     /// 消息发出后记录为当前消息
@@ -311,12 +325,12 @@ public class NetManager {
 			//loading图检查
 			HttpLoadingPanel.GetInstance().Show(true);
 			connection.Connect((asyn) => {
-				actionQue.Enqueue(()=> {
+				Enqueue(actionQue, () => {
 					//成功
 					if (connection.IsConnected()) {
 						Debug.Log("登录初始节点");
 						connection.RequestOnce(request, (bytes) => {
-							bytesQue.Enqueue(bytes);
+							Enqueue(bytesQue, bytes);
 						});
 						connection.Start();
 					}
@@ -340,6 +354,7 @@ public class NetManager {
 		#region 连接游戏服节点
 		//没有连上公共节点
 		if (response.ErrCode != LoginStatusCode.OK) {
+            connection.Dispose();
             if (IsLogin()) {
                 TimeOut(); 
             }
@@ -364,7 +379,7 @@ public class NetManager {
 			//loading图检查
 			HttpLoadingPanel.GetInstance().Show(true);
 			connection.Connect((asyn) => {
-				actionQue.Enqueue(() => {
+				Enqueue(actionQue, () => {
 					//成功
 					if (connection.IsConnected()) {
 						Debug.Log("登录正式节点");
@@ -373,7 +388,7 @@ public class NetManager {
 						connection.MessageReceived = Connection_MessageReceived;
 						connection.MessageSended = Connection_MessageSended;
 						//断开连接在socket线程上回调，交给主线程动作队列
-						connection.Disconnected = (sender) => actionQue.Enqueue(() => Connection_Disconnected(sender));
+						connection.Disconnected = (sender) => Enqueue(actionQue, () => Connection_Disconnected(sender));
 						
 						connection.Start();
 						//正式登录
@@ -743,7 +758,7 @@ public class NetManager {
         if (loginTimeStamp < age * 31536000L)
             return 0;
         DateTime date = ConvertLongToDateTime(loginTimeStamp);
-        DateTime target = new DateTime(date.Year - age,date.Month,date.Day);
+        DateTime target = date.Date.AddYears(-age);
         return ConvertDateTimeToLong(target);
     }
     public static DateTime ConvertLongToDateTime(long timeStamp) {
