@@ -188,7 +188,7 @@ public class PubPanel : GPanelBase
                 int r = Random.Range(1, 11);
                 if (mustS || r <= orangeRate || purplenone)
                 {
-                    herosaveReward = GameManager.savedata.PubHeroByQuality(Quality.Orange);
+                    herosaveReward = GameManager.savedata.PubHeroByQuality(Quality.Orange) ?? GameManager.savedata.PubHeroByQuality(Quality.Purple);
                 }
                 else
                 {

@@ -181,6 +181,24 @@ public class DrawTests
         }
     }
 
+    // With every orange hero at five stars, the diamond draw's orange roll (2 in 10) gives a purple hero: ten draws,
+    // three times over, each give their hero.
+    [Fact]
+    public void DiamondDrawWithTheOrangeHeroesCompleteGivesPurpleOnes()
+    {
+        for (int round = 0; round < 3; round++)
+        {
+            using (Game game = new Game().Played(Game.Today, "UPDATE Account SET Diamond=1000",
+                "INSERT INTO Hero VALUES(101,1,5,0,'1,1,1,1,1,1','1,1,1,1,1,1'),(201,1,5,0,'1,1,1,1,1,1','1,1,1,1,1,1'),(409,1,5,0,'1,1,1,1,1,1','1,1,1,1,1,1')"))
+            {
+                game.Run(Pub + string.Concat(System.Linq.Enumerable.Repeat("click PubPanel/diamondBtn\n", 10)) + "wait 1");
+                Assert.DoesNotContain("Exception", game.Log);
+                Assert.Equal("10", game.Save("SELECT PubTimes FROM DailyTaskProgress"));
+                Assert.Equal("2", game.Save("SELECT COUNT(*) FROM Hero WHERE ID IN (108,301)"));
+            }
+        }
+    }
+
     // The forge guide: the first diamond forge is free and gives weapon 8, then the guide leads to the heroes.
     [Fact]
     public void ForgeGuideForgesWeaponEightForFree()
