@@ -199,12 +199,12 @@ public class Reward
             case RewardType.Coin:
                 name = "铜钱";
                 desSmall = "用于购买和升级物品的货币";
-                return "铜钱X" + count;
+                break;
 
             case RewardType.Diamond:
                 name = "元宝";
                 desSmall = "用于购买物品的高级货币";
-                return "元宝X" + count;
+                break;
 
             case RewardType.Hero:
                 HeroInfo hi = GameManager.localdata.GetHeroInfo(id);
