@@ -206,9 +206,11 @@ public class SaveDetailPanel : GPanelBase
                 }
                 else
                 {
-                    // On a network failure during marking, only an error is logged and no reload
-                    // happens.
+                    // On a network failure during marking, an error is logged, the UI is reloaded
+                    // with the restored save, and the no-internet notice is shown.
                     Debug.LogError("网络故障！增加回档次数失败！");
+                    Reload();
+                    GameManager.GetInstance().NoticeNoInternet();
                 }
             });
 
