@@ -120,7 +120,7 @@ public class SaveListPanel : GPanelBase
                             // Icon i is bound to the child at position i, which matches the new
                             // record only if the list held no children before this refresh.
                             list1[i].Init(listui.GetChildAt(i).asCom);
-                            list1[i].Refresh(i);
+                            list1[i].Refresh(i + 1);
                             btns.Add(list1[i].tvbtnG);
                         }
 
