@@ -274,11 +274,13 @@ public class ServerSaveData
                         else
                         {
                             NoticePanel.GetInstance().Refresh("更新失败\n" + GetInstance().GetNoticeByStatus((int)json["status"]));
+                            resultAct(result);
                         }
                     }
                     else
                     {
                         GameManager.GetInstance().NoticeNoInternet();
+                        resultAct(result);
                     }
                 });
             }else
@@ -293,6 +295,7 @@ public class ServerSaveData
                     else
                     {
                         GameManager.GetInstance().NoticeNoInternet();
+                        resultAct(result);
                     }
                 }, GameManager.savedata.account.oldsaveid, GameManager.savedata.account.saveaccount);     
             }
@@ -357,6 +360,10 @@ public class ServerSaveData
                     {
                         Debug.LogError("错误" + (int)json["status"]);
                     }
+                }
+                else
+                {
+                    resultAct.Invoke(result);
                 }
             });
     }
