@@ -31,7 +31,7 @@ public class TaskItem : GPanelBase
     {
         base.Init(c);
         gcom.onClick.Add(onClick);
-        gcom.GetChild("button").onClick.Add(onClick);
+        gcom.GetChild("button").onClick.Add((EventContext context) => { context.StopPropagation(); onClick(); });
         nametext = c.GetChild("name");
         desText = c.GetChild("desText");
         jindutext = c.GetChild("jindu");

@@ -7,26 +7,45 @@ using UnityEngine.EventSystems;
 namespace FairyGUI
 {
     public delegate void EventCallback0();
+    public delegate void EventCallback1(EventContext context);
     public delegate void PlayCompleteCallback();
 
     public enum VertAlignType { Top, Middle, Bottom }
 
+    // What a callback is told of the event; StopPropagation ends a bubbling click at this object.
+    public class EventContext
+    {
+        internal bool stopped;
+        public void StopPropagation() { stopped = true; }
+    }
+
     public class EventListener
     {
-        readonly List<EventCallback0> callbacks = new List<EventCallback0>();
+        readonly List<Delegate> callbacks = new List<Delegate>();
 
-        public void Add(EventCallback0 callback) { if (!callbacks.Contains(callback)) callbacks.Add(callback); }
+        public void Add(EventCallback0 callback) { AddCallback(callback); }
+        internal void AddCallback(Delegate callback) { if (!callbacks.Contains(callback)) callbacks.Add(callback); }
         public void Clear() { callbacks.Clear(); }
 
         // Runs every callback; one that throws is logged and the others still run.
-        internal void Call()
+        internal void Call(EventContext context = null)
         {
-            foreach (EventCallback0 callback in callbacks.ToArray())
+            foreach (Delegate callback in callbacks.ToArray())
             {
-                try { callback(); }
+                try
+                {
+                    if (callback is EventCallback1 withContext) withContext(context ?? new EventContext());
+                    else ((EventCallback0)callback)();
+                }
                 catch (Exception e) { Debug.LogException(e); }
             }
         }
+    }
+
+    // Add(EventCallback1) as an extension, so that a parameterless `delegate { }` still binds to Add(EventCallback0).
+    public static class EventListenerExtensions
+    {
+        public static void Add(this EventListener listener, EventCallback1 callback) { listener.AddCallback(callback); }
     }
 
     public class EventDispatcher

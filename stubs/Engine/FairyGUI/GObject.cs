@@ -180,10 +180,11 @@ namespace FairyGUI
             if (old != obj && old != null) old.Dispose();
         }
 
-        // A click as a touch gives it: onClick of the object, then of each ancestor (bubbling).
+        // A click as a touch gives it: onClick of the object, then of each ancestor (bubbling) until one stops it.
         internal void DispatchClick()
         {
-            for (GObject o = this; o != null; o = o.parent) o.Peek("onClick")?.Call();
+            EventContext context = new EventContext();
+            for (GObject o = this; o != null && !context.stopped; o = o.parent) o.Peek("onClick")?.Call(context);
         }
 
         public virtual void Dispose()
