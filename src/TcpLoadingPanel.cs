@@ -5,6 +5,7 @@ using UnityEngine;
 public class TcpLoadingPanel : GPanelBase
 {
     private float openTime;
+    private bool pausedTime;
     private static TcpLoadingPanel _instance;
 
     public static TcpLoadingPanel GetInstance()
@@ -58,11 +59,18 @@ public class TcpLoadingPanel : GPanelBase
             openTime = Time.realtimeSinceStartup;
 
             if (Time.timeScale == 1)
+            {
                 Time.timeScale = 0;
+                pausedTime = true;
+            }
         }
         else
         {
-            Time.timeScale = 1;
+            if (pausedTime)
+            {
+                Time.timeScale = 1;
+                pausedTime = false;
+            }
 
             Dispose();
         }
