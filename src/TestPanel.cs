@@ -222,13 +222,13 @@ public class TestPanel : GPanelBase
 
         input = gcom.GetChild("AI").asTextInput;
         // Every edit reparses the field. Trimmed empty text resets aiIndex to 0; anything else
-        // goes through int.Parse, so " 12 " gives 12.
+        // goes through int.TryParse, so " 12 " gives 12 and text that is not an int gives 0.
         input.onChanged.Add(() =>
         {
             string str = input.text.Trim();
             if (!string.IsNullOrEmpty(str))
             {
-                aiIndex = int.Parse(str);
+                int.TryParse(str, out aiIndex);
             }
             else
             {
@@ -327,7 +327,10 @@ public class TestPanel : GPanelBase
             }
         }
         report += "拥有橙将" + orange+ "个，紫将" + purple + "个，蓝将" + blue + "个。\n";
-        report += "最强武将为"+temphero.GetInfo().name+":"+temphero.star+"星，"+temphero.lv+"级。";
+        if (temphero != null)
+        {
+            report += "最强武将为"+temphero.GetInfo().name+":"+temphero.star+"星，"+temphero.lv+"级。";
+        }
         gcom.GetChild("recordText").text = report;
     }
 
