@@ -36,7 +36,7 @@ public class TrainWeapon : MonoBehaviour {
 		yield return new WaitForSeconds(1);
 		while (spriterenderer.color.a > 0)
 		{
-			spriterenderer.color = Color.Lerp(spriterenderer.color,new Color(1,1,1,0),Time.deltaTime * 2);
+			spriterenderer.color = Vector4.MoveTowards(spriterenderer.color,new Color(1,1,1,0),Time.deltaTime * 2);
 			yield return new WaitForFixedUpdate();
 		}
 		gobj.Dispose();

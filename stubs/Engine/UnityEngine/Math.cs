@@ -1,4 +1,4 @@
-// Stand-in for Unity (Vector2, Vector3, Quaternion, Color, Rect, Mathf, Random): value types and math helpers.
+// Stand-in for Unity (Vector2, Vector3, Vector4, Quaternion, Color, Rect, Mathf, Random): value types and math helpers.
 using System;
 using System.Globalization;
 
@@ -119,8 +119,25 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
-        public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
+        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+    }
+
+    public struct Vector4
+    {
+        public float x, y, z, w;
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+        // Steps from current to target by at most maxDistanceDelta, and lands on target exactly.
+        public static Vector4 MoveTowards(Vector4 current, Vector4 target, float maxDistanceDelta)
+        {
+            float dx = target.x - current.x, dy = target.y - current.y, dz = target.z - current.z, dw = target.w - current.w;
+            float distance = (float)Math.Sqrt(dx * dx + dy * dy + dz * dz + dw * dw);
+            if (distance <= maxDistanceDelta || distance == 0) return target;
+            float k = maxDistanceDelta / distance;
+            return new Vector4(current.x + dx * k, current.y + dy * k, current.z + dz * k, current.w + dw * k);
+        }
     }
 
     public struct Rect
