@@ -146,6 +146,12 @@ public class UIControl:PanelBase
             if (controlList[controlList.Count - 1] == controlui)
             {
                 controlList.RemoveAt(controlList.Count - 1);
+                if (controlList.Count == 0)
+                {
+                    NowShowControlUITV = null;
+                    ChooseBtn(null);
+                    return;
+                }
 
                 NowShowControlUITV = controlList[controlList.Count - 1];
                 if (!NowShowControlUITV.isGetOldBut)
