@@ -216,11 +216,11 @@ public class UIControlG : GPanelBase
             chooseobj.visible = false;
             uitv.OnPanelChange();
 
-            if (NowShowControlUITV.onAddOtherUI != null)
+            if (NowShowControlUITV && NowShowControlUITV.onAddOtherUI != null)
             {
                 NowShowControlUITV.onAddOtherUI();
             }
-            if(NowShowControlUITV.fromUI!=null)
+            if(NowShowControlUITV && NowShowControlUITV.fromUI!=null)
             {
                 NowShowControlUITV.fromUI.SetLastSelcetUITV(NowShowControlUITV);
             }
@@ -253,6 +253,12 @@ public class UIControlG : GPanelBase
                     if (i == controlList.Count - 1)
                     {
                         controlList.RemoveAt(i);
+                        if (controlList.Count == 0)
+                        {
+                            NowShowControlUITV = null;
+                            ChooseBtn(null, false);
+                            break;
+                        }
                         ControlUITVG lastUITV = controlList[controlList.Count - 1];
                         if (lastUITV.GetLastSelcetUITV() != null)
                         {
@@ -357,7 +363,7 @@ public class UIControlG : GPanelBase
     public void changeUIInPanel(GameObject obj)
     {
         var uitv = obj.GetComponent<ControlUITVG>();
-        if (uitv.buttons.Count == 0)
+        if (!uitv || uitv.buttons.Count == 0)
         {
             return;
         }
