@@ -73,7 +73,10 @@ public class testHttp
 			item = default(HttpGetStringQueueInfo);
 			item.html = "Error";
 			item.action = action;
-			this.httpgetstringqueue.Enqueue(item);
+			lock (this.httpgetstringqueue)
+			{
+				this.httpgetstringqueue.Enqueue(item);
+			}
 			Debug.Log("PostToHttp try fail:" + arg);
 			return false;
 		}
@@ -84,10 +87,20 @@ public class testHttp
 	}
 	private void Update()
 	{
-		while (this.httpgetstringqueue.Count > 0)
+		while (true)
 		{
-			HttpGetStringQueueInfo httpGetStringQueueInfo = this.httpgetstringqueue.Dequeue();
-			if (this.httpgetstringqueue.Count == 0 && HttpLoadingPanel.GetInstance().transform != null)
+			HttpGetStringQueueInfo httpGetStringQueueInfo;
+			int remaining;
+			lock (this.httpgetstringqueue)
+			{
+				if (this.httpgetstringqueue.Count == 0)
+				{
+					break;
+				}
+				httpGetStringQueueInfo = this.httpgetstringqueue.Dequeue();
+				remaining = this.httpgetstringqueue.Count;
+			}
+			if (remaining == 0 && HttpLoadingPanel.GetInstance().transform != null)
 			{
 				HttpLoadingPanel.GetInstance().Show(false);
 			}
@@ -100,18 +113,26 @@ public class testHttp
 		try
 		{
 			WebRequest webRequest = httpGetStringQueueInfo.request;
-			WebResponse webResponse = webRequest.EndGetResponse(asyncResult);
-			Stream responseStream = webResponse.GetResponseStream();
-			StreamReader streamReader = new StreamReader(responseStream, Encoding.UTF8);
-			string text = streamReader.ReadToEnd();
-			responseStream.Close();
-			httpGetStringQueueInfo.html = text;
-			this.httpgetstringqueue.Enqueue(httpGetStringQueueInfo);
+			using (WebResponse webResponse = webRequest.EndGetResponse(asyncResult))
+			{
+				Stream responseStream = webResponse.GetResponseStream();
+				StreamReader streamReader = new StreamReader(responseStream, Encoding.UTF8);
+				string text = streamReader.ReadToEnd();
+				responseStream.Close();
+				httpGetStringQueueInfo.html = text;
+			}
+			lock (this.httpgetstringqueue)
+			{
+				this.httpgetstringqueue.Enqueue(httpGetStringQueueInfo);
+			}
 		}
 		catch (Exception ex)
 		{
 			httpGetStringQueueInfo.html = "Error";
-			this.httpgetstringqueue.Enqueue(httpGetStringQueueInfo);
+			lock (this.httpgetstringqueue)
+			{
+				this.httpgetstringqueue.Enqueue(httpGetStringQueueInfo);
+			}
 			Debug.LogError("GetResponseCallback " + ex.Message);
 		}
 	}
