@@ -1,4 +1,4 @@
--- The empty save template: every table and column that SaveData reads and writes (SaveData.cs, SaveData.2.cs, Account.cs).
+-- The empty save template: every table and column that SaveData reads and writes (SaveData.cs, SaveRecords.cs, Account.cs).
 -- Times are text in DateTime.ToString() form, "0" meaning none; lists are comma-separated text.
 -- Code, CodeHebe and CodeNew are made by the game itself (CREATE TABLE IF NOT EXISTS) on gift-code channels.
 -- Build: sqlite3 savedata.db < savedata.sql
