@@ -1,4 +1,4 @@
-// Arena hub, match against the AI, rank shop and mystery shop (jobs J29-J32), then the rules they rest on: rank
+// Arena hub, match against the AI, rank shop and mystery shop, then the rules they rest on: rank
 // stars, the match guards, shop refresh prices and the mystery shop's replacement of maxed pieces.
 using System;
 using System.IO;
@@ -11,7 +11,7 @@ public class ArenaTests
     const string Arena = Game.Menu + "click ArenaBtn\nwait 1\n";
     const string Match = Arena + "click BattleBtn\nwait 75\n";
 
-    // J29: a rank above the highest reached opens its reward box; the leaderboard puts the player after every AI of
+    // A rank above the highest reached opens its reward box; the leaderboard puts the player after every AI of
     // his rank or above; the rules show each tier's discount.
     [Fact]
     public void ArenaGivesTheRankBoxAndPlacesThePlayerOnTheLeaderboard()
@@ -28,7 +28,7 @@ public class ArenaTests
         }
     }
 
-    // J30: a match is found, the ready screen sets the player's team against the AI's, and the stronger team wins:
+    // A match is found, the ready screen sets the player's team against the AI's, and the stronger team wins:
     // one star more, the fight flag cleared.
     [Fact]
     public void MatchIsFoundAndAWinAddsARankStar()
@@ -43,7 +43,7 @@ public class ArenaTests
         }
     }
 
-    // J31: an item costs its price at the rank's discount (2 chests at 500 coins, 95%: 950) and is then sold out;
+    // An item costs its price at the rank's discount (2 chests at 500 coins, 95%: 950) and is then sold out;
     // the next one is refused without the coins.
     [Fact]
     public void RankShopSellsAtTheRankDiscountAndRefusesWithoutTheMoney()
@@ -62,7 +62,7 @@ public class ArenaTests
         }
     }
 
-    // J32: an item of the mystery shop (5 armour pieces at 2 diamonds) costs its price in diamonds; without them
+    // An item of the mystery shop (5 armour pieces at 2 diamonds) costs its price in diamonds; without them
     // (10 hero pieces at 10) the shop offers a top-up and nothing is sold.
     [Fact]
     public void MysteryShopSellsForDiamondsAndRefusesWithoutThem()

@@ -1,4 +1,4 @@
-// Battles (issue 8): a stage fight from the program's start lost by the weaker team (the wins are the jobs' tests in
+// Battles: a stage fight from the program's start lost by the weaker team (the wins are the jobs' tests in
 // LevelTests, ArenaTests and CountryTests); then the fight rules (damage, time-out, skills and buffs) in-process.
 using System;
 using System.Collections.Generic;

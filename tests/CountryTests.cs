@@ -1,4 +1,4 @@
-// Home base, territory war and missions (J40-J42) through the console, then the rules they rest on.
+// Home base, territory war and missions through the console, then the rules they rest on.
 using System;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Draws and rewards (jobs J19-J23): pub, forge, lucky draw, the reward pipeline and chests, played from the main
+// Draws and rewards: pub, forge, lucky draw, the reward pipeline and chests, played from the main
 // menu on a save past the guides; then the rules they rest on. The ToGetReward rules run the game in this process
 // (InProcess, Game.cs) to read the processes it hands to the pipeline.
 using System;
@@ -20,7 +20,7 @@ public class DrawTests
         return 2 * purples + pieces + 10 * (int.Parse(game.Save("SELECT TOTAL(Star) FROM " + owned).Split('.')[0]) - stars);
     }
 
-    // J19: a coin draw takes 5 000 coins for four stacks of hero pieces; a diamond draw takes 100 diamonds for a whole hero.
+    // A coin draw takes 5 000 coins for four stacks of hero pieces; a diamond draw takes 100 diamonds for a whole hero.
     [Fact]
     public void PubCoinDrawGivesHeroPiecesAndDiamondDrawAHero()
     {
@@ -39,7 +39,7 @@ public class DrawTests
         }
     }
 
-    // J20: the forge the same way for divine weapons.
+    // The forge the same way for divine weapons.
     [Fact]
     public void ForgeCoinDrawGivesEquipmentPiecesAndDiamondDrawAWeapon()
     {
@@ -58,7 +58,7 @@ public class DrawTests
         }
     }
 
-    // J21: the first round ever finds a prize under each of three cards; the round is over, kept in the LuckDraw table,
+    // The first round ever finds a prize under each of three cards; the round is over, kept in the LuckDraw table,
     // and the day's box does not open again.
     [Fact]
     public void FirstLuckyDrawFindsThreePrizesAndTheTableKeepsTheRound()
@@ -81,7 +81,7 @@ public class DrawTests
         }
     }
 
-    // J22: a hero the pub gives again goes to pieces (20 for purple, 30 for orange), which at once raise him a star.
+    // A hero the pub gives again goes to pieces (20 for purple, 30 for orange), which at once raise him a star.
     [Fact]
     public void AnOwnedHeroFromThePubTurnsToPiecesAndRaisesHisStar()
     {
@@ -103,7 +103,7 @@ public class DrawTests
         }
     }
 
-    // J23: six stars in the first chapter offer its first box; opened, it lands and is marked, the remote's OK closes
+    // Six stars in the first chapter offer its first box; opened, it lands and is marked, the remote's OK closes
     // it and the second follows, which the OK opens in turn.
     [Fact]
     public void ChapterStarsOfferTheirBoxesTierByTier()

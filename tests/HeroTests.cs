@@ -1,4 +1,4 @@
-// Team, heroes, fixed equipment, divine weapons, special heroes, dictionary and bag (jobs J33-J39), then the rules
+// Team, heroes, fixed equipment, divine weapons, special heroes, dictionary and bag, then the rules
 // they rest on. The job tests play the program from the start screen on a save past the guides; the rule tests run
 // the game in this process (InProcess, Game.cs) to read values a screen only shows in part.
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ public class HeroTests
 {
     const string Hero101 = "INSERT INTO Hero VALUES(101,1,1,0,'1,1,1,1,1,1','1,1,1,1,1,1')";
 
-    // J33: a hero goes into an empty slot and out again; the account's fight power follows.
+    // A hero goes into an empty slot and out again; the account's fight power follows.
     [Fact]
     public void TeamTakesAHeroInAndOutAndTheFightPowerFollows()
     {
@@ -23,7 +23,7 @@ public class HeroTests
         }
     }
 
-    // J34: the hero screen shows the chosen hero, his skills and talents with their unlock star and level; an
+    // The hero screen shows the chosen hero, his skills and talents with their unlock star and level; an
     // empty training slot picks a hero who then trains 20 levels.
     [Fact]
     public void HeroScreenShowsTheHeroAndTrainingTakesAHero()
@@ -42,7 +42,7 @@ public class HeroTests
         }
     }
 
-    // J34: a new save opens its training slots; a hero trains 20 levels, refused before the time, granted after it.
+    // A new save opens its training slots; a hero trains 20 levels, refused before the time, granted after it.
     [Fact]
     public void TrainingSlotOpensOnANewSaveAndTrainsAHeroOverTime()
     {
@@ -58,7 +58,7 @@ public class HeroTests
         }
     }
 
-    // J34: a tapped hero takes the remote's focus, so he stays chosen after a sub-panel closes.
+    // A tapped hero takes the remote's focus, so he stays chosen after a sub-panel closes.
     [Fact]
     public void TappedHeroStaysChosenAfterASubPanelCloses()
     {
@@ -70,7 +70,7 @@ public class HeroTests
         }
     }
 
-    // J35: a fixed item levels up for its price in coins; without the coins it is refused.
+    // A fixed item levels up for its price in coins; without the coins it is refused.
     [Fact]
     public void FixedEquipLevelsForCoinsAndIsRefusedWithout()
     {
@@ -84,7 +84,7 @@ public class HeroTests
         }
     }
 
-    // J36: a divine weapon is worn from the change list, then levels up with its material.
+    // A divine weapon is worn from the change list, then levels up with its material.
     [Fact]
     public void WeaponIsWornAndLevelsWithMaterial()
     {
@@ -98,7 +98,7 @@ public class HeroTests
         }
     }
 
-    // J37: the free special hero unlocks, then a level costs its coins.
+    // The free special hero unlocks, then a level costs its coins.
     [Fact]
     public void SpecialHeroUnlocksAndLevels()
     {
@@ -110,7 +110,7 @@ public class HeroTests
         }
     }
 
-    // J37: the main menu's siege-engine button refuses with the unlock tip before 1-9 is cleared and opens after.
+    // The main menu's siege-engine button refuses with the unlock tip before 1-9 is cleared and opens after.
     [Fact]
     public void SiegeButtonRefusesBeforeOneNineAndOpensAfter()
     {
@@ -124,7 +124,7 @@ public class HeroTests
         }
     }
 
-    // J38: the dictionary lists a faction's heroes, owned ones marked.
+    // The dictionary lists a faction's heroes, owned ones marked.
     [Fact]
     public void DictionaryMarksTheOwnedHeroes()
     {
@@ -136,7 +136,7 @@ public class HeroTests
         }
     }
 
-    // J39: a chest from the bag opens into coins; a step stone no cart needs any more sells for its price.
+    // A chest from the bag opens into coins; a step stone no cart needs any more sells for its price.
     [Fact]
     public void BagOpensAChestAndSellsAMaterial()
     {

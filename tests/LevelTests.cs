@@ -1,4 +1,4 @@
-// Campaign and daily levels (issue 12): the chapter map, the stage detail and its sweep, the battle preview and the
+// Campaign and daily levels: the chapter map, the stage detail and its sweep, the battle preview and the
 // daily levels from the main menu, with the result in the save; then the rules they rest on (attempts, stamina,
 // locks, star boxes, daily difficulties).
 using Xunit;
@@ -10,7 +10,7 @@ public class LevelTests
     const string Daily = Game.Menu + "click ContinueBtn\nwait 0.8\nclick DailyBtn\nwait 1\n";
     const string Stage1 = "click ChooseLevelPanel/cha2/level1\nwait 0.5\n";
 
-    // J24: a locked stage says so; stage 1 is won with the starting team, its stars and drops land (the first clear
+    // A locked stage says so; stage 1 is won with the starting team, its stars and drops land (the first clear
     // takes no attempt), the best hero is shown, and the map comes back with stage 2 open and chosen.
     [Fact]
     public void FirstStageIsWonAndOpensTheNext()
@@ -31,7 +31,7 @@ public class LevelTests
         }
     }
 
-    // J26: the preview shows both teams and their powers; the fight takes a small stage's stamina and, on a stage
+    // The preview shows both teams and their powers; the fight takes a small stage's stamina and, on a stage
     // already won, one of today's attempts.
     [Fact]
     public void PreviewShowsBothTeamsAndTheFightTakesStaminaAndAnAttempt()
@@ -63,7 +63,7 @@ public class LevelTests
         }
     }
 
-    // J25: the daily levels open once stage 3 is won; the easy tier of the first scene is fought through the stage
+    // The daily levels open once stage 3 is won; the easy tier of the first scene is fought through the stage
     // detail and the preview, which takes one of the scene's attempts and its stamina.
     [Fact]
     public void DailyLevelTakesAnAttempt()

@@ -1,4 +1,4 @@
-// The TV remote (issue 6) through a real panel: the shop opened from the main menu.
+// The TV remote through a real panel: the shop opened from the main menu.
 using Xunit;
 
 public class RemoteTests

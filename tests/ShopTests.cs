@@ -1,4 +1,4 @@
-// Shop, order recovery, mail, gift codes and the flash-sale hero (jobs J14-J18).
+// Shop, order recovery, mail, gift codes and the flash-sale hero.
 // Most tests drive the program through the console; the pay stand-in can only be switched to paid from this
 // process, so those few run the game here (InProcess, Game.cs).
 extern alias server;
@@ -12,7 +12,7 @@ using Stub = server::StubServer;
 
 public class ShopTests
 {
-    // J14: a pack bought from the main menu's shop ends unpaid: the pay code's failure, no diamonds, no payment.
+    // A pack bought from the main menu's shop ends unpaid: the pay code's failure, no diamonds, no payment.
     [Fact]
     public void PurchaseFromTheShopEndsUnpaid()
     {
@@ -26,7 +26,7 @@ public class ShopTests
         }
     }
 
-    // J16: the mailbox lists the server's mails; OK opens the focused one and claims its reward, which the server
+    // The mailbox lists the server's mails; OK opens the focused one and claims its reward, which the server
     // then holds as received.
     [Fact]
     public void MailboxOpensAMailAndClaimsItsReward()
@@ -49,7 +49,7 @@ public class ShopTests
         }
     }
 
-    // J17: on a channel with local gift codes, a code grants its coins once, then is refused; a wrong code is refused.
+    // On a channel with local gift codes, a code grants its coins once, then is refused; a wrong code is refused.
     [Fact]
     public void LocalGiftCodeGrantsItsCoinsOnce()
     {
@@ -65,7 +65,7 @@ public class ShopTests
         }
     }
 
-    // J17 online: a code of the gift-code service is granted once; the second time the service says it is used.
+    // Online: a code of the gift-code service is granted once; the second time the service says it is used.
     [Fact]
     public void OnlineGiftCodeIsGrantedOnce()
     {
@@ -80,7 +80,7 @@ public class ShopTests
         }
     }
 
-    // J18: the pushed hero shows on the main menu; without 180 diamonds the buy asks to top up (and that purchase
+    // The pushed hero shows on the main menu; without 180 diamonds the buy asks to top up (and that purchase
     // ends unpaid); with them it takes 180 and grants the hero, and the offer is gone.
     [Fact]
     public void FlashSaleHeroIsBoughtWithEnoughDiamondsOnly()
@@ -105,7 +105,7 @@ public class ShopTests
         }
     }
 
-    // J18: the day's first main menu offers a flash-sale hero the player has; bought for 180 diamonds it is granted,
+    // The day's first main menu offers a flash-sale hero the player has; bought for 180 diamonds it is granted,
     // and the next start that day offers none.
     [Fact]
     public void MainMenuOffersAFlashSaleHeroOnceADay()
@@ -121,7 +121,7 @@ public class ShopTests
         }
     }
 
-    // J15: with order checks on, an unpaid purchase leaves its order and the shop shows 补单; each re-check answers
+    // With order checks on, an unpaid purchase leaves its order and the shop shows 补单; each re-check answers
     // not paid and counts, the third drops the order; nothing is granted.
     [Fact]
     public void UnpaidOrderIsReCheckedUntilDropped()
@@ -181,7 +181,7 @@ public class ShopTests
         }
     }
 
-    // J14: a paid pack grants its diamonds at once offline and counts the payment.
+    // A paid pack grants its diamonds at once offline and counts the payment.
     [Fact]
     public void PaidPackGrantsItsDiamonds()
     {
@@ -202,7 +202,7 @@ public class ShopTests
         }
     }
 
-    // J15: an order whose check fails is tried again; the third failure drops it. A paid order is granted.
+    // An order whose check fails is tried again; the third failure drops it. A paid order is granted.
     [Fact]
     public void OrderRecoveryDropsAnOrderAfterThreeFailedChecksAndGrantsAPaidOne()
     {
