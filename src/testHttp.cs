@@ -12,10 +12,10 @@ internal struct HttpGetStringQueueInfo
 	public WebRequest request;
 	public Action<string> action;
 	public string html;
-	public HttpGetStringQueueInfo(WebRequest rs, Action<string> a)
+	public HttpGetStringQueueInfo(WebRequest request, Action<string> action)
 	{
-		this.action = a;
-		this.request = rs;
+		this.action = action;
+		this.request = request;
 		this.html = string.Empty;
 	}
 }
@@ -56,7 +56,7 @@ public class testHttp
 		byte[] bytes = Encoding.UTF8.GetBytes(param);
 		WebRequest webRequest = WebRequest.Create(url);
 		webRequest.ContentType = "application/x-www-form-urlencoded";
-		webRequest.ContentLength = (long)bytes.Length;
+		webRequest.ContentLength = bytes.Length;
 		webRequest.Timeout = 5000;
 		webRequest.Method = "POST";
 		try
@@ -145,19 +145,19 @@ public class testHttp
 	{
 		long ticks = LongTime * 10000000L;
 		DateTime d = new DateTime(1970, 1, 1, 8, 0, 0);
-		long ticks2 = d.Ticks;
-		long ticks3 = ticks2 + ticks;
-		return new DateTime(ticks3);
+		long epochTicks = d.Ticks;
+		long resultTicks = epochTicks + ticks;
+		return new DateTime(resultTicks);
 	}
-	public static string GetMD5HashFromFile(string input)
+	public static string GetMD5Hash(string input)
 	{
-		MD5 mD = MD5.Create();
+		MD5 md5 = MD5.Create();
 		byte[] bytes = Encoding.UTF8.GetBytes(input);
-		byte[] array = mD.ComputeHash(bytes);
+		byte[] hash = md5.ComputeHash(bytes);
 		StringBuilder stringBuilder = new StringBuilder();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < hash.Length; i++)
 		{
-			stringBuilder.Append(array[i].ToString("X2"));
+			stringBuilder.Append(hash[i].ToString("X2"));
 		}
 		return stringBuilder.ToString().ToLower();
 	}
@@ -213,32 +213,32 @@ public class testHttp
 			getback("0");
 			return;
 		}
-		string text = Guid.NewGuid().ToString() + string.Empty;
+		string uid = Guid.NewGuid().ToString() + string.Empty;
 		if (GameManager.savedata.account.cdk_uid != null && GameManager.savedata.account.cdk_uid != string.Empty && GameManager.savedata.account.cdk_uid != "0")
 		{
-			text = GameManager.savedata.account.cdk_uid;
+			uid = GameManager.savedata.account.cdk_uid;
 		}
 		else
 		{
-			GameManager.savedata.SetCdkUid(text);
+			GameManager.savedata.SetCdkUid(uid);
 		}
 		try
 		{
-			testHttp.GetInstance().getsave(text, delegate(JsonData doc)
+			testHttp.GetInstance().getsave(uid, delegate(JsonData doc)
 			{
 				if ((int)doc["staut"] == 1)
 				{
-					string text2 = (string)doc["AccountID"];
-					if (text2 == "-1")
+					string accountId = (string)doc["AccountID"];
+					if (accountId == "-1")
 					{
-						testHttp.GetInstance().CreateNewCharacter(text, delegate(JsonData doc1)
+						testHttp.GetInstance().CreateNewCharacter(uid, delegate(JsonData doc1)
 						{
 							if ((int)doc1["staut"] == 1)
 							{
-								string text4 = (string)doc1["AccountID"];
-								if (text4 != "-1")
+								string newAccountId = (string)doc1["AccountID"];
+								if (newAccountId != "-1")
 								{
-									GameManager.savedata.SetAccountID(text4);
+									GameManager.savedata.SetAccountID(newAccountId);
 									getback(GameManager.savedata.account.AccountID);
 								}
 							}
@@ -246,7 +246,7 @@ public class testHttp
 					}
 					else
 					{
-						GameManager.savedata.SetAccountID(text2);
+						GameManager.savedata.SetAccountID(accountId);
 						getback(GameManager.savedata.account.AccountID);
 					}
 				}
@@ -269,8 +269,7 @@ public class testHttp
 		try
 		{
 			testHttp.GetInstance().Init();
-			int num = testHttp.ConvertDateTimeInt(TimeUtil.GetNowTime());
-			string text = this.key;
+			int timestamp = testHttp.ConvertDateTimeInt(TimeUtil.GetNowTime());
 			JsonData jsonData = JsonMapper.ToJson(new Dictionary<string, string>
 			{
 				{
@@ -282,19 +281,19 @@ public class testHttp
 			{
 				"account",
 				jsonData.ToString(),
-				num,
-				text
+				timestamp,
+				this.key
 			});
-			string text2 = testHttp.GetMD5HashFromFile(input);
+			string token = testHttp.GetMD5Hash(input);
 			string url = string.Concat(new object[]
 			{
 				this.baseurl,
 				"api/getdata1?TableName=account&Where=",
 				jsonData.ToString(),
 				"&time=",
-				num,
+				timestamp,
 				"&token=",
-				text2
+				token
 			});
 			Debug.Log(" getsave url:" + url);
 			HttpLoadingPanel.GetInstance().Show(true);
@@ -307,8 +306,8 @@ public class testHttp
 					return;
 				}
 				JsonData jsonData2 = JsonMapper.ToObject(doc);
-				int num2 = (int)jsonData2["status"];
-				if (num2 != 1)
+				int status = (int)jsonData2["status"];
+				if (status != 1)
 				{
 					Debug.Log("获取帐号失败");
 					backAction(returndate);
@@ -318,9 +317,9 @@ public class testHttp
 					returndate["staut"] = 1;
 					if (jsonData2["data"].Count > 0)
 					{
-						string text3 = jsonData2["data"][0]["AccountID"].ToString();
-						returndate["AccountID"] = text3;
-						Debug.Log("该账户已存在:" + text3);
+						string accountId = jsonData2["data"][0]["AccountID"].ToString();
+						returndate["AccountID"] = accountId;
+						Debug.Log("该账户已存在:" + accountId);
 						backAction(returndate);
 					}
 					else
@@ -348,9 +347,9 @@ public class testHttp
 		returndate["AccountID"] = "-1";
 		try
 		{
-			int num = testHttp.ConvertDateTimeInt(TimeUtil.GetNowTime());
-			string timeStr = num.ToString();
-			string mD5HashFromFile = testHttp.GetMD5HashFromFile(accoutName + timeStr + this.key);
+			int timestamp = testHttp.ConvertDateTimeInt(TimeUtil.GetNowTime());
+			string timeStr = timestamp.ToString();
+			string token = testHttp.GetMD5Hash(accoutName + timeStr + this.key);
 			string url = string.Concat(new string[]
 			{
 				this.baseurl,
@@ -359,7 +358,7 @@ public class testHttp
 				"&time=",
 				timeStr,
 				"&token=",
-				mD5HashFromFile
+				token
 			});
 			Debug.Log("提交创建新角色" + url);
 			HttpLoadingPanel.GetInstance().Show(true);
@@ -372,15 +371,15 @@ public class testHttp
 					return;
 				}
 				JsonData jsonData = JsonMapper.ToObject(doc);
-				int num2 = (int)jsonData["status"];
-				returndate["staut"] = num2;
-				if (num2 == 1)
+				int status = (int)jsonData["status"];
+				returndate["staut"] = status;
+				if (status == 1)
 				{
-					string text = jsonData["data"]["accountID"].ToString();
-					returndate["AccountID"] = text;
+					string accountId = jsonData["data"]["accountID"].ToString();
+					returndate["AccountID"] = accountId;
 					backAction(returndate);
 				}
-				else if (num2 == -2)
+				else if (status == -2)
 				{
 					Debug.Log("账户已存在");
 					backAction(returndate);
