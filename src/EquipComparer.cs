@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 public class EquipComparer : IComparer<EquipSave>
 {
-	private List<string> mlist;
+	private List<string> order;
 
 	private int mheroid;
 
@@ -10,7 +10,7 @@ public class EquipComparer : IComparer<EquipSave>
 
 	public EquipComparer(List<string> list, int heroid = 0, int equipID = 0)
 	{
-		this.mlist = list;
+		this.order = list;
 		this.mheroid = heroid;
 		this.mequipID = equipID;
 	}
@@ -100,46 +100,46 @@ public class EquipComparer : IComparer<EquipSave>
 
 	public int Compare(EquipSave a, EquipSave b)
 	{
-		for (int i = 0; i < this.mlist.Count; i++)
+		for (int i = 0; i < this.order.Count; i++)
 		{
-			if (this.mlist[i] == "own" && this.mheroid > 0)
+			if (this.order[i] == "own" && this.mheroid > 0)
 			{
-				int num = this.CompareOwn(a, b);
-				if (num != 0)
+				int result = this.CompareOwn(a, b);
+				if (result != 0)
 				{
-					return num;
+					return result;
 				}
 			}
-			else if (this.mlist[i] == "host")
+			else if (this.order[i] == "host")
 			{
-				int num1 = this.CompareHost(a, b);
-				if (num1 != 0)
+				int result = this.CompareHost(a, b);
+				if (result != 0)
 				{
-					return num1;
+					return result;
 				}
 			}
-			else if (this.mlist[i] == "qua")
+			else if (this.order[i] == "qua")
 			{
-				int num2 = this.CompareQua(a, b);
-				if (num2 != 0)
+				int result = this.CompareQua(a, b);
+				if (result != 0)
 				{
-					return num2;
+					return result;
 				}
 			}
-			else if (this.mlist[i] == "id")
+			else if (this.order[i] == "id")
 			{
-				int num3 = this.CompareID(a, b);
-				if (num3 != 0)
+				int result = this.CompareID(a, b);
+				if (result != 0)
 				{
-					return num3;
+					return result;
 				}
 			}
-			else if (this.mlist[i] == "step")
+			else if (this.order[i] == "step")
 			{
-				int num4 = this.CompareStep(a, b);
-				if (num4 != 0)
+				int result = this.CompareStep(a, b);
+				if (result != 0)
 				{
-					return num4;
+					return result;
 				}
 			}
 		}

@@ -14,34 +14,34 @@ public class HeroComparerMissionSend : System.Collections.Generic.IComparer<Hero
 		}
 		else
 		{
-			int num = GameManager.savedata.IsOnBattle(a.id);
-			int num2 = GameManager.savedata.IsOnBattle(b.id);
-			HeroInfo heroInfo = GameManager.localdata.GetHeroInfo(a.id);
-			HeroInfo heroInfo2 = GameManager.localdata.GetHeroInfo(b.id);
-			int fightpower = GameManager.GetInstance().GetHeroAttribute(a).fightpower;
-			int fightpower2 = GameManager.GetInstance().GetHeroAttribute(b).fightpower;
-			if (num != 0 && num2 == 0)
+			int aSlot = GameManager.savedata.IsOnBattle(a.id);
+			int bSlot = GameManager.savedata.IsOnBattle(b.id);
+			HeroInfo aInfo = GameManager.localdata.GetHeroInfo(a.id);
+			HeroInfo bInfo = GameManager.localdata.GetHeroInfo(b.id);
+			int aFightPower = GameManager.GetInstance().GetHeroAttribute(a).fightpower;
+			int bFightPower = GameManager.GetInstance().GetHeroAttribute(b).fightpower;
+			if (aSlot != 0 && bSlot == 0)
 			{
 				result = 1;
 			}
-			else if (num == num2 || (num != 0 && num2 != 0))
+			else if (aSlot == bSlot || (aSlot != 0 && bSlot != 0))
 			{
-				if (heroInfo.country != this.campCountry && heroInfo2.country == this.campCountry)
+				if (aInfo.country != this.campCountry && bInfo.country == this.campCountry)
 				{
 					result = 1;
 				}
-				else if (heroInfo.country == this.campCountry && heroInfo2.country != this.campCountry)
+				else if (aInfo.country == this.campCountry && bInfo.country != this.campCountry)
 				{
 					result = -1;
 				}
 				else
 				{
-					if (fightpower < fightpower2)
+					if (aFightPower < bFightPower)
 					{
 						result = 1;
 						return result;
 					}
-					if (fightpower == fightpower2)
+					if (aFightPower == bFightPower)
 					{
 						if (a.id > b.id)
 						{

@@ -12,41 +12,41 @@ public class HeroComparerTeamAlreadyHave : System.Collections.Generic.IComparer<
 		}
 		else
 		{
-			int num = GameManager.savedata.IsOnBattle(a.id);
-			int num2 = GameManager.savedata.IsOnBattle(b.id);
-			HeroInfo heroInfo = GameManager.localdata.GetHeroInfo(a.id);
-			HeroInfo heroInfo2 = GameManager.localdata.GetHeroInfo(b.id);
-			bool flag3 = GameManager.savedata.IsOnCountryMission(a.id);
-			bool flag4 = GameManager.savedata.IsOnCountryMission(b.id);
-			if (flag3 && !flag4)
+			int aSlot = GameManager.savedata.IsOnBattle(a.id);
+			int bSlot = GameManager.savedata.IsOnBattle(b.id);
+			HeroInfo aInfo = GameManager.localdata.GetHeroInfo(a.id);
+			HeroInfo bInfo = GameManager.localdata.GetHeroInfo(b.id);
+			bool aOnMission = GameManager.savedata.IsOnCountryMission(a.id);
+			bool bOnMission = GameManager.savedata.IsOnCountryMission(b.id);
+			if (aOnMission && !bOnMission)
 			{
 				result = 1;
 			}
-			else if (!flag3 && flag4)
+			else if (!aOnMission && bOnMission)
 			{
 				result = -1;
 			}
-			else if (!flag3 && !flag4)
+			else if (!aOnMission && !bOnMission)
 			{
-				if (num == 0 && num2 != 0)
+				if (aSlot == 0 && bSlot != 0)
 				{
 					result = 1;
 				}
 				else
 				{
-					if ((num == 0) == (num2 == 0))
+					if ((aSlot == 0) == (bSlot == 0))
 					{
-						if (num != 0)
+						if (aSlot != 0)
 						{
-							result = num.CompareTo(num2);
+							result = aSlot.CompareTo(bSlot);
 							return result;
 						}
-						if (heroInfo.quality < heroInfo2.quality)
+						if (aInfo.quality < bInfo.quality)
 						{
 							result = 1;
 							return result;
 						}
-						if (heroInfo.quality == heroInfo2.quality && a.id > b.id)
+						if (aInfo.quality == bInfo.quality && a.id > b.id)
 						{
 							result = 1;
 							return result;

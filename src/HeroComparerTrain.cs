@@ -5,22 +5,22 @@ public class HeroComparerTrain : System.Collections.Generic.IComparer<HeroSave>
 	}
 	public int Compare(HeroSave a, HeroSave b)
 	{
-		int num = GameManager.savedata.IsOnBattle(a.id);
-		int num2 = GameManager.savedata.IsOnBattle(b.id);
-		HeroInfo heroInfo = GameManager.localdata.GetHeroInfo(a.id);
-		HeroInfo heroInfo2 = GameManager.localdata.GetHeroInfo(b.id);
+		int aSlot = GameManager.savedata.IsOnBattle(a.id);
+		int bSlot = GameManager.savedata.IsOnBattle(b.id);
+		HeroInfo aInfo = GameManager.localdata.GetHeroInfo(a.id);
+		HeroInfo bInfo = GameManager.localdata.GetHeroInfo(b.id);
 		int result;
-		if (num == 0 && num2 != 0)
+		if (aSlot == 0 && bSlot != 0)
 		{
 			result = 1;
 		}
 		else
 		{
-			if ((num == 0) == (num2 == 0))
+			if ((aSlot == 0) == (bSlot == 0))
 			{
-				if (num != 0)
+				if (aSlot != 0)
 				{
-					result = num.CompareTo(num2);
+					result = aSlot.CompareTo(bSlot);
 					return result;
 				}
 				if (a.lv == 100 && b.lv != 100)
@@ -35,15 +35,15 @@ public class HeroComparerTrain : System.Collections.Generic.IComparer<HeroSave>
 				}
 				if (a.lv == 100 && b.lv == 100)
 				{
-					result = heroInfo.id.CompareTo(heroInfo2.id);
+					result = aInfo.id.CompareTo(bInfo.id);
 					return result;
 				}
-				if (heroInfo.quality < heroInfo2.quality)
+				if (aInfo.quality < bInfo.quality)
 				{
 					result = 1;
 					return result;
 				}
-				if (heroInfo.quality == heroInfo2.quality)
+				if (aInfo.quality == bInfo.quality)
 				{
 					if (a.lv < b.lv)
 					{
@@ -52,7 +52,7 @@ public class HeroComparerTrain : System.Collections.Generic.IComparer<HeroSave>
 					}
 					if (a.lv == b.lv)
 					{
-						result = heroInfo.id.CompareTo(heroInfo2.id);
+						result = aInfo.id.CompareTo(bInfo.id);
 						return result;
 					}
 				}
