@@ -1058,9 +1058,9 @@ public class CountryFightPanel : GPanelBase
 
         if (qualified.Count > 0)
         {
-            int index09 = UnityEngine.Random.Range(0, qualified.Count);
+            int randomIndex = UnityEngine.Random.Range(0, qualified.Count);
 
-            CountrySpecialFightInfo info = qualified[index09];
+            CountrySpecialFightInfo info = qualified[randomIndex];
 
             Debug.Log(" thistype:" + thistype + " id:" + info.id+" c:"+ GameManager.savedata.countryspecialfightsaves.Count);
 
@@ -1347,10 +1347,10 @@ public class CountryFightPanel : GPanelBase
             levelList.Add(0);
             levelStrength.Add(0);
 
-            int index09 = UnityEngine.Random.Range(0, relListForNullAi.Count);
-            int level = relListForNullAi[index09];
+            int randomIndex = UnityEngine.Random.Range(0, relListForNullAi.Count);
+            int level = relListForNullAi[randomIndex];
             levelStrength[i] = level;
-            relListForNullAi.RemoveAt(index09);
+            relListForNullAi.RemoveAt(randomIndex);
 
             levelList[i] = (GameManager.savedata.countrysave.lv + level);
             if (levelList[i] < 2)
@@ -1567,8 +1567,8 @@ public class CountryFightPanel : GPanelBase
             }
             if (poslist.Count > 0)
             {
-                int index09 = UnityEngine.Random.Range(0, poslist.Count);
-                save.city = poslist[index09];
+                int randomIndex = UnityEngine.Random.Range(0, poslist.Count);
+                save.city = poslist[randomIndex];
             }
             else
             {                

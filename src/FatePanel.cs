@@ -120,9 +120,9 @@ public class FatePanel : GPanelBase
                 {
                     var obj = UIPackage.CreateObject("Lib", "heroicon");
                     objList.Add(iconList.AddChild(obj));
-                    var herODa = GameManager.localdata.GetHeroInfo(info.herolist[i]);
-                    obj.asCom.GetController("quality").selectedIndex = (int)herODa.quality;
-                    obj.icon = "ui://Lib/" + herODa.icon;
+                    var heroInfo = GameManager.localdata.GetHeroInfo(info.herolist[i]);
+                    obj.asCom.GetController("quality").selectedIndex = (int)heroInfo.quality;
+                    obj.icon = "ui://Lib/" + heroInfo.icon;
                     // Hero icons force controller c1 to state 2.
                     obj.asCom.GetController("c1").selectedIndex = 2;
                     if (GameManager.savedata.GetHeroSave(info.herolist[i])!=null)
@@ -139,9 +139,9 @@ public class FatePanel : GPanelBase
             {
                 var obj = UIPackage.CreateObject("Lib", "RewardPreview");
                 objList.Add(iconList.AddChild(obj));
-                var equData = GameManager.localdata.GetEquipInfo(info.equip);
-                obj.asCom.GetController("quality").selectedIndex = (int)equData.quality;
-                obj.icon = "ui://Lib/" + equData.icon;
+                var equipInfo = GameManager.localdata.GetEquipInfo(info.equip);
+                obj.asCom.GetController("quality").selectedIndex = (int)equipInfo.quality;
+                obj.icon = "ui://Lib/" + equipInfo.icon;
                 // Unlike hero icons, the equipment icon's grey state follows the bond's active
                 // flag rather than ownership.
                 if (isActive)

@@ -249,11 +249,11 @@ public class GiftPanel : GPanelBase
                     }
                     else if (gift_type == 3)
                     {
-                        int numnum;
-                        int.TryParse(gift_no, out numnum);
-                        if (GameManager.localdata.GetHeroInfo(numnum) != null && num > 0)
+                        int heroId;
+                        int.TryParse(gift_no, out heroId);
+                        if (GameManager.localdata.GetHeroInfo(heroId) != null && num > 0)
                         {
-                            Reward reward = new Reward(RewardType.Hero, numnum, num);
+                            Reward reward = new Reward(RewardType.Hero, heroId, num);
                             rewardlist.Add(reward);
                         }
                     }

@@ -52,9 +52,9 @@ public class MainHero {
 		MainMenu.GetInstance().gcom.SetChildIndexBefore(graph,orderindex);
 		gcom = graph;
 		graph.SetPosition(pos.x+graph.size.x*0.5f,pos.y-graph.size.y*1f,pos.z);
-		GameObject obj2 = GameObject.Instantiate(obj);
-		skeleton = obj2.transform.Find("skeleton").GetComponent<SkeletonAnimation>();
-		obj2.transform.Find("hp").parent = skeleton.transform;
+		GameObject instance = GameObject.Instantiate(obj);
+		skeleton = instance.transform.Find("skeleton").GetComponent<SkeletonAnimation>();
+		instance.transform.Find("hp").parent = skeleton.transform;
 		skeleton.transform.localScale = scale;
 		MonoComponent mono = skeleton.gameObject.AddComponent<MonoComponent>();
 		mono.OnUpdate = this.Update;
@@ -63,7 +63,7 @@ public class MainHero {
 			graph.displayObject.Dispose();
 		}
 		graph.SetNativeObject(gw);
-		GameObject.Destroy(obj2.gameObject);
+		GameObject.Destroy(instance.gameObject);
 		targetpos = new Vector3(targetx,graph.y);
 		type = mht;
 		switch(type){

@@ -60,38 +60,38 @@ public class PubPanel : GPanelBase
     }
 
     public void refreshBtn(){
-        bool b = true;
-        bool p = true;
-        bool o = true;
+        bool blueAllMaxed = true;
+        bool purpleAllMaxed = true;
+        bool orangeAllMaxed = true;
         for(int i =0;i<GameManager.localdata.herolist.Count;i++){
-            if(b && GameManager.localdata.herolist[i].canuse && GameManager.localdata.herolist[i].quality == Quality.Blue){
+            if(blueAllMaxed && GameManager.localdata.herolist[i].canuse && GameManager.localdata.herolist[i].quality == Quality.Blue){
                 HeroSave hs = GameManager.savedata.GetHeroSave(GameManager.localdata.herolist[i].id);
                 if(hs == null || hs.star < 5){
-                    b = false;
+                    blueAllMaxed = false;
                 }
-            }else if(p && GameManager.localdata.herolist[i].canuse && GameManager.localdata.herolist[i].quality == Quality.Purple){
+            }else if(purpleAllMaxed && GameManager.localdata.herolist[i].canuse && GameManager.localdata.herolist[i].quality == Quality.Purple){
                 HeroSave hs = GameManager.savedata.GetHeroSave(GameManager.localdata.herolist[i].id);
                 if(hs == null || hs.star < 5){
-                    p = false;
+                    purpleAllMaxed = false;
                 }
-            }else if(o && GameManager.localdata.herolist[i].canuse && GameManager.localdata.herolist[i].quality == Quality.Orange){
+            }else if(orangeAllMaxed && GameManager.localdata.herolist[i].canuse && GameManager.localdata.herolist[i].quality == Quality.Orange){
                 HeroSave hs = GameManager.savedata.GetHeroSave(GameManager.localdata.herolist[i].id);
                 if(hs == null || hs.star < 5){
-                    o = false;
+                    orangeAllMaxed = false;
                 }
             }
         }
-        if(b){
+        if(blueAllMaxed){
             gcom.GetChild("coinBtn").asCom.GetController("c2").selectedIndex = 1;
             if(control.nowBtn.btnIndex == 1){
                 control.ChangeChooseBtn(2);
             }
         }
-        if(p && o){
+        if(purpleAllMaxed && orangeAllMaxed){
             gcom.GetChild("diamondBtn").asCom.GetController("c2").selectedIndex = 1;
             gcom.GetChild("diamondBigBtn").asCom.GetController("c2").selectedIndex = 1;
             control.ChangeChooseBtn(1);
-        }else if(o){
+        }else if(orangeAllMaxed){
             gcom.GetChild("diamondBigBtn").asCom.GetController("c2").selectedIndex = 1;
             if(control.nowBtn.btnIndex == 3){
                 control.ChangeChooseBtn(2);

@@ -84,7 +84,7 @@ public class SaveListPanel : GPanelBase
                 JsonData totaljson = JsonMapper.ToObject(result);
                 if ((int)totaljson["status"] == 0)
                 {
-                    List<SaveListIcon> list1 = new List<SaveListIcon>();
+                    List<SaveListIcon> icons = new List<SaveListIcon>();
                     // An account with no saves shows note2 and adds no rows, so the count line
                     // reads zero.
                     if (totaljson["data"].Count == 0)
@@ -98,7 +98,7 @@ public class SaveListPanel : GPanelBase
                         for (int i = 0; i < totaljson["data"].Count; i++)
                         {
                             SaveListIcon item = new SaveListIcon();
-                            list1.Add(item);
+                            icons.Add(item);
                             GameArchiving ga = new GameArchiving();
                             ga.ToGameArchiving(totaljson["data"][i]);
                             item.gamearchiving = ga;
@@ -112,20 +112,20 @@ public class SaveListPanel : GPanelBase
                         }
                         // Sorting happens before any component is created, so rows appear in
                         // sorted order, with saves from this device first.
-                        list1.Sort(new SaveListIconComparor());
-                        for (int i = 0; i < list1.Count; i++)
+                        icons.Sort(new SaveListIconComparor());
+                        for (int i = 0; i < icons.Count; i++)
                         {
                             GObject g = UIPackage.CreateObject("setting", "record");
                             GObject g1 =listui.AddChild(g);
                             // Icon i is bound to the child at position i, which matches the new
                             // record only if the list held no children before this refresh.
-                            list1[i].Init(listui.GetChildAt(i).asCom);
-                            list1[i].Refresh(i + 1);
-                            btns.Add(list1[i].tvbtnG);
+                            icons[i].Init(listui.GetChildAt(i).asCom);
+                            icons[i].Refresh(i + 1);
+                            btns.Add(icons[i].tvbtnG);
                         }
 
                     }
-                    gcom.GetChild("note").text= "云存档数量:"+ list1.Count;
+                    gcom.GetChild("note").text= "云存档数量:"+ icons.Count;
                 }
                 else {
                     Show(false);

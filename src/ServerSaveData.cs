@@ -61,11 +61,11 @@ public class ServerSaveData
             resultAct(result);
             if (!result.Equals("Error"))
             {
-                JsonData json2 = JsonMapper.ToObject(result);
-                if((int)json2["status"] != 0)
+                JsonData json = JsonMapper.ToObject(result);
+                if((int)json["status"] != 0)
                 {
-                    Debug.LogError("错误" + (int)json2["status"]);
-                    NoticePanel.GetInstance().Refresh(GetNoticeByStatus((int)json2["status"]));
+                    Debug.LogError("错误" + (int)json["status"]);
+                    NoticePanel.GetInstance().Refresh(GetNoticeByStatus((int)json["status"]));
                 }
                     
             }

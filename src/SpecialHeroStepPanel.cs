@@ -162,24 +162,24 @@ public class SpecialHeroStepPanel : GPanelBase
         GameObject obj = Instantiate(Resources.Load<GameObject>("sgry/hero0"+heroGraphId));
         SkeletonAnimation skeletonAnimation = obj.transform.GetComponentInChildren<SkeletonAnimation>();
         skeletonAnimation.transform.localScale = new Vector3(120, 120, 120);
-        GoWrapper goWra2pper = new GoWrapper(skeletonAnimation.gameObject);
+        GoWrapper wrapper = new GoWrapper(skeletonAnimation.gameObject);
         if (gcom.GetChild("graph1").displayObject != null)
         {
             gcom.GetChild("graph1").displayObject.Dispose();
         }
-        gcom.GetChild("graph1").asGraph.SetNativeObject(goWra2pper);  
+        gcom.GetChild("graph1").asGraph.SetNativeObject(wrapper);  
         Destroy(obj);   //必须删除！否则会有影子
 
-        GameObject obj2 = Instantiate(Resources.Load<GameObject>("sgry/hero0" + (heroGraphId+1)));
-        skeletonAnimation = obj2.transform.GetComponentInChildren<SkeletonAnimation>();
+        GameObject instance = Instantiate(Resources.Load<GameObject>("sgry/hero0" + (heroGraphId+1)));
+        skeletonAnimation = instance.transform.GetComponentInChildren<SkeletonAnimation>();
         skeletonAnimation.transform.localScale = new Vector3(120, 120, 120);
-        goWra2pper = new GoWrapper(skeletonAnimation.gameObject);
+        wrapper = new GoWrapper(skeletonAnimation.gameObject);
         if (gcom.GetChild("graph2").displayObject != null)
         {
             gcom.GetChild("graph2").displayObject.Dispose();
         }
-        gcom.GetChild("graph2").asGraph.SetNativeObject(goWra2pper);
-        Destroy(obj2);   //必须删除！否则会有影子
+        gcom.GetChild("graph2").asGraph.SetNativeObject(wrapper);
+        Destroy(instance);   //必须删除！否则会有影子
     }
 
     public override void Show(bool b)

@@ -286,12 +286,12 @@ public class SpecialHeroUI : GPanelBase
             SkeletonAnimation skeletonAnimation = obj.transform.GetComponentInChildren<SkeletonAnimation>();
            
             skeletonAnimation.transform.localScale = new Vector3(120, 120, 120);
-            GoWrapper goWra2pper = new GoWrapper(skeletonAnimation.gameObject);
+            GoWrapper wrapper = new GoWrapper(skeletonAnimation.gameObject);
             if (gcom.GetChild("graph").displayObject != null)
             {
                 gcom.GetChild("graph").displayObject.Dispose();
             }
-            gcom.GetChild("graph").asGraph.SetNativeObject(goWra2pper);
+            gcom.GetChild("graph").asGraph.SetNativeObject(wrapper);
             Destroy(obj);   //必须删除！否则会有影子
         }
     }

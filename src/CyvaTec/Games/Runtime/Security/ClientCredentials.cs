@@ -43,9 +43,9 @@ namespace CyvaTec.Games.Runtime.Security
         internal static string Md5(string encryptText)
         {
             byte[] data = Encoding.UTF8.GetBytes(encryptText);
-            using (MD5 md51 = MD5.Create())
+            using (MD5 md5 = MD5.Create())
             {
-                data = md51.ComputeHash(data);
+                data = md5.ComputeHash(data);
             }
             StringBuilder sBuilder = new StringBuilder(32);
             foreach (byte b in data)
