@@ -123,7 +123,7 @@ public class DailyTaskPanel : GPanelBase
     // 可领取 0，进行中 1，已领取 2
     private int Order(DailyTaskSave save)
     {
-        if (save.state != 0)
+        if (save.state != (int)DailyTaskState.Normal)
         {
             return 2;
         }
@@ -132,7 +132,7 @@ public class DailyTaskPanel : GPanelBase
 
     private void ClickTask(DailyTaskSave save)
     {
-        if (save.state != 0)
+        if (save.state != (int)DailyTaskState.Normal)
         {
             UIManager.GetInstance().Notice("奖励已领取", 0);
         }

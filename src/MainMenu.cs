@@ -269,7 +269,7 @@ public class MainMenu : GPanelBase
         for (int i = 0; i < GameManager.savedata.dailytasksaves.Count; i++)
         {
             DailyTaskSave save = GameManager.savedata.dailytasksaves[i];
-            if (save.state == 0 && save.GetProgress() >= save.GetInfo().GetCondition())
+            if (save.state == (int)DailyTaskState.Normal && save.GetProgress() >= save.GetInfo().GetCondition())
             {
                 task = true;
             }

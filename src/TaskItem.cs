@@ -63,7 +63,7 @@ public class TaskItem : GPanelBase
         // State 0 picks page 1 when the goal is reached and page 0 otherwise, and only the inner
         // button becomes focusable. State 1 picks page 2 and makes the whole entry focusable. Any
         // other state leaves both the page and tvbtn unchanged.
-        if (tasksave.state == 0)
+        if (tasksave.state == (int)DailyTaskState.Normal)
         {  
             if (tasksave.GetProgress() >= info.GetCondition())
             {
@@ -76,7 +76,7 @@ public class TaskItem : GPanelBase
             tvbtn = UIManager.GetInstance().AddTvBtnG(gcom.GetChild("button"));
             tvbtn.tvonchoose = onChoose;//设置选择后回调
         }
-        else if (tasksave.state == 1)
+        else if (tasksave.state == (int)DailyTaskState.Completed)
         {
             tvbtn = UIManager.GetInstance().AddTvBtnG(gcom);
             tvbtn.tvonchoose = onChoose;//设置选择后回调
