@@ -17,7 +17,7 @@ internal class ClientCommand : Command, IGameClientService
   public static Action<MailData> MailReceivedAct;
   public static Action<AbstractMailDataListResponse> MailListReceivedAct;
   public static ClientCommand.entityDelegate eventhandler;
-  private IGameServiceMethodInvoker _Invoker = (IGameServiceMethodInvoker) new GameClientServiceMethodInvoker();
+  private IGameServiceMethodInvoker _Invoker = new GameClientServiceMethodInvoker();
 
   public ClientCommand()
   {
@@ -38,7 +38,7 @@ internal class ClientCommand : Command, IGameClientService
       NetManager.accountdata = req.Account;
       NetManager.gameruledata = req.GameRule;
       NetManager.userdata = req.User;
-      Debug.Log((object) string.Format("今日充值:{0},本月充值:{1},防沉迷规则:{2}", (object) req.Account.PayMoneyOfDay, (object) req.Account.PayMoneyOfMonth, (object) req.GameRule.AddictionCategory));
+      Debug.Log(string.Format("今日充值:{0},本月充值:{1},防沉迷规则:{2}", req.Account.PayMoneyOfDay, req.Account.PayMoneyOfMonth, req.GameRule.AddictionCategory));
       NetManager.ClearCurrentMessage();
       if (ClientCommand.LoginAct != null)
       {
@@ -54,7 +54,7 @@ internal class ClientCommand : Command, IGameClientService
     else
     {
       TcpLoadingPanel.GetInstance().Show(false);
-      NoticePanel.GetInstance().Refresh("login失败,是否重试?", true, new Action(NetManager.ResendMessage), false, false, (Action<NoticePanel>) null);
+      NoticePanel.GetInstance().Refresh("login失败,是否重试?", true, NetManager.ResendMessage, false, false, null);
     }
   }
 
@@ -63,8 +63,8 @@ internal class ClientCommand : Command, IGameClientService
     NetManager.ClearCurrentMessage();
     if (req.Success)
     {
-      Debug.Log((object) string.Format("进入游戏{0},存储数据{1}条，未读邮件{2}", (object) req.CharacterId, (object) req.GameEntities.Count, (object) req.UnreadMailCount));
-      if ((bool) (UnityEngine.Object) CharacterListPanel.GetInstance().transform)
+      Debug.Log(string.Format("进入游戏{0},存储数据{1}条，未读邮件{2}", req.CharacterId, req.GameEntities.Count, req.UnreadMailCount));
+      if (CharacterListPanel.GetInstance().transform)
         CharacterListPanel.GetInstance().Show(false);
       IEnumerator<GameEntityData> enumerator = req.GameEntities.GetEnumerator();
       try
@@ -80,14 +80,14 @@ internal class ClientCommand : Command, IGameClientService
       {
         enumerator.Dispose();
       }
-      ClientCommand.gameEntities = req.GameEntities.ToDictionary<GameEntityData, string>((Func<GameEntityData, string>) (p => p.Name));
+      ClientCommand.gameEntities = req.GameEntities.ToDictionary<GameEntityData, string>(p => p.Name);
       MainMenu.GetInstance().mailRedPoint = req.UnreadMailCount > 0;
       if (ClientCommand.EnterGameAct != null)
         ClientCommand.EnterGameAct();
       NetManager.Login();
     }
     else
-      NoticePanel.GetInstance().Refresh(req.ErrMsg, false, (Action) null, false, false, (Action<NoticePanel>) null);
+      NoticePanel.GetInstance().Refresh(req.ErrMsg, false, null, false, false, null);
   }
 
   public void NewCharacterResponse(NewCharacterResponse req)
@@ -95,28 +95,28 @@ internal class ClientCommand : Command, IGameClientService
     if (req.Success)
     {
       NetManager.character = req.Character;
-      Debug.Log((object) string.Format("角色创建成功{0}", (object) req.Character.Id));
-      EnterGameRequest req1 = new EnterGameRequest();
-      req1.Id = req.Character.Id;
-      this.Session.EnterGame(req1);
+      Debug.Log(string.Format("角色创建成功{0}", req.Character.Id));
+      EnterGameRequest enterRequest = new EnterGameRequest();
+      enterRequest.Id = req.Character.Id;
+      this.Session.EnterGame(enterRequest);
       NetManager.ClearCurrentMessage();
     }
     else
     {
       TcpLoadingPanel.GetInstance().Show(false);
-      NoticePanel.GetInstance().Refresh("角色创建失败,是否重试?", true, new Action(NetManager.ResendMessage), false, false, (Action<NoticePanel>) null);
+      NoticePanel.GetInstance().Refresh("角色创建失败,是否重试?", true, NetManager.ResendMessage, false, false, null);
     }
   }
 
   public void ShowError(GameErrorRequest req)
   {
-    Debug.LogError((object) ("服务返回错误信息:" + req.Message));
-    UIManager.GetInstance().Notice(string.Format("错误:{0}", (object) req.Message), 1);
+    Debug.LogError("服务返回错误信息:" + req.Message);
+    UIManager.GetInstance().Notice(string.Format("错误:{0}", req.Message), 1);
   }
 
   public void GameEntityCreated(GameEntityData req)
   {
-    Debug.Log((object) string.Format("字段创建成功{0}", (object) req.Name));
+    Debug.Log(string.Format("字段创建成功{0}", req.Name));
     ClientCommand.gameEntities[req.Name] = req;
     if (ClientCommand.eventhandler != null)
       ClientCommand.eventhandler(req);
@@ -125,7 +125,7 @@ internal class ClientCommand : Command, IGameClientService
 
   public void GameEntityUpdated(GameEntityData req)
   {
-    Debug.Log((object) string.Format("字段更新成功{0}", (object) req.Name));
+    Debug.Log(string.Format("字段更新成功{0}", req.Name));
     ClientCommand.gameEntities[req.Name] = req;
     if (ClientCommand.eventhandler != null)
       ClientCommand.eventhandler(req);
@@ -134,7 +134,7 @@ internal class ClientCommand : Command, IGameClientService
 
   public void ChangeAccountResult(ChangeAccountResponse req)
   {
-    Debug.Log((object) string.Format("绑定帐号返回结果{0}", (object) req.Value));
+    Debug.Log(string.Format("绑定帐号返回结果{0}", req.Value));
     if (req.Success)
     {
       NetManager.Account = req.Value;
@@ -144,7 +144,7 @@ internal class ClientCommand : Command, IGameClientService
     else
     {
       TcpLoadingPanel.GetInstance().Show(false);
-      NoticePanel.GetInstance().Refresh("绑定失败:" + req.Value, false, (Action) null, false, false, (Action<NoticePanel>) null);
+      NoticePanel.GetInstance().Refresh("绑定失败:" + req.Value, false, null, false, false, null);
     }
     NetManager.ClearCurrentMessage();
   }
@@ -153,39 +153,39 @@ internal class ClientCommand : Command, IGameClientService
   {
     Time.timeScale = 0.0f;
     NetManager.Disconnect();
-    Debug.LogError((object) ("服务器主动断开:" + req.Message));
+    Debug.LogError("服务器主动断开:" + req.Message);
     if (req.Message != null && !req.Message.Equals(string.Empty))
-      NoticePanel.GetInstance().Refresh(req.Message, false, new Action(() => NetManager.BacktoStart()), false, false, (Action<NoticePanel>) null);
+      NoticePanel.GetInstance().Refresh(req.Message, false, () => NetManager.BacktoStart(), false, false, null);
     else
-      NoticePanel.GetInstance().Refresh("网络连接已断开,确认后返回登录界面", false, new Action(() => NetManager.BacktoStart()), false, false, (Action<NoticePanel>) null);
+      NoticePanel.GetInstance().Refresh("网络连接已断开,确认后返回登录界面", false, () => NetManager.BacktoStart(), false, false, null);
   }
 
   public void SystemMessage(SystemMessage req)
   {
-    Debug.LogWarning((object) ("系统消息" + (object) req));
+    Debug.LogWarning("系统消息" + req);
   }
 
   public void RollMessage(CyvaTec.Games.Entity.RollMessage req)
   {
     for (int index = 0; index < req.Times; ++index)
       NetManager.RollMessageQue.Enqueue(req.Message);
-    Debug.Log((object) ("跑马灯:" + (object) req));
+    Debug.Log("跑马灯:" + req);
   }
 
   public void AccountUpdated(AccountData req)
   {
     NetManager.accountdata = req;
-    if ((bool) (UnityEngine.Object) MainMenu.GetInstance().transform)
+    if (MainMenu.GetInstance().transform)
       MainMenu.GetInstance().RefreshAccount();
-    Debug.Log((object) string.Format("基于平台今日充值:{0},本月充值:{1}", (object) req.PayMoneyOfDay, (object) req.PayMoneyOfMonth));
+    Debug.Log(string.Format("基于平台今日充值:{0},本月充值:{1}", req.PayMoneyOfDay, req.PayMoneyOfMonth));
   }
 
   public void UserUpdated(UserData req)
   {
     NetManager.userdata = req;
-    if ((bool) (UnityEngine.Object) MainMenu.GetInstance().transform)
+    if (MainMenu.GetInstance().transform)
       MainMenu.GetInstance().RefreshAccount();
-    Debug.Log((object) string.Format("基于游戏性今日充值:{0},本月充值:{1}", (object) req.PayMoneyOfDay, (object) req.PayMoneyOfMonth));
+    Debug.Log(string.Format("基于游戏性今日充值:{0},本月充值:{1}", req.PayMoneyOfDay, req.PayMoneyOfMonth));
   }
 
   public void GetMailsResult(GetMailsResponse req)
@@ -198,11 +198,11 @@ internal class ClientCommand : Command, IGameClientService
 
   public void MailCreated(MailData req)
   {
-    Debug.Log((object) string.Format("收到了邮件{0}", (object) req.Id));
+    Debug.Log(string.Format("收到了邮件{0}", req.Id));
     UIManager.GetInstance().Notice("收到了新邮件!", 1);
     if (ClientCommand.MailCreatedAct != null)
       ClientCommand.MailCreatedAct(req);
-    if (!(bool) (UnityEngine.Object) MainMenu.GetInstance().transform)
+    if (!MainMenu.GetInstance().transform)
       return;
     MainMenu.GetInstance().mailRedPoint = true;
     MainMenu.GetInstance().RefreshRedPoint();
@@ -210,7 +210,7 @@ internal class ClientCommand : Command, IGameClientService
 
   public void MailUpdated(MailData req)
   {
-    Debug.Log((object) string.Format("邮件更新了{0}", (object) req.Id));
+    Debug.Log(string.Format("邮件更新了{0}", req.Id));
     NetManager.ClearCurrentMessage();
     if (ClientCommand.MailUpdatedAct == null)
       return;
@@ -219,7 +219,7 @@ internal class ClientCommand : Command, IGameClientService
 
   public void MailDeleted(IdMessage req)
   {
-    Debug.Log((object) string.Format("邮件删除了{0}", (object) req.Id));
+    Debug.Log(string.Format("邮件删除了{0}", req.Id));
     if (ClientCommand.MailDeletedAct == null)
       return;
     ClientCommand.MailDeletedAct(req);
@@ -227,7 +227,7 @@ internal class ClientCommand : Command, IGameClientService
 
   public void MailReceived(MailData req)
   {
-    Debug.Log((object) string.Format("邮件已领奖{0}", (object) req.Id));
+    Debug.Log(string.Format("邮件已领奖{0}", req.Id));
     NetManager.ClearCurrentMessage();
     if (ClientCommand.MailReceivedAct == null)
       return;
@@ -236,12 +236,12 @@ internal class ClientCommand : Command, IGameClientService
 
   public void MailListDeleted(AbstractMailDataListResponse req)
   {
-    Debug.Log((object) string.Format("有邮件被删除{0}", (object) req.Items.Count));
+    Debug.Log(string.Format("有邮件被删除{0}", req.Items.Count));
   }
 
   public void MailListReceived(AbstractMailDataListResponse req)
   {
-    Debug.Log((object) string.Format("邮件批量被领取{0}", (object) req.Items.Count));
+    Debug.Log(string.Format("邮件批量被领取{0}", req.Items.Count));
     NetManager.ClearCurrentMessage();
     if (ClientCommand.MailListReceivedAct == null)
       return;

@@ -51,12 +51,6 @@ public class NoticePanel : GPanelBase
         this.reward.Refresh(reward, 2);
     }
 
-    //ClientCommand以(Action<NoticePanel>)null作第6个参数
-    public void Refresh(string content, bool showno, System.Action yesact, bool defaultno, bool isMoney, System.Delegate noact)
-    {
-        Refresh(content, showno, yesact, defaultno, isMoney, noact == null ? null : (System.Action)(() => noact.DynamicInvoke(this)));
-    }
-
     public void Refresh(string content,bool showno = false,System.Action yesact = null,bool defaultno = false,bool isMoney = false, System.Action confirmaction = null)
     {
         if(PlatformConfig.isPayDefaultNo() && isMoney){
