@@ -36,8 +36,8 @@ public class AILosePanel : GPanelBase
 
 	private IEnumerator ShowButton(float time)
 	{
-		float single = time / 0.02f;
-		for (int i = 0; (float)i <= single; i++)
+		float frames = time / 0.02f;
+		for (int i = 0; i <= frames; i++)
 		{
 			yield return new WaitForFixedUpdate();
 		}
@@ -70,7 +70,7 @@ public class AILosePanel : GPanelBase
 		base.Show(b);
 		if (b)
 		{
-			GameManager.savedata.IsAIBattling(false, false, false);
+			GameManager.savedata.SetAIBattling(false, false, false);
 			this.gcom.touchable = false;
 			AudioManager.GetInstance().PlaySound("Defense_Fail");
 			UIControlG.GetInstance().changeUIImmediatly(this);
@@ -95,11 +95,11 @@ public class AILosePanel : GPanelBase
 		this.rankui.Init(c.GetChild("myrank").asCom);
 		this.control = c.displayObject.gameObject.AddComponent<ControlUITVG>();
 		GObject child = c.GetChild("BackBtnCeshi");
-		child.onClick.Add(new EventCallback0(this.BackBtnCeshi));
+		child.onClick.Add(this.BackBtnCeshi);
 		GObject gObject = c.GetChild("BackBtn");
-		gObject.onClick.Add(new EventCallback0(this.BackBtn));
+		gObject.onClick.Add(this.BackBtn);
 		GObject child1 = c.GetChild("DetailBtn");
-		child1.onClick.Add(new EventCallback0(this.DetailBtn));
+		child1.onClick.Add(this.DetailBtn);
 		List<TVBtnG> tVBtnGs = new List<TVBtnG>();
 		tVBtnGs.Add(UIManager.GetInstance().AddTvBtnG(child1));
 		tVBtnGs.Add(UIManager.GetInstance().AddTvBtnG(gObject));
@@ -134,18 +134,18 @@ public class AILosePanel : GPanelBase
 			this.SetControllerState("c1", GameManager.savedata.account.rankstar, false);
 			GameManager.savedata.MinusRankStar();
 			this.rankui.Refresh(true, 3);
-			this.gcom.GetTransition("openAct12").Play(new PlayCompleteCallback(this.ShowButtonAct));
+			this.gcom.GetTransition("openAct12").Play(this.ShowButtonAct);
 		}
 		else
 		{
 			this.rankui.Refresh(true, 3);
 			if (GameManager.savedata.account.rank == 1)
 			{
-				this.gcom.GetTransition("openAct0").Play(new PlayCompleteCallback(this.ShowButtonAct));
+				this.gcom.GetTransition("openAct0").Play(this.ShowButtonAct);
 			}
 			else
 			{
-				this.gcom.GetTransition("openAct0").Play(new PlayCompleteCallback(this.GoDown));
+				this.gcom.GetTransition("openAct0").Play(this.GoDown);
 			}
 			GameManager.savedata.MinusRankStar();
 		}

@@ -133,7 +133,7 @@ public class AIWinPanel : GPanelBase
         if (b)
         {
             UIControlG.GetInstance().changeUIImmediatly(this);
-            GameManager.savedata.IsAIBattling(false, false, false);
+            GameManager.savedata.SetAIBattling(false, false, false);
             gcom.touchable = false;
             if (control)
             {

@@ -64,7 +64,7 @@ public class ChooseEnemyPanel : GPanelBase
     {
         yield return new WaitForSeconds(UnityEngine.Random.Range(3, 6));
 
-        GameManager.savedata.IsAIBattling(true, false, false);
+        GameManager.savedata.SetAIBattling(true, false, false);
         gcom.touchable = false;
         if (control)
         {

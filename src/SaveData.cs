@@ -142,7 +142,7 @@ public class SaveData
         {
             MinusRankStar();
         }
-        IsAIBattling(false, true, false);
+        SetAIBattling(false, true, false);
 
         if (isnewdata)
         {
@@ -213,7 +213,7 @@ public class SaveData
         {
             MinusRankStar();
         }
-        IsAIBattling(false, true, true);
+        SetAIBattling(false, true, true);
 
         InitShopData(true);
         SetFreeMopUpCount(10, true, true);
@@ -5234,12 +5234,12 @@ public class SaveData
     /// <summary>
     /// 是否正在AI百战
     /// </summary>
-    /// <param name="flag">If set to <c>true</c> flag.</param>
-    public void IsAIBattling(bool flag, bool newsavedata, bool onlydb)
+    /// <param name="battling">If set to <c>true</c> battling.</param>
+    public void SetAIBattling(bool battling, bool newsavedata, bool onlydb)
     {
         if (!onlydb)
         {
-            if (flag)
+            if (battling)
                 account.isAIBattling = 1;
             else
                 account.isAIBattling = 0;
