@@ -400,8 +400,7 @@ public class Attribute
 
     public int GetAtt()
 	{
-	    int a= (int)(att * (100 + AttPer) * 0.01f);
-		return a;
+	    return (int)(att * (100 + AttPer) * 0.01f);
 	}
 	
 	public int GetDef()
@@ -426,12 +425,12 @@ public class Attribute
 	    {
 	        return 0;
 	    }
-        return ((float)hp / (float)maxhp) * 100;
+        return ((float)hp / maxhp) * 100;
     }
 
     public float GetSpPercent()
     {
-        return ((float)sp/100f) * 100;
+        return (sp/100f) * 100;
     }
 
 

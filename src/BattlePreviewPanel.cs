@@ -53,7 +53,7 @@ public class BattlePreviewPanel : GPanelBase
 		List<TVBtnG> tVBtnGs = new List<TVBtnG>();
 		ControlUITVG controlUITVG = c.displayObject.gameObject.AddComponent<ControlUITVG>();
 		GObject child = c.GetChild("CloseBtn");
-		child.onClick.Add(new EventCallback0(this.Close));
+		child.onClick.Add(this.Close);
 		controlUITVG.backBtn = UIManager.GetInstance().AddTvBtnG(child);
 		this.self = this.gcom.GetChild("self").asList;
 		this.self.foldInvisibleItems = true;
@@ -69,15 +69,15 @@ public class BattlePreviewPanel : GPanelBase
 		}
 		this.enemy = this.gcom.GetChild("enemy").asList;
 		this.enemy.foldInvisibleItems = true;
-		GObject[] childrenArray = this.enemy.GetChildren();
-		for (int j = 0; j < childrenArray.Length; j++)
+		GObject[] enemyChildren = this.enemy.GetChildren();
+		for (int j = 0; j < enemyChildren.Length; j++)
 		{
-			PreviewBtn previewBtn1 = new PreviewBtn()
+			PreviewBtn previewBtn = new PreviewBtn()
 			{
 				initid = j + 1
 			};
-			previewBtn1.Init(childrenArray[j].asCom);
-			this.enemybtnlist.Add(previewBtn1);
+			previewBtn.Init(enemyChildren[j].asCom);
+			this.enemybtnlist.Add(previewBtn);
 			this.enemybtnlist[j].gcom.GetController("c1").selectedIndex = 1;
 		}
 		if (GameManager.GetInstance().gameType == GameType.PVP)
@@ -86,10 +86,10 @@ public class BattlePreviewPanel : GPanelBase
 			this.gcom.GetChild("powerenemy").visible = true;
 		}
 		this.SortTeamList();
-		GObject child1 = this.gcom.GetChild("fightbtn");
-		child1.onClick.Add(new EventCallback0(this.FightBtn));
-		tVBtnGs.Add(UIManager.GetInstance().AddTvBtnG(child1));
-		controlUITVG.onPanelBack = new Action(this.RefreshAll);
+		GObject fightBtn = this.gcom.GetChild("fightbtn");
+		fightBtn.onClick.Add(this.FightBtn);
+		tVBtnGs.Add(UIManager.GetInstance().AddTvBtnG(fightBtn));
+		controlUITVG.onPanelBack = this.RefreshAll;
 		controlUITVG.refreshButtonsTable(tVBtnGs, tVBtnGs.Count, 1, 1, 0, 0);
 	}
 
@@ -100,7 +100,7 @@ public class BattlePreviewPanel : GPanelBase
 		this.RefreshAll();
 		this.gcom.GetChild("SelfName").text = string.Concat("[color=#FFFFFF,#FFD500]", GameManager.savedata.account.nickname, "[/color]");
 		this.gcom.GetChild("EnemyName").text = string.Concat("[color=#FFFFFF,#FFD500]", levelinfo.name, "[/color]");
-		int num = 0;
+		int enemyPower = 0;
 		for (int i = 0; i < heroIDLVs.Count; i++)
 		{
 			if (heroIDLVs[i].id <= 0)
@@ -110,7 +110,7 @@ public class BattlePreviewPanel : GPanelBase
 			else
 			{
 				this.enemybtnlist[i].Refresh(heroIDLVs[i].id, heroIDLVs[i].star, i + 1, heroIDLVs[i].lv);
-				num = num + GameManager.GetInstance().GetHeroAttribute(heroIDLVs[i].id, heroIDLVs[i].lv, heroIDLVs[i].star, false, heroIDLVs[i].additionList, 0).fightpower;
+				enemyPower = enemyPower + GameManager.GetInstance().GetHeroAttribute(heroIDLVs[i].id, heroIDLVs[i].lv, heroIDLVs[i].star, false, heroIDLVs[i].additionList, 0).fightpower;
 				this.enemybtnlist[i].GetController("lock").selectedIndex = 0;
 				string str = string.Concat("ui://Lib/", GameManager.localdata.GetHeroInfo(heroIDLVs[i].id).icon, "-2");
 				if (UIPackage.GetItemByURL(str) == null)
@@ -125,21 +125,21 @@ public class BattlePreviewPanel : GPanelBase
 		}
 		for (int j = 6; j < 9; j++)
 		{
-			int num1 = levelinfo.specialherolist[j - 6].star;
+			int specialStar = levelinfo.specialherolist[j - 6].star;
 			this.enemybtnlist[j].gcom.visible = true;
 			this.enemybtnlist[j].gcom.GetController("star").selectedIndex = 0;
-			if (num1 <= 0)
+			if (specialStar <= 0)
 			{
 				this.enemybtnlist[j].GetController("lock").selectedIndex = 2;
 			}
 			else
 			{
-				int specialHeroID = GameManager.GetInstance().GetSpecialHeroID(num1);
+				int specialHeroID = GameManager.GetInstance().GetSpecialHeroID(specialStar);
 				int lv = levelinfo.specialherolist[j - 6].lv;
-				this.enemybtnlist[j].Refresh(specialHeroID, num1, j + 1, lv);
-				num = num + GameManager.GetInstance().GetSpecialPower(lv, num1);
+				this.enemybtnlist[j].Refresh(specialHeroID, specialStar, j + 1, lv);
+				enemyPower = enemyPower + GameManager.GetInstance().GetSpecialPower(lv, specialStar);
 				this.enemybtnlist[j].GetController("lock").selectedIndex = 0;
-				switch (num1)
+				switch (specialStar)
 				{
 					case 1:
 						{
@@ -159,7 +159,7 @@ public class BattlePreviewPanel : GPanelBase
 				}
 			}
 		}
-		this.gcom.GetChild("powerenemy").text = string.Concat(num);
+		this.gcom.GetChild("powerenemy").text = string.Concat(enemyPower);
 		this.fightAct = () => {
 			this.Show(false);
 			if (levelinfo.isDaily)
@@ -220,16 +220,16 @@ public class BattlePreviewPanel : GPanelBase
 	{
 		this.Show(true);
 		this.RefreshAll();
-		int num = 0;
+		int enemyPower = 0;
 		for (int i = 0; i < enemylist.Count; i++)
 		{
 			this.enemybtnlist[i].Refresh(enemylist[i].id, enemylist[i].star, i + 1, enemylist[i].lv);
 			if (enemylist[i].id > 0)
 			{
-				num = num + GameManager.GetInstance().GetHeroAttribute(enemylist[i].id, enemylist[i].lv, enemylist[i].star, false, enemylist[i].additionList, 0).fightpower;
+				enemyPower = enemyPower + GameManager.GetInstance().GetHeroAttribute(enemylist[i].id, enemylist[i].lv, enemylist[i].star, false, enemylist[i].additionList, 0).fightpower;
 			}
 		}
-		this.gcom.GetChild("powerenemy").text = string.Concat(num);
+		this.gcom.GetChild("powerenemy").text = string.Concat(enemyPower);
 		this.fightAct = () => {
 			this.Show(false);
 			BattleManager.GetInstance().StartBattleTest(enemylist);

@@ -72,7 +72,7 @@ public class ChangeEquipPanel : GPanelBase
 		base.Init(c);
 		this.control = c.displayObject.gameObject.AddComponent<ControlUITVG>();
 		GObject child = c.GetChild("CloseBtn");
-		child.onClick.Add(new EventCallback0(this.Close));
+		child.onClick.Add(this.Close);
 		this.control.backBtn = UIManager.GetInstance().AddTvBtnG(child);
 		this.itemlistObj = c.GetChild("itemList").asList;
 	}

@@ -17,6 +17,6 @@ public abstract class Command
 
   public void Invoke(CyvaTec.Games.Entity.Message message)
   {
-    this.Invoker.Invoke((object) this, message.Method, message.Argument);
+    this.Invoker.Invoke(this, message.Method, message.Argument);
   }
 }

@@ -167,11 +167,11 @@ public class DicPanel : GPanelBase
         // Higher quality first, then lower id: qualities 3, 3, 2 with ids 12, 5, 7 sort as (3, 5),
         // (3, 12), (2, 7).
         herolist.Sort((a, b) => {
-            if ((int)a.quality > (int)b.quality)
+            if (a.quality > b.quality)
             {
                 return -1;
             }
-            else if ((int)a.quality < (int)b.quality)
+            else if (a.quality < b.quality)
             {
                 return 1;
             }

@@ -45,16 +45,16 @@ public class DirChoosePanel : GPanelBase
         control.leftAction = LeftBtn;
         control.rightAction = RightBtn;
         up = c.GetChild("Up").asCom;
-        up.GetController("c1").SetSelectedIndex((int)0);
+        up.GetController("c1").SetSelectedIndex(0);
         up.onClick.Add(UpBtn);
         down = c.GetChild("Down").asCom;
-        c.GetChild("Down").asCom.GetController("c1").SetSelectedIndex((int)1);
+        c.GetChild("Down").asCom.GetController("c1").SetSelectedIndex(1);
         down.onClick.Add(DownBtn);
         left = c.GetChild("Left").asCom;
-        c.GetChild("Left").asCom.GetController("c1").SetSelectedIndex((int)2);
+        c.GetChild("Left").asCom.GetController("c1").SetSelectedIndex(2);
         left.onClick.Add(LeftBtn);
         right = c.GetChild("Right").asCom;
-        c.GetChild("Right").asCom.GetController("c1").SetSelectedIndex((int)3);
+        c.GetChild("Right").asCom.GetController("c1").SetSelectedIndex(3);
         right.onClick.Add(RightBtn);
         
         List<TVBtnG> buts = new List<TVBtnG>();

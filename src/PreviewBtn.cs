@@ -17,7 +17,7 @@ public class PreviewBtn : GPanelBase
 	public override void Init(GComponent c)
 	{
 		base.Init(c);
-		c.onClick.Add(new EventCallback0(this.OnClick));
+		c.onClick.Add(this.OnClick);
 	}
 
 	private void OnClick()

@@ -39,12 +39,12 @@ public class RollMessagePanel : GPanelBase
 		this.textfield.SetPosition(this.textfield.width, 6f, 0f);
 		PlayCompleteCallback action = delegate
 		{
-			float num = 0.25f * (float)s.Length;
-			if (num < 5f)
+			float duration = 0.25f * s.Length;
+			if (duration < 5f)
 			{
-				num = 5f;
+				duration = 5f;
 			}
-			this.textfield.TweenMoveX(0f, num).SetDelay(1f).SetEase(EaseType.Linear);
+			this.textfield.TweenMoveX(0f, duration).SetDelay(1f).SetEase(EaseType.Linear);
 			this.textfield.onPositionChanged.Add(delegate()
 			{
 				if (this.textfield.position.x <= 0f)

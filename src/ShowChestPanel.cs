@@ -44,7 +44,7 @@ public class ShowChestPanel : GPanelBase
 		base.Init(c);
 		this.control = c.displayObject.gameObject.AddComponent<ControlUITVG>();
 		this.closebtn = c.GetChild("CloseBtn");
-		this.closebtn.onClick.Add(new EventCallback0(this.Close));
+		this.closebtn.onClick.Add(this.Close);
 		TVBtnG tVBtnG = UIManager.GetInstance().AddTvBtnG(this.closebtn);
 		this.control.backBtn = tVBtnG;
 		this.closebtn.visible = false;

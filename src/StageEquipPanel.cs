@@ -12,11 +12,11 @@ public struct EquipStageUpInfo
 
 	public int nowstage;
 
-	public EquipStageUpInfo(EquipSave i, int o, int n)
+	public EquipStageUpInfo(EquipSave save, int oldstage, int nowstage)
 	{
-		this.save = i;
-		this.oldstage = o;
-		this.nowstage = n;
+		this.save = save;
+		this.oldstage = oldstage;
+		this.nowstage = nowstage;
 	}
 }
 
@@ -48,7 +48,7 @@ public class StageEquipPanel : GPanelBase
 		base.Init(c);
 		ControlUITVG controlUITVG = c.displayObject.gameObject.AddComponent<ControlUITVG>();
 		GObject gObject = c.GetChild("CloseBtn");
-		gObject.onClick.Add(new EventCallback0(this.onbackBtn));
+		gObject.onClick.Add(this.onbackBtn);
 		TVBtnG tVBtnG = UIManager.GetInstance().AddTvBtnG(gObject);
 		controlUITVG.backBtn = tVBtnG;
 		this.rewardItem = new RewardItem();
@@ -132,63 +132,63 @@ public class StageEquipPanel : GPanelBase
 		this.gcom.GetChild("newNum").text = stageUpInfo.nowstage + "星";
 		this.SetControllerState("c3", stageUpInfo.oldstage - 1);
 		List<AddtionInfo> equipAddition = GameManager.GetInstance().GetEquipAddition(stageUpInfo.save.id, stageUpInfo.save.lv, stageUpInfo.nowstage);
-		int num = 1;
+		int slot = 1;
 		for (int i = 0; i < equipAddition.Count; i++)
 		{
 			switch (equipAddition[i].addtype)
 			{
 			case AddType.HP:
-				this.gcom.GetChild("icon" + num).icon = "ui://main/UI_wjxq_sm";
-				this.gcom.GetChild("textPre" + num).text = "生命：";
+				this.gcom.GetChild("icon" + slot).icon = "ui://main/UI_wjxq_sm";
+				this.gcom.GetChild("textPre" + slot).text = "生命：";
 				this.afterText[i].text = string.Empty + equipAddition[i].addvalue;
 				break;
 			case AddType.ATT:
-				this.gcom.GetChild("icon" + num).icon = "ui://main/UI_wjxq_gj";
-				this.gcom.GetChild("textPre" + num).text = "攻击：";
+				this.gcom.GetChild("icon" + slot).icon = "ui://main/UI_wjxq_gj";
+				this.gcom.GetChild("textPre" + slot).text = "攻击：";
 				this.afterText[i].text = string.Empty + equipAddition[i].addvalue;
 				break;
 			case AddType.DEF1:
-				this.gcom.GetChild("icon" + num).icon = "ui://main/UI_wjxq_wf";
-				this.gcom.GetChild("textPre" + num).text = "防御：";
+				this.gcom.GetChild("icon" + slot).icon = "ui://main/UI_wjxq_wf";
+				this.gcom.GetChild("textPre" + slot).text = "防御：";
 				this.afterText[i].text = string.Empty + equipAddition[i].addvalue;
 				break;
 			case AddType.DEF2:
-				this.gcom.GetChild("icon" + num).icon = "ui://main/UI_wjxq_ff";
-				this.gcom.GetChild("textPre" + num).text = "技能抗性：";
+				this.gcom.GetChild("icon" + slot).icon = "ui://main/UI_wjxq_ff";
+				this.gcom.GetChild("textPre" + slot).text = "技能抗性：";
 				this.afterText[i].text = string.Empty + equipAddition[i].addvalue;
 				break;
 			}
-			num++;
+			slot++;
 		}
 		equipAddition = GameManager.GetInstance().GetEquipAddition(stageUpInfo.save);
-		num = 1;
+		slot = 1;
 		for (int j = 0; j < equipAddition.Count; j++)
 		{
 			switch (equipAddition[j].addtype)
 			{
 			case AddType.HP:
-				this.gcom.GetChild("textbefore" + num).text = string.Empty + equipAddition[j].addvalue;
+				this.gcom.GetChild("textbefore" + slot).text = string.Empty + equipAddition[j].addvalue;
 				break;
 			case AddType.ATT:
-				this.gcom.GetChild("textbefore" + num).text = string.Empty + equipAddition[j].addvalue;
+				this.gcom.GetChild("textbefore" + slot).text = string.Empty + equipAddition[j].addvalue;
 				break;
 			case AddType.DEF1:
-				this.gcom.GetChild("textbefore" + num).text = string.Empty + equipAddition[j].addvalue;
+				this.gcom.GetChild("textbefore" + slot).text = string.Empty + equipAddition[j].addvalue;
 				break;
 			case AddType.DEF2:
-				this.gcom.GetChild("textbefore" + num).text = string.Empty + equipAddition[j].addvalue;
+				this.gcom.GetChild("textbefore" + slot).text = string.Empty + equipAddition[j].addvalue;
 				break;
 			}
-			num++;
+			slot++;
 		}
-		List<float> list = new List<float>();
-		list.Add(this.afterText[0].asTextField.width);
-		list.Add(this.afterText[1].asTextField.width);
-		list.Add(this.afterText[2].asTextField.width);
-		list.Sort();
-		this.afterText[0].asTextField.width = list[2];
-		this.afterText[1].asTextField.width = list[2];
-		this.afterText[2].asTextField.width = list[2];
+		List<float> widths = new List<float>();
+		widths.Add(this.afterText[0].asTextField.width);
+		widths.Add(this.afterText[1].asTextField.width);
+		widths.Add(this.afterText[2].asTextField.width);
+		widths.Sort();
+		this.afterText[0].asTextField.width = widths[2];
+		this.afterText[1].asTextField.width = widths[2];
+		this.afterText[2].asTextField.width = widths[2];
 	}
 
 	public override void Show(bool b)

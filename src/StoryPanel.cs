@@ -60,7 +60,7 @@ public class StoryPanel : GPanelBase
         // before the view was created.
         this._book = (FairyBook)this._mainView.GetChild("book");
         this._book.SetSoftShadowResource("ui://TurnPage/shadow_soft");
-        this._book.pageRenderer = new FairyBook.PageRenderer(this.RenderPage);
+        this._book.pageRenderer = this.RenderPage;
         this._book.pageCount = 50;
         this._book.currentPage = 0;
         this._book.ShowCover(FairyBook.CoverType.Front, false);
@@ -73,10 +73,10 @@ public class StoryPanel : GPanelBase
         {
             TurnPageAni();
         });
-        List<TVBtnG> list6 = new List<TVBtnG>();
+        List<TVBtnG> buttons = new List<TVBtnG>();
         TVBtnG item = UIManager.GetInstance().AddTvBtnG(this.continuebtn);
-        list6.Add(item);
-        this.control.refreshButtonsTable(list6, list6.Count, list6.Count, 1, 0, 0);
+        buttons.Add(item);
+        this.control.refreshButtonsTable(buttons, buttons.Count, buttons.Count, 1, 0, 0);
         mono = base.transform.gameObject.AddComponent<MonoComponent>();
         // The panel's Update runs once per frame through the OnUpdate hook of this added
         // component.
@@ -184,7 +184,7 @@ public class StoryPanel : GPanelBase
             case 7:
                 // Each turn gets slightly shorter: page 6 takes 0.68 seconds and page 7 takes
                 // 0.66.
-                FairyBook.EffectDuration = 0.8f - (float)this.page * 0.02f;
+                FairyBook.EffectDuration = 0.8f - this.page * 0.02f;
                 this._book.TurnNext();
                 return;
             case 8:
@@ -196,7 +196,7 @@ public class StoryPanel : GPanelBase
             case 14:
                 // Continues the speed-up from a shorter base: page 8 gives 0.26 seconds and page
                 // 10 gives 0.22. From page 12 the result is 0.18 or less, so it is clamped to 0.2.
-                FairyBook.EffectDuration = 0.28f - (float)(this.page - 7) * 0.02f;
+                FairyBook.EffectDuration = 0.28f - (this.page - 7) * 0.02f;
                 if (FairyBook.EffectDuration < 0.2f)
                 {
                     FairyBook.EffectDuration = 0.2f;

@@ -71,7 +71,7 @@ namespace CyvaTec.Games.Entity
           ((IGameClientService) obj).MailListReceived(CyvaTec.Games.Runtime.Serialization.Protobuf.ProtoSerializer.Deserialize<AbstractMailDataListResponse>(bytes));
           break;
         default:
-          throw new System.InvalidOperationException(string.Format("{0} not found.", (object) method));
+          throw new System.InvalidOperationException(string.Format("{0} not found.", method));
       }
     }
   }

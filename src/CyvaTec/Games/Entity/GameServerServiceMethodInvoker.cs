@@ -50,7 +50,7 @@ namespace CyvaTec.Games.Entity
           ((IGameServerService) obj).ReceiveAllMail();
           break;
         default:
-          throw new System.InvalidOperationException(string.Format("{0} not found.", (object) method));
+          throw new System.InvalidOperationException(string.Format("{0} not found.", method));
       }
     }
   }
