@@ -57,9 +57,9 @@ public class CountryTests
         }
     }
 
-    // One level-1 hero loses to a city's AI and robs nothing; the level-30 team sacks it, takes the coin the city
-    // showed (written in the fight record) and ends on the best-hero screen. Its exp raises the home base: the level-up
-    // screens come after the battle, not under its screens, and OK walks them on to the war map.
+    // One level-1 hero loses to a city's AI and robs nothing; the level-60 team (stronger than a level-3 city's AI) sacks
+    // it, takes the coin the city showed (written in the fight record) and ends on the best-hero screen. Its exp raises
+    // the home base: the level-up screens come after the battle, not under its screens, and OK walks them on to the war map.
     [Fact]
     public void WarCityIsSackedAndTheWinTakesItsCoin()
     {
@@ -69,7 +69,7 @@ public class CountryTests
             Assert.Contains("战斗失败", game.Run(city + "tree"));
             Assert.Null(game.Save("SELECT RobbedCoin FROM CountryFightRecord"));
 
-            game.Exec("UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=30", "UPDATE Country SET Exp=95");
+            game.Exec("UPDATE Account SET Team='0,601,0,0,602,0'", "UPDATE Hero SET Lv=60", "UPDATE Country SET Exp=95");
             string ok = "key Return\nwait 1\n";
             string[] s = Game.Steps(game.Run(city + "click CloseBtn\nwait 1\nclick CloseBtn\nwait 1\nclick CloseBtn\nwait 1\ntree\nclick mark\n"
                 + "click BackBtn\nwait 8\ntree\nclick mark\n" + ok + ok + ok + ok + "tree"));
