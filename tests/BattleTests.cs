@@ -7,11 +7,12 @@ using Xunit;
 
 public class BattleTests
 {
-    // Stage 2 (two level-2 heroes) beats the level-1 starting team: the battle ends lost and the stage keeps no star.
+    // Stage 2 (two level-2 heroes) beats one level-1 hero of the starting team (both of them win now and then): the
+    // battle ends lost and the stage keeps no star.
     [Fact]
     public void StageIsLostByTheWeakerTeamAndKeepsNoStar()
     {
-        using (Game game = new Game().Played("INSERT INTO Level(ID,Star) VALUES(1,3)"))
+        using (Game game = new Game().Played("INSERT INTO Level(ID,Star) VALUES(1,3)", "UPDATE Account SET Team='0,601,0,0,0,0'"))
         {
             string screen = game.Run(Game.Menu + "click LevelBtn\nwait 3\nkey Return\nwait 1\nclick fightBtn\nwait 1\nclick fightbtn\nwait 60\ntree");
             Assert.Contains("战斗失败", screen);
