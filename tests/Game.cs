@@ -10,8 +10,11 @@ using Xunit;
 
 public sealed class Game : IDisposable
 {
+    // Holds the rest of a script back until the start screen's announcement request has failed: it goes to a host
+    // that does not resolve, in real time, while frames here run faster, and keys are off while its overlay shows.
+    public const string Settle = "settle\n";
     // From the start screen to the main menu (through the loading screen).
-    public const string Menu = "wait 1\nclick startBtn2\nwait 7\n";
+    public const string Menu = "wait 1\n" + Settle + "click startBtn2\nwait 7\n";
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     // Frames without sleeping unless a test needs real time (network time-outs).
@@ -37,17 +40,33 @@ public sealed class Game : IDisposable
         psi.Environment["GAME_REALTIME"] = RealTime ? "1" : "0";
         foreach (var e in Env) psi.Environment[e.Key] = e.Value;
         using (Process p = Process.Start(psi))
+        using (System.Threading.ManualResetEventSlim answered = new System.Threading.ManualResetEventSlim())
         {
             var output = p.StandardOutput.ReadToEndAsync();
-            var error = p.StandardError.ReadToEndAsync();
-            p.StandardInput.Write(script.Replace("\r", "") + "\nquit\n");
+            System.Text.StringBuilder error = new System.Text.StringBuilder();
+            p.ErrorDataReceived += (s, e) =>
+            {
+                if (e.Data == null) return;
+                lock (error) error.Append(e.Data).Append('\n');
+                if (e.Data.Contains("GetResponseCallback")) answered.Set();
+            };
+            p.BeginErrorReadLine();
+            string[] parts = script.Replace("\r", "").Split(Settle);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (i > 0) answered.Wait(10000);
+                p.StandardInput.Write(parts[i]);
+                p.StandardInput.Flush();
+            }
+            p.StandardInput.Write("\nquit\n");
             p.StandardInput.Close();
             if (!p.WaitForExit(180000))
             {
                 p.Kill(true);
                 throw new TimeoutException(script);
             }
-            Log = error.Result;
+            p.WaitForExit();
+            lock (error) Log = error.ToString();
             return output.Result;
         }
     }
