@@ -3520,7 +3520,7 @@ public class SaveData
                     query.Release();
                     db.Close();
                 }
-                GetHeroByID(save.id, 1);
+                GetHeroByID(save.id, result);
             }
         }
         if (result > 0)

@@ -307,6 +307,10 @@ public class DrawTests
             Assert.Equal("2", game.Save("SELECT Star FROM Hero WHERE ID=601"));
             Assert.Equal("0", game.Save("SELECT Count FROM HeroPiece WHERE ID=601"));
 
+            // Twice the second star's 20 pieces at once raise him two stars.
+            GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.HeroPiece, 601, 40) });
+            Assert.Equal("4", game.Save("SELECT Star FROM Hero WHERE ID=601"));
+
             GameManager.savedata.GetHeroSave(602).star = 5;
             list = GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.HeroPiece, 602, 10) });
             Assert.Equal("ShowExtraHero", Actions(list));
