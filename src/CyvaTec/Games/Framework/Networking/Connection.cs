@@ -58,10 +58,11 @@ namespace CyvaTec.Games.Framework.Networking
 
             byte[] ba = new byte[4];
 
-            while ((recv = socket.Receive(ba, index, ba.Length - index, SocketFlags.None)) > 0)
+            while (index < ba.Length && (recv = socket.Receive(ba, index, ba.Length - index, SocketFlags.None)) > 0)
             {
                 index += recv;
             }
+            if (index < ba.Length) throw new SocketException((int)SocketError.ConnectionReset);
             index = 0;
             int size = BitConverter.ToInt32(ba, 0);
             if (size < 0) throw new ProtocolViolationException(size.ToString());
@@ -78,6 +79,7 @@ namespace CyvaTec.Games.Framework.Networking
                 }
                 index += recv;
             }
+            if (index < size) throw new SocketException((int)SocketError.ConnectionReset);
 
             return buffer;
         }
@@ -126,7 +128,7 @@ namespace CyvaTec.Games.Framework.Networking
 
             try
             {
-                IAsyncResult asyncResult = s.BeginConnect(remoteEP, new AsyncCallback(connectover), null);
+                IAsyncResult asyncResult = s.BeginConnect(remoteEP, new AsyncCallback(connectover), s);
 
                 System.Threading.ThreadStart method = delegate
                 {
@@ -153,7 +155,8 @@ namespace CyvaTec.Games.Framework.Networking
             bool success = ar.AsyncWaitHandle.WaitOne(5000);
             if (!ar.IsCompleted)
             {
-                connectover(ar);
+                // closing aborts the connect, whose callback then reports the failure once
+                ((Socket)ar.AsyncState).Close();
             }
         }
 
@@ -169,8 +172,10 @@ namespace CyvaTec.Games.Framework.Networking
                 socket.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, delegate (IAsyncResult asyncResult)
                 {
                     Socket s = socket;
-                    if (s == null || !s.Connected) return;
-                    int result = s.EndReceive(asyncResult);
+                    if (s == null) return;
+                    int result;
+                    try { result = s.EndReceive(asyncResult); }
+                    catch (Exception) { result = 0; }
                     if (result <= 0) { if (Disconnected != null) { s.Close(); NotifyDisconnectedEvent(); } return; }
                     int offest = 0;
 
@@ -215,6 +220,7 @@ namespace CyvaTec.Games.Framework.Networking
                                 if (receiveAct != null)
                                 {
                                     receiveAct(dataToken.byteArrayForMessage);
+                                    receiveAct = null;
                                 }
                                 else
                                 {
